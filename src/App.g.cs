@@ -1,0 +1,13 @@
+namespace iBardWpfClient {
+    
+    
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : System.Windows.Application {
+        
+        public App() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Controls;
+using iBardWpfClient.Infrastructure;
+using iBardWpfClient.Infrastructure.TreeController;
+using iBardWpfClient.ViewModels.Filters;
+using iBardWpfClient.ViewModels.Items;
+using Language;
+using IBardCore;
+using System.Windows.Media.Animation;
+using Themes.UserControls;
+using iBardWpfClient.ViewModels.Items.Metadata;
+using Hardcodet.Wpf.GenericTreeView;
+using iBardWpfClient.ViewModels.Modals.Metadata;
+using iBardWpfClient.ViewModels.Modals.General;
+
+namespace iBardWpfClient.Views.Windows
+{
+    /// <summary>
+    /// Interaction logic for RemoteContentWindow.xaml
+    /// </summary>
+    public partial class RemoteContentWindow : Window
+    {
+        /// <summary>
+        /// Checking button2 starts the OnChecked1 storyboard from XAML; button3 has the only
+        /// code-behind handler.
+        /// </summary>
+        public RemoteContentWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void button3_Click(object sender, RoutedEventArgs e)
+        {
+            RemoteContentTree.DisconnectSelectedNodeEvent();
+        }
+    }
+}

@@ -8,7 +8,7 @@ using IBardCommon;
 using IBardCommon.Paths;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Data;
-using NDesk.Options;
+using Mono.Options;
 using ServiceClientCommon.API;
 using Language;
 using ServiceClientCommon;

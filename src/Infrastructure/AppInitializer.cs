@@ -1,6 +1,5 @@
 using System;
-using IBardCommon.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.Infrastructure.Helpers;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.Services.General;
 
 namespace iBardWpfClient.Infrastructure {

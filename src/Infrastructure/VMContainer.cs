@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.Infrastructure.Helpers;
 using iBardWpfClient.ViewModels.Windows;

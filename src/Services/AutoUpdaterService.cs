@@ -3,7 +3,7 @@ using System.Runtime.Remoting;
 using System.Threading;
 using iBardWpfClient.ViewModels.Lifecycle;
 using iBardWpfClient.Services.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 using iBardWpfClient.Infrastructure;

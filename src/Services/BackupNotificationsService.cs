@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using iBardWpfClient.Services.General;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using IBardCoreStructure.HighLevelLogic;
 using IBardCoreStructure.RemoteCommunication;
-using IBardRemoteActions.EventServer.Responses;
 using iBardWpfClient.ViewModels.Modals;
 
 namespace iBardWpfClient.Services

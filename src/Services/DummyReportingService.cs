@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using IBardCore;
 using IBardCoreStructure.FunctionalSubsystems.Reporting;
 using IBardCoreStructure.RemoteCommunication;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 

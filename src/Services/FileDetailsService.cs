@@ -19,7 +19,7 @@ namespace iBardWpfClient.Services
 		/// Unity calls this when it builds the service; every method assumes it has run and uses
 		/// the stored facades without null checks.
 		/// </summary>
-		[Microsoft.Practices.Unity.InjectionMethod]
+		[Unity.InjectionMethod]
 		public void Inject(IServiceFacade serviceFacade) {
 			this._userQueriesFacade = serviceFacade.UserQueriesFacade;
 			this._userActionsFacade = serviceFacade.UserActionsFacade;

@@ -13,7 +13,7 @@ using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using IBardCommon.Paths;
 using ServiceClientCommon.Wrappers;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utils.Helpers;
 
 namespace iBardWpfClient.Services

@@ -1,9 +1,8 @@
 using System.Net.Sockets;
-using IBardCore.Communication.WebServices;
 using IBardCoreStructure.RemoteCommunication;
 using IBardCoreStructure.RemoteCommunication.Exceptions;
 using iBardWpfClient.Services.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 

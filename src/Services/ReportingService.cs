@@ -1,8 +1,7 @@
 using GalaSoft.MvvmLight.Threading;
-using IBardCoreStructure.FunctionalSubsystems.ReportAProblem;
 using iBardWpfClient.ViewModels;
 using iBardWpfClient.ViewModels.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 

@@ -2,7 +2,7 @@ using System;
 using IBardCoreStructure.FunctionalSubsystems.Reporting;
 using IBardCoreStructure.RemoteCommunication;
 using IBardHighLevel.UserActionsFacadeHelpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using iBardWpfClient.Services.General;
 using Utils;

@@ -4,7 +4,7 @@ using IBardCoreStructure.TaskScheduler;
 using IBardCoreStructure.TaskScheduler.Enums;
 using iBardWpfClient.ViewModels;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using System;
 using System.Collections.Generic;

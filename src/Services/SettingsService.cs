@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using IBard.Common.ChannelConfiguration.Extensions;
 using IBard.Remote.Common;
 using IBardCoreStructure.FunctionalSubsystems.CredentialsStore;
 using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;
@@ -8,7 +7,7 @@ using IBardCoreStructure.HighLevelLogic;
 using IBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 using Utils.Helpers;

@@ -3,7 +3,7 @@ using IBardCommon.Paths;
 using iBardWpfClient.Common.Remoting;
 using ServiceClientCommon;
 using IBardHighLevel.UserActionsFacadeHelpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using Action = System.Action;
 using IBardCoreStructure.HighLevelLogic;
 using IBardCoreStructure.RemoteCommunication;

@@ -3,7 +3,6 @@ using IBardCoreStructure.CrashRecovery;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.HighLevelLogic.GUI;
 using IBardCoreStructure.RemoteCommunication;
-using IBardCoreStructure.RemoteCommunication.RSync;
 using IBardCommon.Paths;
 using System.IO;
 using System.Xml.Serialization;

@@ -3,7 +3,6 @@ using ServiceClientCommon;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.HighLevelLogic.BGSynchronizationManagement;
 using IBardCoreStructure.CrashRecovery;
-using IBardCoreStructure.RemoteCommunication.RSync;
 using IBardCommon.Paths;
 using System.Xml.Serialization;
 using Utils;

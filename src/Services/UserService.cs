@@ -1,7 +1,7 @@
 using IBardCoreStructure.HighLevelLogic;
 using IBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.Services.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 
 namespace iBardWpfClient.Services

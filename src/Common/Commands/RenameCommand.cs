@@ -6,7 +6,6 @@ using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.HighLevelLogic;
 using Language;
 using IBardCoreStructure.HighLevelLogic.GUI;
-using IBardCoreStructure.HighLevelLogic.SynchronizationDatabaseWrapper;
 
 using IBardCommon.Paths;
 using IBardCommon.Paths.LocalPaths;

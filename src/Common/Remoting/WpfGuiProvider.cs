@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using iBardWpfClient.Common.Collections;
 using iBardWpfClient.Helpers;
 using iBardWpfClient.Infrastructure;
@@ -24,7 +24,6 @@ using iBardWpfClient.ViewModels.Windows;
 using iBardWpfClient.Views.Helpers;
 using Utils;
 using Utils.Helpers;
-using WpfUtil.Helpers.GUICommons;
 using ServiceClientCommon;
 using IBardCommon.Paths;
 using iBardWpfClient.ViewModels.Dialogs;
@@ -833,7 +832,7 @@ namespace iBardWpfClient.Common.Remoting
             try
             {
                TaskbarIcon taskbarIcon = ViewContainer.Resolve<TaskbarIcon>();
-                taskbarIcon.ShowBalloonTip("iBard24", Language.Resource.CopyInBackgroundEnqueuedPopupInfo, BalloonIcon.Info);
+                taskbarIcon.ShowNotification("iBard24", Language.Resource.CopyInBackgroundEnqueuedPopupInfo, H.NotifyIcon.Core.NotificationIcon.Info);
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using IBardCoreStructure.HighLevelLogic;
-using IBardLocalDatabase.ModelEntities;
 using ServiceClientCommon;
 using Utils;
 

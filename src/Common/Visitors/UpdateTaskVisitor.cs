@@ -1,7 +1,6 @@
 using System;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
-using IBardLocalDatabase.ModelEntities;
 using ServiceClientCommon;
 using Utils;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace iBardWpfClient.Infrastructure.Helpers
 {
@@ -12,7 +12,7 @@ namespace iBardWpfClient.Infrastructure.Helpers
         /// </summary>
         public static bool Contains<S>(this IUnityContainer this_)
         {
-            ContainerRegistration containerRegistration  =
+            IContainerRegistration containerRegistration  =
                 this_.Registrations.FirstOrDefault(item => item.RegisteredType != null && item.RegisteredType == typeof(S));
 
             return containerRegistration != null;
@@ -20,7 +20,7 @@ namespace iBardWpfClient.Infrastructure.Helpers
 
         public static bool Contains(this IUnityContainer this_, Type type)
         {
-            ContainerRegistration containerRegistration  =
+            IContainerRegistration containerRegistration  =
                 this_.Registrations.FirstOrDefault(item => item.RegisteredType != null && item.RegisteredType == type);
 
             return containerRegistration != null;

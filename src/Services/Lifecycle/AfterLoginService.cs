@@ -1,10 +1,9 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using iBardWpfClient.Services;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Properties;
-using IBardCoreStructure.Miscellaneous;
 using iBardWpfClient.Services.Providers;
 
 namespace iBardWpfClient.Services.Lifecycle {

@@ -7,10 +7,8 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using IBardCommon.Paths;
-using IBardCore.Communication.WebServices;
 using IBardCore.Communication.WebServices.Exceptions;
 using IBardCoreStructure.FunctionalSubsystems;
-using IBardCoreStructure.FunctionalSubsystems.IBardApp;
 using IBardCoreStructure.HighLevelLogic.Exceptions;
 using IBardCoreStructure.HighLevelLogic.GUI;
 using IBardCoreStructure.RemoteCommunication;
@@ -24,11 +22,10 @@ using Language;
 using ServiceClientCommon;
 using ServiceClientCommon.Exceptions;
 using ServiceClientCommon.Wrappers;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utils;
 using Utils.Helpers;
 using WpfUtil;
-using IBardCommon.Enums;
 
 namespace iBardWpfClient.Services.Lifecycle
 {

@@ -1,7 +1,7 @@
 using System;
 using IBardCoreStructure.HighLevelLogic;
 using iBardWpfClient.Services.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using WpfUtil.Helpers;
 

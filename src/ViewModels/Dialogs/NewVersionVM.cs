@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq.Expressions;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.Helpers;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;

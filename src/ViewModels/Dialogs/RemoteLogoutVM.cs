@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Command;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.General;
 using WpfUtil.Collections;
-using WpfUtil.Display;
 using iBardWpfClient.Views.Helpers;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.Windows;

@@ -1,5 +1,5 @@
 using iBardWpfClient.ViewModels.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace iBardWpfClient.ViewModels.General
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq.Expressions;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 using iBardWpfClient.Helpers;

@@ -10,7 +10,7 @@ using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.Services;
 using IBardHighLevel.UserActionsFacadeHelpers;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Utils;
 

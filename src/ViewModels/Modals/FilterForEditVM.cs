@@ -8,9 +8,7 @@ using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Helpers;
-using Microsoft.Practices.Unity;
-using WpfUtil.Commands;
-using Utils.Properties;
+using Unity;
 
 namespace iBardWpfClient.ViewModels.Modals
 {

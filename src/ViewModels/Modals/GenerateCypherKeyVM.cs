@@ -3,7 +3,7 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 
 namespace iBardWpfClient.ViewModels.Modals

@@ -8,7 +8,7 @@ namespace iBardWpfClient.ViewModels.Modals
     using iBardWpfClient.ViewModels.Helpers;
     using iBardWpfClient.Services;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Win32;
 
     internal class LoadCypherKeyVM : WindowViewModel

@@ -2,8 +2,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.Services;
-using iBardCommon.BardCommands;
-using IBardCoreStructure.ModelsDTO;
 using IBardHighLevel.UserActionsFacadeHelpers;
 using Ookii.Dialogs.Wpf;
 using System.Windows;
@@ -17,7 +15,6 @@ using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.Items.Settings;
 using iBardWpfClient.ViewModels.Windows;
 using IBardCoreStructure;
-using IBardCoreStructure.ModelsDTO.Enums;
 using IBardCoreStructure.RemoteCommunication;
 
 

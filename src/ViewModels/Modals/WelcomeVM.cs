@@ -29,7 +29,7 @@ namespace iBardWpfClient.ViewModels.Modals
         private LoginService _loginService;
         private SettingsService _settingsService;
 
-        [Microsoft.Practices.Unity.InjectionMethod]
+        [Unity.InjectionMethod]
         public void Inject(FeaturesService featuresService, LoginService loginService, SettingsService settingsService)
         {
             _featuresService = featuresService;

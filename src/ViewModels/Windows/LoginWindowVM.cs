@@ -6,12 +6,10 @@ namespace iBardWpfClient.ViewModels.Windows
     using System.Linq;
     using System.Windows.Input;
 
-    using Comarch.SSO.Client.Exceptions.SSO;
 
     using GalaSoft.MvvmLight.Command;
     using global::Language;
     using IBardCore;
-    using IBardCore.Communication.WebServices;
     using IBardCore.Communication.WebServices.Exceptions;
 
     using IBardCoreStructure.RemoteCommunication;
@@ -31,7 +29,7 @@ namespace iBardWpfClient.ViewModels.Windows
     using iBardWpfClient.ViewModels.Taskbar.Icon;
     using iBardWpfClient.ViewModels.Workspaces.Settings;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using ServiceClientCommon.Exceptions;
 

@@ -53,7 +53,7 @@ namespace iBardWpfClient.ViewModels.Windows
 		/// Unity calls this after construction, so _loginService and _deviceChangeReciverService
 		/// are null until it runs and IsLoggedIn must not be read earlier.
 		/// </summary>
-		[Microsoft.Practices.Unity.InjectionMethod]
+		[Unity.InjectionMethod]
 		public void Inject(LoginService loginService, IDeviceChangeReciverService deviceChangeReciverService, TopShortcutsPanelVM topShortcutsPanelVM)
 		{
 			_loginService = loginService;

@@ -16,7 +16,7 @@ using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 
 namespace iBardWpfClient.ViewModels.Windows

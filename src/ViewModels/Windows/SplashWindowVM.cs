@@ -20,7 +20,7 @@ namespace iBardWpfClient.ViewModels.Windows
 
         private AppStartupMonitoringService _startupMonitoringService;
 
-        [Microsoft.Practices.Unity.InjectionMethod]
+        [Unity.InjectionMethod]
         public void Inject(AppStartupMonitoringService startupMonitoringService)
         {
             _startupMonitoringService = startupMonitoringService;

@@ -6,7 +6,7 @@ using iBardWpfClient.Services;
 using GalaSoft.MvvmLight.Command;
 using iBardWpfClient.Services.Providers;
 using iBardWpfClient.ViewModels.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Input;
 using iBardWpfClient.ViewModels.Modals;
 using System.Windows;

@@ -1,10 +1,9 @@
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.ViewModels.Items;
 using System.Windows.Controls;
 using iBardWpfClient.Resources.Language;
-using Utils.Properties;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Helpers.Net;

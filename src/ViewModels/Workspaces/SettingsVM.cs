@@ -1,6 +1,6 @@
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Workspaces.Settings;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace iBardWpfClient.ViewModels.Workspaces
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WpfUtil.Controls;
 using WpfUtil.Helpers;
-using WpfUtil.UtilHelpers;
 using iBardWpfClient.ViewModels.Workspaces.Data;
 using iBardWpfClient.Views.Items.Parts;
 

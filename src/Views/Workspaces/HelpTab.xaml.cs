@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using IBardCore.Utils;
 using WpfUtil.Controls;
 
 namespace iBardWpfClient.Views.Workspaces

@@ -4,7 +4,6 @@ using System.Linq;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using iBardWpfClient.ViewModels.Helpers.Collections;
 
-using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Enums;
 
 namespace iBardWpfClient.ViewModels.Items.ListView
 {

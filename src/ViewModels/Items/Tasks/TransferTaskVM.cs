@@ -4,7 +4,6 @@ using iBardWpfClient.ViewModels.General;
 using Utils;
 using WpfUtil.Collections.Items;
 using System.IO;
-using IBardCommon.FunctionalSubsystems;
 using System.Windows;
 using System;
 

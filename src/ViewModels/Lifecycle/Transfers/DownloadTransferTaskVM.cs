@@ -1,16 +1,13 @@
 using System;
-using IBardCommon.Network;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Items.Tasks;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using iBardWpfClient.ViewModels.Lifecycle.Transfers;
-using IBardCoreStructure.FunctionalSubsystems.RemoteActions;
 using iBardWpfClient.Common.Visitors;
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.Services;
 using System.Windows;
 using Utils;
-using WpfUtil.ClosableConnection;
 
 namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
 {

@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Ibard.win32;
-using iBardCore.Services;
 using iBardWpfClient.ViewModels.Items.Tasks;
 using iBardWpfClient.ViewModels.Lifecycle.Status;
 using iBardWpfClient.Views.Helpers;
-using IBardCoreStructure.FacadeExposer.CommonTypes;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.FunctionalSubsystems.CommonTypes;
 using iBardWpfClient.Services;
-using IBardCoreStructure.Utils;
 using GalaSoft.MvvmLight.Command;
-using IBardCoreStructure.FacadeExposer.RemoteFacade;
 using System.Windows;
 using iBardWpfClient.ViewModels.Lifecycle.Messenger;
 using iBardWpfClient.ViewModels.General;
@@ -50,7 +45,7 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
         private VerbalStatusService _verbalStatusService;
         private StatusService _statusService; 
 
-        [Microsoft.Practices.Unity.InjectionMethod]
+        [Unity.InjectionMethod]
         public void Inject(StatusService statusService, VerbalStatusService verbalStatusService){
             _verbalStatusService = verbalStatusService;
             _statusService = statusService;

@@ -28,7 +28,6 @@ using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;
 using IBardCoreStructure.HighLevelLogic;
 using IBardCoreStructure.RemoteCommunication;
-using IBardCommon.Exceptions;
 
 namespace iBardWpfClient.ViewModels.Modals.Actions
 {

@@ -13,7 +13,7 @@ using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Items;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Text.RegularExpressions;
 using Utils;
 using WpfUtil;

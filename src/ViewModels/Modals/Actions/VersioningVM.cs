@@ -33,7 +33,7 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
         private CurtainController _curtainController;
         private VersioningService _versioningService;
         
-        [Microsoft.Practices.Unity.InjectionMethod]
+        [Unity.InjectionMethod]
         public void Inject(VersioningService versioningService, CurtainControllersFactory curtainControllersFactory)
         {
             _versioningService = versioningService;

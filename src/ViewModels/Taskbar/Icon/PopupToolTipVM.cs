@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using IBardCoreStructure.Logic;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using IBardCoreStructure.HighLevelLogic;
-using IBardCoreStructure.IBardAPI.ComunicationContract.HelperEntities;
-using IBardCoreStructure.Logic;
 using GalaSoft.MvvmLight.Command;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Models.DownloadLogic;
@@ -13,7 +11,7 @@ using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Lifecycle.Download;
 using iBardWpfClient.ViewModels.Taskbar.ContextMenu;
 using iBardWpfClient.ViewModels.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace iBardWpfClient.ViewModels.Taskbar.Icon
 {

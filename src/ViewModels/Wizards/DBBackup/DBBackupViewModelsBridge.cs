@@ -1,6 +1,5 @@
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
-using IBardCoreStructure.FunctionalSubsystems.Utils;
 using iBardWpfClient.Infrastructure;
 using ServiceClientCommon;
 

@@ -1,7 +1,7 @@
 using System;
 using ServiceClientCommon;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;

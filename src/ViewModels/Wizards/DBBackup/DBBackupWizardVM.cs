@@ -35,7 +35,7 @@ namespace iBardWpfClient.ViewModels.Wizards.DBBackup
             IsZeroStepAvailable = true;
         }
 
-        [Microsoft.Practices.Unity.InjectionMethod]
+        [Unity.InjectionMethod]
         public void Inject(IServiceFacade serviceFacade)
         {
             _serviceFacade = serviceFacade;

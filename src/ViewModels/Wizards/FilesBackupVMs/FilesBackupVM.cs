@@ -28,7 +28,7 @@ using iBardWpfClient.ViewModels.Utilities.Helpers;
 using iBardWpfClient.ViewModels.Windows;
 using iBardWpfClient.ViewModels.Wizards.NetworkBackupVM;
 using iBardWpfClient.Views.Helpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Themes.ViewModels.Tree;
 using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;

@@ -1,5 +1,3 @@
-using iBardCoreStructure.Data;
-using iBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services.Providers;
 using iBardWpfClient.ViewModels.General;
@@ -8,7 +6,7 @@ using iBardWpfClient.ViewModels.Wizards.General;
 using iBardWpfClient.ViewModels.Wizards.NetworkBackupVM;
 using iBardWpfClient.Views.Helpers;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using System;
 using System.Collections.Generic;

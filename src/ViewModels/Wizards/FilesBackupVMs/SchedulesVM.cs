@@ -6,7 +6,7 @@ using System.Windows.Input;
 using IBardCoreStructure.TaskScheduler;
 using System.ComponentModel;
 using iBardWpfClient.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using iBardWpfClient.Infrastructure;
 using ScheduleContentVM = iBardWpfClient.ViewModels.Workspaces.SchedulesVM;
 using Language;

@@ -1,12 +1,10 @@
-using iBardCoreStructure.Data;
-using iBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.Services.Providers;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Wizards.FilesBackupVMs;
 using iBardWpfClient.ViewModels.Wizards.General;
 using iBardWpfClient.Views.Helpers;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using System.IO;
 

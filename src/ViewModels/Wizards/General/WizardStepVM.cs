@@ -1,8 +1,6 @@
-using iBardCoreStructure.Data;
-using iBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.ViewModels.General;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 
 namespace iBardWpfClient.ViewModels.Wizards.General

@@ -12,7 +12,7 @@ using iBardWpfClient.ViewModels.Items.TaskScheduler;
 using iBardWpfClient.ViewModels.Wizards.FilesBackupVMs;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using WpfUtil.Interactiviti;
 

@@ -24,14 +24,13 @@ using iBardWpfClient.ViewModels.Drive;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.Views.Items.Parts;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using Themes.ViewModels.Tree;
 using Utils;
 using Utils.Threading;
 using WpfUtil.Helpers;
 using WpfUtil.Interactiviti;
-using WpfUtil.ViewModels.Validation;
 using IBardCoreStructure.HighLevelLogic.GUI;
 
 namespace iBardWpfClient.ViewModels.Workspaces.Data

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using iBardWpfClient.ViewModels.Common.Tree;
 using iBardWpfClient.ViewModels.Utilities;
-using Microsoft.Practices.Unity;
+using Unity;
 using Themes.ViewModels.Tree;
 using iBardWpfClient.ViewModels.Workspaces.Data.DataDetail;
 using iBardWpfClient.Common.Archives;
@@ -11,7 +11,6 @@ using iBardWpfClient.Utilities;
 using Themes.ViewModels;
 using TaskTaskStatus = ServiceClientCommon.HelperClasses.TaskTaskStatus;
 using System.Windows;
-using ServiceClientCommon.HelperClasses;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
 using GalaSoft.MvvmLight.Command;
 using ServiceClientCommon;
@@ -23,7 +22,6 @@ using iBardWpfClient.ViewModels.Common.GUI;
 using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.ViewModels.Utilities.Helpers;
 using iBardWpfClient.ViewModels.Utilities.Tasks;
-using Themes.ViewModels.Filter;
 using iBardWpfClient.Infrastructure.Helpers;
 
 namespace iBardWpfClient.ViewModels.Workspaces.Data

@@ -1,12 +1,11 @@
 using System;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
-using IBardRemoteActions.EventServer.Responses;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.General;
 using Language;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utils;
 using IBardCoreStructure.RemoteCommunication;
 using Ookii.Dialogs.Wpf;

@@ -6,7 +6,7 @@ using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.General;
 using WpfUtil.Interactiviti;
 using WpfUtil;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace iBardWpfClient.ViewModels.Workspaces.Settings
 {

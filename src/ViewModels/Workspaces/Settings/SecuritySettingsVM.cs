@@ -7,7 +7,7 @@ using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.General;
 using Language;
 using WpfUtil.Helpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using ServiceClientCommon;
 using WpfUtil.Interactiviti;
 using iBardWpfClient.Services;

@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using WpfUtil.Providers;
 
 namespace iBardWpfClient.Views.Helpers.Converters
 {

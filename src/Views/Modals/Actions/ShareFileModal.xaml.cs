@@ -13,7 +13,6 @@ using iBardWpfClient.ViewModels.Items.Metadata;
 using Hardcodet.Wpf.GenericTreeView;
 using iBardWpfClient.ViewModels.Modals.Metadata;
 using iBardWpfClient.ViewModels.Modals.General;
-using IBard.Core.Library.Model.Extraction;
 
 namespace iBardWpfClient.Views.Modals.Actions
 {

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Input;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.Taskbar.Icon;
 using iBardWpfClient.Views.Helpers;

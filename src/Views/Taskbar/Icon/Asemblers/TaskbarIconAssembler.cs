@@ -1,11 +1,10 @@
-using Common.Blending.Controls.Composite;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Infrastructure.Localization;
 using iBardWpfClient.ViewModels.Taskbar.Icon;
 using iBardWpfClient.Views.Assemblers.General;
 using iBardWpfClient.Views.Taskbar.ContextMenu;
 using iBardWpfClient.Views.Taskbar.Icon.Popup;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,7 +12,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Resources;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Microsoft.CSharp.RuntimeBinder;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 

@@ -32,6 +32,10 @@ namespace iBardWpfClient.Infrastructure {
             return Instance.Register<S, T>();
         }
 
+        internal static T RegisterService<T>() where T : IServiceBase, new() {
+            return RegisterService<T, T>();
+        }
+
         /// <summary>
         /// Open is called only after Register has returned the instance, never before.
         /// </summary>
@@ -39,6 +43,10 @@ namespace iBardWpfClient.Infrastructure {
             T service = RegisterService<S, T>();
             service.Open();
             return service;
+        }
+
+        internal static T RegisterAndOpenService<T>() where T : IServiceBase, new() {
+            return RegisterAndOpenService<T, T>();
         }
         
         public static void RegisterInstance<T>(T obj) {

@@ -5,6 +5,8 @@ using Unity;
 namespace iBardWpfClient.ViewModels.Workspaces
 {
     /// <summary>
+    /// Workspace for the settings view; which settings to show arrives through Tag, set by
+    /// SelectSettingsViewCommand before the workspace is switched in.
     /// Groups the six settings pages; opening or closing this workspace opens or closes every page
     /// with it.
     /// </summary>
@@ -34,6 +36,10 @@ namespace iBardWpfClient.ViewModels.Workspaces
         public SecuritySettingsVM SecuritySettings { get { return _securitySettingsVM; } private set => Set(() => SecuritySettings, ref _securitySettingsVM, value); }
         public ProxySettingsVM ProxySettings { get { return _proxySettingsVM; } private set => Set(() => ProxySettings, ref _proxySettingsVM, value); }
 
+        /// <summary>
+        /// Copied from the SettingsSubItemVM that opened this workspace; null when opened by any
+        /// other command.
+        /// </summary>
         public string Tag
         {
             get => _tag;

@@ -922,26 +922,4 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
         }     
     }
     #endregion
-
-    /// <summary>
-    /// Provides functionality for sorting RemoteNodeInfo by Name.
-    /// </summary>
-    class NameSorter : IComparer
-    {
-        public int Compare(object x, object y)
-        {
-            // The comparison is culture-aware and case-insensitive, like the search filter.
-            return string.Compare((((DataInIBardBaseVM.RemoteNodeInfo)x).TreeNode).Name, (((DataInIBardBaseVM.RemoteNodeInfo)y).TreeNode).Name, StringComparison.CurrentCultureIgnoreCase);
-        }
-    }
-
-    class SizeSorter : IComparer
-    {
-        public int Compare(object x, object y)
-        {
-            // Items are ordered ascending by byte size. Every compared item needs a non-null
-            // Descriptor.
-            return Comparer<long>.Default.Compare(((DataInIBardBaseVM.RemoteNodeInfo)x).Descriptor.SizeInBytes, ((DataInIBardBaseVM.RemoteNodeInfo)y).Descriptor.SizeInBytes);
-        }
-    }
 }

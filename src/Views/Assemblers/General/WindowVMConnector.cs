@@ -9,8 +9,6 @@ using iBardWpfClient.ViewModels.Dialogs;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Lifecycle;
-using iBardWpfClient.ViewModels.Preskan.Lists;
-using iBardWpfClient.ViewModels.Preskan.Tabs;
 using iBardWpfClient.ViewModels.Windows;
 using iBardWpfClient.Views.Dialogs;
 using iBardWpfClient.Views.Helpers;
@@ -18,7 +16,6 @@ using WpfUtil.Helpers;
 using iBardWpfClient.Infrastructure.Helpers;
 using Utils;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.ViewModels.Dialogs.Base;
 using iBardWpfClient.Views.Windows;
 
 namespace iBardWpfClient.Views.Assemblers.General {
@@ -81,7 +78,7 @@ namespace iBardWpfClient.Views.Assemblers.General {
             ViewContainer.BuildUp(holder);
             holder.AddEvents();
             switch (_mode) {
-                case ContainerMode.Init:
+                case ContainerMode.Initialization:
                     Add(_vmToWindowDictionary0, _holdersList0, viewModel, holder);
                     break;
                 case ContainerMode.AfterLogin:

@@ -1,0 +1,15 @@
+namespace iBardWpfClient.ViewModels.Windows
+{
+    /// <summary>
+    /// What the remote folder picker is opened for.
+    /// </summary>
+    public enum RemoteContentAction
+    {
+        Backup,
+        Copy,
+        TwoWaySynchronization,
+        FolderSelectionOnly,
+        FolderAndFileSelection,
+        FolderAndFileSelectionWithFilters
+    }
+}

@@ -9,6 +9,7 @@ using IBardCoreStructure.FunctionalSubsystems.CachedFileSystem;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using IBardCoreStructure.FunctionalSubsystems;
 using IBardCoreStructure.HighLevelLogic.GUI;
+using WpfUtil.Interactiviti;
 
 namespace iBardWpfClient.Common.Commands
 {

@@ -18,6 +18,7 @@ using iBardWpfClient.ViewModels.Items.Tasks;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.Wizards;
 using iBardWpfClient.Views.Helpers;
+using WpfUtil.Interactiviti;
 
 namespace iBardWpfClient.ViewModels.Workspaces {
 	class TasksVM : TaskNode {

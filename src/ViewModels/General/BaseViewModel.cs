@@ -8,6 +8,7 @@ using GalaSoft.MvvmLight;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Views.Helpers;
 using Utils;
+using WpfUtil.LongBindingCache;
 
 namespace iBardWpfClient.ViewModels.General
 {
@@ -26,6 +27,12 @@ namespace iBardWpfClient.ViewModels.General
         private bool _isVisible;
         private bool _errorVisibility;
         private int _pendingOperations;
+
+        public BaseViewModel()
+        {
+            LongBindingSet = new LongBindingSet(name => RaisePropertyChanged(name));
+            LongBindingSet.AllDataLoaded += (sender, args) => RaiseEvent(AllDataLoaded);
+        }
 
         public event EventHandler Opened;
         public event EventHandler Closed;
@@ -54,6 +61,12 @@ namespace iBardWpfClient.ViewModels.General
             get { return _errorVisibility; }
             set { Set(() => ErrorVisibility, ref _errorVisibility, value); }
         }
+
+        /// <summary>
+        /// Values of this view model that load in the background; AllDataLoaded is raised again
+        /// when they are loaded.
+        /// </summary>
+        protected LongBindingSet LongBindingSet { get; private set; }
 
         public ErrorCollection ErrorCollection
         {

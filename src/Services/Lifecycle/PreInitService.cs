@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Security.Permissions;
-using GuiServiceClient;
 using IBard.Remote.Common;
 using IBardCommon;
 using IBardCoreStructure.HighLevelLogic;
@@ -12,7 +11,6 @@ using iBardWpfClient.ViewModels.GUI;
 using ServiceClientCommon;
 using ServiceClientCommon.API;
 using Utils;
-using Utils.Desktop.Application;
 
 namespace iBardWpfClient.Services.Lifecycle
 {

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Language;
 using IBardHighLevel.UserActionsFacadeHelpers;
-using IBardCoreStructure.HighLevelLogic.Helpers;
 using Utils;
 using Ookii.Dialogs.Wpf;
 using System.Windows;

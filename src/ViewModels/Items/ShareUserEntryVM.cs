@@ -9,7 +9,6 @@ using Utils;
 using WpfUtil;
 using System.Windows;
 using System.Windows.Controls;
-using Language = iBardWpfClient.Infrastructure.Language;
 
 namespace iBardWpfClient.ViewModels.Items
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using IBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.ViewModels.Items;
-using Language = iBardWpfClient.Infrastructure.Language;
 using WpfUtil.Collections;
 
 namespace iBardWpfClient.ViewModels.Helpers.Collections

@@ -9,7 +9,6 @@ using iBardWpfClient.ViewModels.Workspaces.Data.DataDetail;
 using iBardWpfClient.Common.Archives;
 using iBardWpfClient.Utilities;
 using Themes.ViewModels;
-using TaskTaskStatus = ServiceClientCommon.HelperClasses.TaskTaskStatus;
 using System.Windows;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
 using GalaSoft.MvvmLight.Command;

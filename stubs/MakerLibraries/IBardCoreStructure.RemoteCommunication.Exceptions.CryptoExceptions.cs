@@ -1,0 +1,16 @@
+// Stand-in for the maker's exceptions of encryption key files.
+using System;
+using System.Runtime.Serialization;
+
+namespace IBardCoreStructure.RemoteCommunication.Exceptions.CryptoExceptions
+{
+    [Serializable]
+    public class CryptoFileException : Exception
+    {
+        public CryptoFileException(string message) : base(message) { }
+
+        public CryptoFileException(string message, Exception inner) : base(message, inner) { }
+
+        protected CryptoFileException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+}

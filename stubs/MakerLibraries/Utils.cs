@@ -321,8 +321,8 @@ namespace Utils
     }
 
     /// <summary>
-    /// An event that two processes can share. Named events of this runtime may stay inside one
-    /// process (Mono), so Set also leaves a marker file holding the process id, which waiters in
+    /// An event that two processes can share: a named event, and since named events of Mono stay
+    /// inside one process, Set also leaves a marker file holding the process id, which waiters in
     /// other processes poll for.
     /// </summary>
     public class CommonEvent : EventWaitHandle
@@ -331,7 +331,7 @@ namespace Utils
         private readonly string _markerFile;
 
         public CommonEvent(string name)
-            : base(false, EventResetMode.ManualReset)
+            : base(false, EventResetMode.ManualReset, name)
         {
             Name = name;
             string fileName = new string(name.Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());

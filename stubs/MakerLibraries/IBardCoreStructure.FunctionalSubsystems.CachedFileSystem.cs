@@ -89,8 +89,7 @@ namespace IBardCoreStructure.FunctionalSubsystems.CachedFileSystem
     public interface IFileSystemHandle : IDisposable
     {
         IFileSystemElement GetElement();
-        IDirectory GetContents();
-        IDirectory GetContents(RefreshPriority priority);
+        IDirectory GetContents(RefreshPriority priority = RefreshPriority.UseCache);
         InternalPath GetInternalPath();
         IBardVisualRemotePath GetRemotePath();
     }

@@ -120,8 +120,8 @@ namespace IBardCoreStructure.FunctionalSubsystems.DatabaseBackup
         bool LoadSMO();
 
         IEnumerable<string> GetServers();
-        ICollection<DatabaseEntry> GetDatabases(string server);
-        ICollection<DatabaseEntry> GetDatabases(string server, string login, string password);
+        /// <summary>The databases of the server; logs on with login and password when given, else with Windows logon.</summary>
+        ICollection<DatabaseEntry> GetDatabases(string server, string login = null, string password = null);
     }
 
     public interface ISQLServerBackupFeature

@@ -54,14 +54,9 @@ namespace Utils
             }
         }
 
-        public static void WriteException(Exception exception)
+        public static void WriteException(Exception exception, string message = null)
         {
-            WriteText(exception == null ? "null exception" : exception.ToString());
-        }
-
-        public static void WriteException(Exception exception, string message)
-        {
-            WriteText(message + Environment.NewLine + exception);
+            WriteText((message == null ? string.Empty : message + Environment.NewLine) + exception);
         }
 
         /// <summary>Logs an exception with the context (for example the logged user) it happened in.</summary>

@@ -162,7 +162,7 @@ namespace iBardWpfClient.Models.Avatar
         /// Adds the local fetch time to the server avatar; CreationDate drives expiry, LastModified
         /// drives the conditional request.
         /// </summary>
-        private class CachedAvatar : Avatar
+        private class CachedAvatar : IBardCoreStructure.RemoteCommunication.CSM.Avatar
         {
             public DateTime CreationDate { get; private set; }
 

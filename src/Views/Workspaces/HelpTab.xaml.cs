@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
+using IBardCore.Utils;
 using WpfUtil.Controls;
 
 namespace iBardWpfClient.Views.Workspaces

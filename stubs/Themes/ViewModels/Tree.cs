@@ -27,6 +27,8 @@ namespace Themes.ViewModels.Tree
 
         long Size { get; }
 
+        IBardCommon.Paths.IBardVisualRemotePath RemotePath { get; }
+
         ObservableCollection<ITreeNode> SubNodes { get; }
 
         /// <summary>

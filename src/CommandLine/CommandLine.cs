@@ -179,9 +179,7 @@ namespace iBardWpfClient.CommandLine
             if (IsGuiStarted())
                 return;
             string clipath;
-            // CodeBase is a file URI, so the combined path keeps that URI form before it is passed
-            // to Process.Start.
-            var ibardPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
+            var ibardPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             clipath = Path.Combine(ibardPath, "IBardClient.exe");
             Process.Start(clipath);
         }

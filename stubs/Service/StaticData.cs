@@ -1,0 +1,58 @@
+// Stand-in for the background service: the links of the account service and the updater (no update server here).
+using System;
+using IBardCoreStructure.RemoteCommunication;
+using ServiceClientCommon;
+
+namespace StandInService
+{
+    [Serializable]
+    public class Urls : IURLs
+    {
+        public string CreateAccountURL { get; set; }
+        public string PasswordRecoveryURL { get; set; }
+        public string HelpURL { get; set; }
+        public string FAQURL { get; set; }
+        public string Pricing { get; set; }
+        public string UpgradeAccountType { get; set; }
+        public string ToSQLServerAdditionsLinksURL { get; set; }
+        public string VssErrorMoreInfoFaqURL { get; set; }
+    }
+
+    public class StaticDataProvider : ServiceObject, IStaticDataProvider
+    {
+        public StaticDataProvider(Urls urls)
+        {
+            Urls = urls;
+        }
+
+        public Urls Urls { get; private set; }
+
+        public IURLs GetUrlsByLang()
+        {
+            return Urls;
+        }
+    }
+
+    /// <summary>No update server can be had: a check finds no newer version.</summary>
+    public class AutoUpdaterService : ServiceObject, IAutoUpdaterService
+    {
+        private readonly AutoupdaterState _state = new AutoupdaterState();
+
+        public bool AutoDownloadNewVersion { get; set; }
+
+        public AutoupdaterState AutoUpdaterState
+        {
+            get { return _state; }
+        }
+
+        public string MajorVersionPath
+        {
+            get { return null; }
+        }
+
+        public void CheckAndDownloadNow()
+        {
+            _state.DownloaderState = DownloaderState.NoNewerVersionAvailable;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Channels;
+using IBardCommon;
+using StandInService;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IBardClient.Tests.Helpers
+{
+    /// <summary>
+    /// The stand-in service, served on its port from this process as the real one is from its own,
+    /// seeded from the data file that ships with it.
+    /// </summary>
+    public class ServiceFixture : IDisposable
+    {
+        private readonly List<string> _activity = new List<string>();
+
+        public ServiceFixture()
+        {
+            Host = new ServiceHost(ServiceData.Load(DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
+            Host.Administrator.Activity += line => { lock (_activity) _activity.Add(line); };
+            Host.Start();
+        }
+
+        public static string DataFile
+        {
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "service-data.xml"); }
+        }
+
+        public ServiceHost Host { get; private set; }
+
+        public ServiceAdministrator Administrator
+        {
+            get { return Host.Administrator; }
+        }
+
+        public Account Demo
+        {
+            get { return Administrator.Data.FindAccount("demo"); }
+        }
+
+        public ServiceFacade DemoFacade
+        {
+            get { return (ServiceFacade)Administrator.FindLoggedUser(Demo.ProfileHash); }
+        }
+
+        public List<string> Activity
+        {
+            get { lock (_activity) return _activity.ToList(); }
+        }
+
+        /// <summary>The command line unregisters every channel of its process when it ends: serve again.</summary>
+        public void Serve()
+        {
+            if (!ChannelServices.RegisteredChannels.Any())
+            {
+                ChannelServices.RegisterChannel(IBardChannelConfigurator.GetCurrentConfigurator(ServiceHost.Port).ConfigureServerChannel(), false);
+            }
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+        }
+    }
+
+    [CollectionDefinition("Service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+}

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Threading;
 using iBardWpfClient.ViewModels;
-using iBardWpfClient.ViewModels.Tasks;
 using Unity;
 using ServiceClientCommon;
 using Utils;

@@ -10,7 +10,6 @@ using iBardWpfClient.Infrastructure.Helpers;
 using iBardWpfClient.Services;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.General;
-using iBardWpfClient.ViewModels.Commands;
 using iBardWpfClient.ViewModels.Helpers;
 
 namespace iBardWpfClient.ViewModels.Dialogs

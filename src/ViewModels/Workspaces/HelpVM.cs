@@ -3,10 +3,8 @@ using iBardWpfClient.ViewModels.General;
 using Unity;
 using iBardWpfClient.ViewModels.Items;
 using System.Windows.Controls;
-using iBardWpfClient.Resources.Language;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.Helpers;
-using iBardWpfClient.ViewModels.Helpers.Net;
 
 namespace iBardWpfClient.ViewModels.Workspaces
 {

@@ -1,5 +1,4 @@
 using IBardCoreStructure.Proxy;
-using iBardWpfClient.Properties;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;
 using iBardWpfClient.ViewModels.Helpers;

@@ -34,7 +34,6 @@ using WpfUtil.Helpers.LongOperations;
 using IBardCoreStructure.FunctionalSubsystems.CachedFileSystem.Exceptions;
 using iBardWpfClient.ViewModels.Modals.Actions.FileProperties;
 using iBardWpfClient.ViewModels;
-using iBardWpfClient.Views.Helpers.IconImageProviders;
 using IBardHighLevel.UserActionsFacadeHelpers;
 using Ookii.Dialogs.Wpf;
 

@@ -3,7 +3,6 @@ using Unity;
 using ServiceClientCommon;
 using iBardWpfClient.Services;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.Properties;
 using iBardWpfClient.Services.Providers;
 
 namespace iBardWpfClient.Services.Lifecycle {

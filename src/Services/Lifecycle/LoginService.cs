@@ -13,7 +13,6 @@ using IBardCoreStructure.HighLevelLogic.Exceptions;
 using IBardCoreStructure.HighLevelLogic.GUI;
 using IBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.Common.Remoting;
-using iBardWpfClient.Common.WpfUtils.BlindingPanels;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services.General;
 using iBardWpfClient.ViewModels.Helpers.Collections;

@@ -7,7 +7,6 @@ using IBardCommon;
 using IBardCoreStructure.HighLevelLogic;
 using iBardWpfClient.Common.Remoting;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.ViewModels.GUI;
 using ServiceClientCommon;
 using ServiceClientCommon.API;
 using Utils;

@@ -12,7 +12,6 @@ using IBardCoreStructure.HighLevelLogic.Exceptions;
 using Language;
 using iBardWpfClient.ViewModels.Dialogs;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.ViewModels.Items.Settings;
 using iBardWpfClient.ViewModels.Windows;
 using IBardCoreStructure;
 using IBardCoreStructure.RemoteCommunication;

@@ -1,22 +1,13 @@
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.Menu;
-using iBardWpfClient.ViewModels.Tasks;
 using iBardWpfClient.ViewModels.Workspaces;
 using GalaSoft.MvvmLight.CommandWpf;
-using iBardWpfClient.ViewModels.Workspaces.Calendar;
-using iBardWpfClient.ViewModels.Workspaces.QueueApproval;
-using iBardWpfClient.ViewModels.Workspaces.ArsRegulations;
 using Utils;
-using iBardWpfClient.ViewModels.Workspaces.Chat;
-using iBardWpfClient.Panels;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.Infrastructure.Helpers;
-using iBardWpfClient.ViewModels.Workspaces.Miscellaneous;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.Services.ArsRegulations;
 using iBardWpfClient.ViewModels.Dialogs;
 using iBardWpfClient.Services;
-using static iBardWpfClient.ViewModels.Workspaces.MenuWorkspaceVM;
 using System.Windows;
 using iBardWpfClient.ViewModels.Windows;
 

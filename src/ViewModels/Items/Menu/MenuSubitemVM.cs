@@ -1,4 +1,3 @@
-using iBardWpfClient.ViewModels.Items.Admin;
 using iBardWpfClient.ViewModels.Windows;
 using System.Windows.Input;
 

@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using iBardWpfClient.ViewModels.Items.Tasks;
-using iBardWpfClient.ViewModels.Lifecycle.Status;
 using iBardWpfClient.Views.Helpers;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.FunctionalSubsystems.CommonTypes;
 using iBardWpfClient.Services;
 using GalaSoft.MvvmLight.Command;
 using System.Windows;
-using iBardWpfClient.ViewModels.Lifecycle.Messenger;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Dialogs;
-using iBardWpfClient.Strings;
 using WpfUtil.LongBindingCache;
 
 

@@ -83,6 +83,30 @@ namespace iBardWpfClient.Services
             CloseIfIdle = val;
         }
 
+        /// <summary>
+        /// Pauses a running session or resumes a paused one, in the background; LongTaskStart and
+        /// LongTaskEnd tell when.
+        /// </summary>
+        public void PauseOrResumeAsLongTask()
+        {
+            _longOperationWorker.DoLongOperation(() =>
+            {
+                if (UnderlyingSesssion.IsPaused)
+                {
+                    UnderlyingSesssion.Resume();
+                }
+                else
+                {
+                    UnderlyingSesssion.Pause();
+                }
+            });
+        }
+
+        public void StopAsLongTask()
+        {
+            _longOperationWorker.DoLongOperation(() => UnderlyingSesssion.Stop());
+        }
+
         public void FetchSessionParams(object args)
         {
             new Action(() =>

@@ -29,11 +29,12 @@ namespace iBardWpfClient.Views.Taskbar.Icon
 
         /// <summary>
         /// Called from the animating thread, not the UI thread, for each frame and for the final
-        /// still icon.
+        /// still icon; the icon is set on the tray icon's thread without waiting, since that thread
+        /// may be the one waiting in StopAnimation.
         /// </summary>
         public override void OnIconChanged(Icon icon)
         {
-            _taskbarIcon.Icon = icon;
+            _taskbarIcon.Dispatcher.BeginInvoke(new System.Action(() => _taskbarIcon.Icon = icon));
         }
 
         #endregion

@@ -1,9 +1,7 @@
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.Infrastructure.Localization;
 using iBardWpfClient.ViewModels.Taskbar.Icon;
 using iBardWpfClient.Views.Assemblers.General;
 using iBardWpfClient.Views.Taskbar.ContextMenu;
-using iBardWpfClient.Views.Taskbar.Icon.Popup;
 using Unity;
 using System;
 using System.Windows;
@@ -62,6 +60,9 @@ namespace iBardWpfClient.Views.Taskbar.Icon.Asemblers
             _taskbarIcon = (TaskbarIcon)_taskbarIconDictionary["TaskbarIcon"];
             ViewContainer.RegisterInstance(_taskbarIcon);
             _taskbarIcon.DataContext = _taskbarIconVM;
+            // The icon lives in a resource dictionary, outside any visual tree, so it is created
+            // here rather than on load.
+            _taskbarIcon.ForceCreate(false);
 
             _taskbarPopup = _taskbarIcon.TrayPopup;
             // The tray popup must be a Popup; its Closed event is what reports closing back to the

@@ -1,6 +1,8 @@
 using System.Windows;
 using iBardWpfClient.Infrastructure;
+using iBardWpfClient.ViewModels.Dialogs;
 using iBardWpfClient.Views.Assemblers.General;
+using iBardWpfClient.Views.Dialogs;
 
 namespace iBardWpfClient.Views.Assemblers.Lifecycle
 {
@@ -21,6 +23,8 @@ namespace iBardWpfClient.Views.Assemblers.Lifecycle
         {
             _app.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             ViewContainer.RegisterInstance(new WindowVMConnector());
+            // Message boxes are needed from here on, before any login.
+            ViewContainer.AssemblyWindowAndVM<MessageBoxDialog, MessageBoxVM>();
         }
     }
 }

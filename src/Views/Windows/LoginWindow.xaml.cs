@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
+using iBardWpfClient.Helpers;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Windows;
 
@@ -79,6 +80,15 @@ namespace iBardWpfClient.Views.Windows
         private void PasswordBox_OnPasswordChanged(object sender, KeyEventArgs e)
         {
             this.ResetSelectedProfile();
+        }
+
+        /// <summary>
+        /// The create-account and password-recovery links open in the browser.
+        /// </summary>
+        private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        {
+            ProcessHelper.OpenBrowser(e.Uri.AbsoluteUri);
+            e.Handled = true;
         }
         #endregion
     }

@@ -42,6 +42,7 @@ namespace iBardWpfClient.Views.Assemblers.Lifecycle {
                 ViewContainer.AssemblyWindowAndVM<OverwriteBlockingElementsInfoDialog, OverwriteBlockingElementsInfoVM>();
                 ViewContainer.AssemblyWindowAndVM<RemoteLogoutDialog, RemoteLogoutVM>();
                 ViewContainer.AssemblyWindowAndVM<AnotherProcessUseAPIDialog, AnotherProcessUseAPIVM>();
+                ViewContainer.AssemblyWindowAndVM<RemoteContentWindow, RemoteContentWindowVM>();
                 RegisterCategoriesList();
             });
         }

@@ -3,18 +3,14 @@ using System.Reflection;
 
 namespace iBardWpfClient.Helpers
 {
-    /// <summary>
-    /// Facts about the installed client.
-    /// </summary>
     public static class AssemblyHelper
     {
         /// <summary>
-        /// The folder that the client's executable was started from.
+        /// The folder that holds the client's program file.
         /// </summary>
         public static string GetInstallationPath()
         {
-            Assembly assembly = Assembly.GetEntryAssembly() ?? typeof(AssemblyHelper).Assembly;
-            return Path.GetDirectoryName(assembly.Location);
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
     }
 }

@@ -3,17 +3,17 @@ using System.Diagnostics;
 namespace iBardWpfClient.Helpers
 {
     /// <summary>
-    /// Starts other programs for the client.
+    /// Starts outside programs for the client.
     /// </summary>
     public static class ProcessHelper
     {
         /// <summary>
-        /// Opens the address or file with the program the system associates with it (the browser
-        /// for a web address, the installer for a downloaded setup file).
+        /// Hands the address (a web address or a file) to the shell, which opens it with the
+        /// program registered for it.
         /// </summary>
-        public static void OpenBrowser(string path)
+        public static void OpenBrowser(string address)
         {
-            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(address) { UseShellExecute = true });
         }
     }
 }

@@ -167,6 +167,12 @@ namespace IBardCommon.Paths
                 && !part.EndsWith(" ", StringComparison.Ordinal) && !part.EndsWith(".", StringComparison.Ordinal);
         }
 
+        /// <summary>The elements after the root, the user's root folder first.</summary>
+        public string[] Elements
+        {
+            get { return PathElements.ToArray(); }
+        }
+
         public IBardVisualRemotePath Combine(string relativePath)
         {
             return new IBardVisualRemotePath(PathElements.Concat(Split(relativePath, '/')));

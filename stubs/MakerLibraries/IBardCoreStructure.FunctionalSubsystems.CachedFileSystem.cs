@@ -77,6 +77,13 @@ namespace IBardCoreStructure.FunctionalSubsystems.CachedFileSystem
     /// <summary>The owner and the privileges of a remote element.</summary>
     public interface IFilePermissions
     {
+        string Owner { get; }
+
+        /// <summary>The account groups that may read the element.</summary>
+        ICollection<string> ReadGroups { get; set; }
+
+        /// <summary>The account groups that may change the element.</summary>
+        ICollection<string> WriteGroups { get; set; }
     }
 
     public enum RefreshPriority

@@ -125,6 +125,8 @@ namespace IBardCoreStructure.HighLevelLogic
         void Restore(IBardVisualRemotePath element, MountedLocalPath targetFolder, string targetName, GuiProviderContext context);
         void SynchronizeNow(IBardLocalPath localPath, GuiProviderContext context);
 
+        void ShowProperties(InternalPath element, GuiProviderContext context);
+        void ShowPermissions(InternalPath element, GuiProviderContext context);
         void ShowPreviousVersions(InternalPath element, GuiProviderContext context);
         void DownloadPreviousVersion(IBardVisualRemotePath element, IRemoteFileVersionData version, GuiProviderContext context);
         void DeletePreviousVerion(IBardVisualRemotePath element, IRemoteFileVersionData version, GuiProviderContext context);

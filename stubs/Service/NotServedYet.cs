@@ -68,6 +68,16 @@ namespace StandInService
             throw new NotImplementedException();
         }
 
+        public void ShowProperties(InternalPath element, GuiProviderContext context)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ShowPermissions(InternalPath element, GuiProviderContext context)
+        {
+            throw new NotImplementedException();
+        }
+
         public void ShowPreviousVersions(InternalPath element, GuiProviderContext context)
         {
             throw new NotImplementedException();

@@ -13,9 +13,9 @@ using Unity;
 using ServiceClientCommon;
 using Themes.ViewModels.Tree;
 using iBardWpfClient.Common.Remoting;
-using iBardWpfClient.Helpers;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
+using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Items.Tree;
 

@@ -1,17 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.Infrastructure.TreeController;
-using iBardWpfClient.ViewModels.Filters;
 using iBardWpfClient.ViewModels.Items;
 using Language;
 using IBardCore;
 using System.Windows.Media.Animation;
 using Themes.UserControls;
-using iBardWpfClient.ViewModels.Items.Metadata;
 using Hardcodet.Wpf.GenericTreeView;
-using iBardWpfClient.ViewModels.Modals.Metadata;
-using iBardWpfClient.ViewModels.Modals.General;
 
 namespace iBardWpfClient.Views.Windows
 {

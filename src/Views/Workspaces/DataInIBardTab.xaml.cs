@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WpfUtil.Controls;
 using WpfUtil.Helpers;
+using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.ViewModels.Workspaces.Data;
 using iBardWpfClient.Views.Items.Parts;
 
@@ -136,6 +137,19 @@ namespace iBardWpfClient.Views.Workspaces
             else
             {
                 RemoteNodesList.UnselectAll();
+            }
+        }
+
+        /// <summary>
+        /// A double click on a folder of either list opens it.
+        /// </summary>
+        private void NodesListMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var viewModel = DataContext as DataInIBardBaseVM;
+            var info = ((ListBox)sender).SelectedItem as DataInIBardBaseVM.RemoteNodeInfo;
+            if (viewModel != null && info != null)
+            {
+                viewModel.OpenFolderCommand.Execute(info.TreeNode as RemoteNode);
             }
         }
 

@@ -20,7 +20,6 @@ using iBardWpfClient.Common.Commands;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Models.Avatar;
 using iBardWpfClient.Services.Providers;
-using iBardWpfClient.ViewModels.Drive;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.Views.Items.Parts;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Hardcodet.Wpf.GenericTreeView;
 using iBardWpfClient.ViewModels.Items;
 using System.Collections.Generic;
-using iBardWpfClient.Infrastructure.TreeController;
 using Themes.ViewModels.Tree;
 
 namespace iBardWpfClient.Views.Items.Trees

@@ -3,16 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.ViewModels.Filters;
 using iBardWpfClient.ViewModels.Items;
 using Language;
 using IBardCore;
 using System.Windows.Media.Animation;
 using Themes.UserControls;
-using iBardWpfClient.ViewModels.Items.Metadata;
 using Hardcodet.Wpf.GenericTreeView;
-using iBardWpfClient.ViewModels.Modals.Metadata;
-using iBardWpfClient.ViewModels.Modals.General;
 
 namespace iBardWpfClient.Views.Modals.Actions
 {
@@ -58,6 +54,17 @@ namespace iBardWpfClient.Views.Modals.Actions
             // Hides the box without clearing it, so the typed password stays in the PasswordBox.
             PasswordBox.Visibility = Visibility.Collapsed;
             PasswordPanel.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// A PasswordBox can't be bound, so the typed password is handed to the view model here,
+        /// while there is a link to protect.
+        /// </summary>
+        private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var dataContextViewModel = DataContext as iBardWpfClient.ViewModels.Modals.Actions.ShareFileVM;
+            if (dataContextViewModel != null && dataContextViewModel.IsLinkGenerated)
+                dataContextViewModel.Password = PasswordBox.Password;
         }
 
         private void CopyLinkButtonClick(object sender, RoutedEventArgs e)

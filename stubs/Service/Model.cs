@@ -27,13 +27,15 @@ namespace StandInService
     /// <summary>An account of the backup service with all it holds.</summary>
     public class Account
     {
-        private long _lastId = 1000;
+        private static long _lastId = 1000;
 
-        public Account(string login, string password)
+        /// <summary>The account's remote root is the folder named by its login in the service's tree ("/").</summary>
+        public Account(string login, string password, RemoteFolder serviceRoot)
         {
             Login = login;
             Password = password;
-            Root = new RemoteFolder(this, null, string.Empty);
+            Root = serviceRoot.GetOrCreateFolder(login);
+            Root.Owner = this;
             OtherComputers = new Dictionary<string, string>();
             Roots = new List<SyncRoot>();
             ServerTasks = new List<DatabaseServerTask>();
@@ -73,26 +75,30 @@ namespace StandInService
             }
         }
 
-        public long NextId()
+        /// <summary>Ids are unique across the service: elements, tasks, schedules, triggers.</summary>
+        public static long NextId()
         {
-            lock (this)
-            {
-                return ++_lastId;
-            }
+            return System.Threading.Interlocked.Increment(ref _lastId);
         }
 
-        public void UseId(long id)
+        public static void UseId(long id)
         {
-            lock (this)
+            lock (typeof(Account))
             {
                 _lastId = Math.Max(_lastId, id);
             }
         }
 
+        /// <summary>The folder at a full remote path (from "/"), created where missing.</summary>
+        public RemoteFolder Folder(string path)
+        {
+            return Root.Parent.GetOrCreateFolder(path);
+        }
+
         /// <summary>Backs up the root's local file or folder into its remote folder now.</summary>
         public void RunBackup(SyncRoot root)
         {
-            RemoteFolder target = Root.GetOrCreateFolder(root.TargetRemotePath.FullPath);
+            RemoteFolder target = Folder(root.TargetRemotePath.FullPath);
             string local = root.LocalPath.FullPath;
             if (File.Exists(local))
             {
@@ -108,7 +114,7 @@ namespace StandInService
         /// <summary>SQL Server can't be had here: a database backup stores a small file that says what it backs up.</summary>
         public void RunBackup(DatabaseTask task)
         {
-            RemoteFolder target = Root.GetOrCreateFolder(task.TargetRemotePath == null ? "/" : task.TargetRemotePath.FullPath);
+            RemoteFolder target = task.TargetRemotePath == null ? Root : Folder(task.TargetRemotePath.FullPath);
             string content = string.Format("Backup of database {0} on {1}, {2:s}", task.DatabaseName, task.Server, DateTime.Now);
             target.StoreFile(task.DatabaseName + ".bak", System.Text.Encoding.UTF8.GetBytes(content), DateTime.Now);
             AddLog(task.Id);
@@ -160,19 +166,25 @@ namespace StandInService
         public DateTime BackupCreationTime { get; private set; }
     }
 
-    /// <summary>An element of the account's remote file system.</summary>
+    /// <summary>An element of the service's remote file system; its owner is the account whose root holds it.</summary>
     public abstract class RemoteElement
     {
-        protected RemoteElement(Account account, RemoteFolder parent, string name)
+        protected RemoteElement(RemoteFolder parent, string name)
         {
-            Account = account;
             Parent = parent;
             Name = name;
-            Id = account.NextId();
+            Id = Account.NextId();
             Added = DateTime.Now;
         }
 
-        public Account Account { get; private set; }
+        /// <summary>Set on an account's root; below it the owner is the root's.</summary>
+        public Account Owner
+        {
+            get { return _owner ?? (Parent == null ? null : Parent.Owner); }
+            set { _owner = value; }
+        }
+
+        private Account _owner;
         public long Id { get; private set; }
         public string Name { get; set; }
         public RemoteFolder Parent { get; set; }
@@ -182,12 +194,18 @@ namespace StandInService
         {
             get { return Parent == null ? "/" : (Parent.Parent == null ? "/" : Parent.FullPath + "/") + Name; }
         }
+
+        /// <summary>The ids from the top folder's child down to this element.</summary>
+        public IEnumerable<long> IdPath
+        {
+            get { return Parent == null ? Enumerable.Empty<long>() : Parent.IdPath.Concat(new[] { Id }); }
+        }
     }
 
     public class RemoteFolder : RemoteElement
     {
-        public RemoteFolder(Account account, RemoteFolder parent, string name)
-            : base(account, parent, name)
+        public RemoteFolder(RemoteFolder parent, string name)
+            : base(parent, name)
         {
             Children = new List<RemoteElement>();
         }
@@ -202,7 +220,7 @@ namespace StandInService
             }
         }
 
-        /// <summary>The element at a path ('/' separated, from the account's root), or null.</summary>
+        /// <summary>The element at a path ('/' separated, from this folder), or null.</summary>
         public RemoteElement Find(string path)
         {
             RemoteElement element = this;
@@ -223,7 +241,7 @@ namespace StandInService
                 var child = folder.Child(part) as RemoteFolder;
                 if (child == null)
                 {
-                    child = new RemoteFolder(Account, folder, part);
+                    child = new RemoteFolder(folder, part);
                     lock (folder.Children) folder.Children.Add(child);
                 }
                 folder = child;
@@ -237,7 +255,7 @@ namespace StandInService
             var file = Child(name) as RemoteFile;
             if (file == null)
             {
-                file = new RemoteFile(Account, this, name);
+                file = new RemoteFile(this, name);
                 lock (Children) Children.Add(file);
             }
             file.AddVersion(content, modified);
@@ -252,8 +270,8 @@ namespace StandInService
 
     public class RemoteFile : RemoteElement
     {
-        public RemoteFile(Account account, RemoteFolder parent, string name)
-            : base(account, parent, name)
+        public RemoteFile(RemoteFolder parent, string name)
+            : base(parent, name)
         {
             Versions = new List<FileVersion>();
         }

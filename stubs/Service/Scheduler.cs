@@ -51,11 +51,11 @@ namespace StandInService
             {
                 if (schedule.Id == 0)
                 {
-                    schedule.Id = Account.NextId();
+                    schedule.Id = StandInService.Account.NextId();
                 }
                 foreach (Trigger trigger in schedule.Triggers.Where(trigger => trigger.Id == 0))
                 {
-                    trigger.Id = Account.NextId();
+                    trigger.Id = StandInService.Account.NextId();
                 }
                 Account.Schedules.RemoveAll(stored => stored.Id == schedule.Id);
                 Account.Schedules.Add(schedule);

@@ -32,9 +32,13 @@ namespace StandInService
     {
         public ServiceData()
         {
+            Root = new RemoteFolder(null, string.Empty);
             Accounts = new List<Account>();
             Profiles = new List<SavedProfile>();
         }
+
+        /// <summary>The service's remote tree ("/"): one folder per account, named by its login.</summary>
+        public RemoteFolder Root { get; private set; }
 
         public List<Account> Accounts { get; private set; }
         public List<SavedProfile> Profiles { get; private set; }
@@ -68,7 +72,7 @@ namespace StandInService
             };
             foreach (XElement element in service.Elements("account"))
             {
-                data.Accounts.Add(LoadAccount(element, folder));
+                data.Accounts.Add(LoadAccount(element, folder, data.Root));
             }
             foreach (XElement element in service.Elements("profile"))
             {
@@ -84,9 +88,9 @@ namespace StandInService
             return data;
         }
 
-        private static Account LoadAccount(XElement element, string folder)
+        private static Account LoadAccount(XElement element, string folder, RemoteFolder serviceRoot)
         {
-            var account = new Account((string)element.Attribute("login"), (string)element.Attribute("password"))
+            var account = new Account((string)element.Attribute("login"), (string)element.Attribute("password"), serviceRoot)
             {
                 SessionLimit = (int?)element.Attribute("sessionLimit") ?? 1
             };
@@ -102,7 +106,7 @@ namespace StandInService
             foreach (XElement filter in element.Elements("filter"))
             {
                 long id = (long)filter.Attribute("id");
-                account.UseId(id);
+                Account.UseId(id);
                 account.Filters.Add(new FilterData(id, (bool?)filter.Attribute("default") ?? false)
                 {
                     Name = (string)filter.Attribute("name"),
@@ -113,7 +117,7 @@ namespace StandInService
             foreach (XElement task in element.Elements("fileTask"))
             {
                 long id = (long)task.Attribute("id");
-                account.UseId(id);
+                Account.UseId(id);
                 account.Roots.Add(new SyncRoot
                 {
                     Id = id,
@@ -127,7 +131,7 @@ namespace StandInService
             foreach (XElement task in element.Elements("databaseTask"))
             {
                 long id = (long)task.Attribute("id");
-                account.UseId(id);
+                Account.UseId(id);
                 account.DatabaseTasks.Add(new DatabaseTask
                 {
                     Id = id,
@@ -164,7 +168,7 @@ namespace StandInService
         private static Schedule LoadSchedule(Account account, XElement element)
         {
             var schedule = new Schedule { Id = (long)element.Attribute("id"), Name = (string)element.Attribute("name") };
-            account.UseId(schedule.Id);
+            Account.UseId(schedule.Id);
             foreach (XElement trigger in element.Elements("trigger"))
             {
                 Trigger loaded;
@@ -187,7 +191,7 @@ namespace StandInService
                 loaded.Id = (long)trigger.Attribute("id");
                 loaded.BeginTime = TimeSpan.Parse((string)trigger.Attribute("begin") ?? "00:00", CultureInfo.InvariantCulture);
                 loaded.RepeatInterval = new RepeatInterval();
-                account.UseId(loaded.Id);
+                Account.UseId(loaded.Id);
                 schedule.Triggers.Add(loaded);
             }
             return schedule;

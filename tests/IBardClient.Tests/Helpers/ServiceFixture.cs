@@ -40,7 +40,7 @@ namespace IBardClient.Tests.Helpers
 
         public Account Demo
         {
-            get { return Administrator.Data.FindAccount("demo"); }
+            get { return Administrator.Data.FindAccount("demo@example.com"); }
         }
 
         public ServiceFacade DemoFacade

@@ -48,7 +48,7 @@ namespace iBardWpfClient.Services
 				}
 			}
 		}
-		public void DoAction(IRemoteActionInfo info, string[] roots, TreeContext treeContext, bool synchronizeContent)
+		public void DoAction(IRemoteActionInfo info, string[] roots, TreeContext treeContext, bool synchronizeContent = false)
 		{
 			IServiceFacade serviceFacade = ModelContainer.Resolve<IServiceFacade>();
             // Paths that fail to wrap are dropped after an error box, so localRoots can be shorter

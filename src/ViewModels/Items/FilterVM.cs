@@ -3,7 +3,6 @@ using System.Linq;
 using IBardCoreStructure.DataElements;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
-using iBardWpfClient.Resources.Language;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.General;
 using WpfUtil.Collections.Items;

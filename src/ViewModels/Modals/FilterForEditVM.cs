@@ -3,7 +3,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using IBardCoreStructure.DataElements;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.Resources.Language;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using iBardWpfClient.Extensions;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;

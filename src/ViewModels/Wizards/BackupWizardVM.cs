@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.Command;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Wizards.DBBackup;
 using iBardWpfClient.ViewModels.Wizards.FilesBackupVMs;
+using iBardWpfClient.ViewModels.Wizards.FilesSynchronizationVM;
 using iBardWpfClient.ViewModels.Wizards.General;
 using iBardWpfClient.ViewModels.Wizards.NetworkBackupVM;
 using Language;
@@ -30,6 +31,7 @@ namespace iBardWpfClient.ViewModels.Wizards
         private ICommand _addDatabaseBackupCommand;
         private ICommand _addNetworkLocationBackupCommand;
         private ICommand _addFileBackupCommand;
+        private ICommand _addSynchronizationCommand;
 
         private string _windowTitle;
 
@@ -189,6 +191,25 @@ namespace iBardWpfClient.ViewModels.Wizards
                     }, () => true));
             }
         }
+        public ICommand AddSynchronizationCommand
+        {
+            get
+            {
+                return LazyInit(ref _addSynchronizationCommand, () => new RelayCommand(() =>
+                {
+                    IsZeroStepVisible = false;
+                    UnavailableActionPerformed = false;
+                    if (CurrentModel is FilesSynchronizationWizardVM)
+                        return;
+                    var wizardVM = VMContainer.Resolve<FilesSynchronizationWizardVM>();
+                    wizardVM.IsZeroStepAvailable = true;
+                    wizardVM.ZeroStepAction = ZeroStepAction;
+                    CurrentModel = wizardVM;
+                    WindowTitle = Resource.FilesSynchronizationWizardTitle;
+                }));
+            }
+        }
+
         public ICommand CancelCommand
         {
             // A new command on every get; it closes the whole wizard window.

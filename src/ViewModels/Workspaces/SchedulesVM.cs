@@ -53,6 +53,9 @@ namespace iBardWpfClient.ViewModels.Workspaces
             // Resolved once, on the first open. Later opens reuse it and only refresh the list
             // binding.
             _baseSchedulesVM = Infrastructure.VMContainer.Resolve<BaseSchedulesVM>();
+            // The shared model's changes (a saved schedule, saving in progress) are passed on
+            // under the same names.
+            _baseSchedulesVM.PropertyChanged += (sender, args) => RaisePropertyChanged(args.PropertyName);
             _baseSchedulesVM.Open();
         }
 

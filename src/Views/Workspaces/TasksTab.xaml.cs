@@ -8,7 +8,6 @@ using Utils;
 using iBardWpfClient.ViewModels.Items.ListView;
 using System.Collections.Generic;
 using System.Linq;
-using iBardWpfClient.ViewModels.Modals.Actions.Synchronization;
 using iBardWpfClient.ViewModels.Items.Tasks;
 using iBardWpfClient.ViewModels.Workspaces;
 using WpfUtil.Controls;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using iBardWpfClient.ViewModels.Helpers.Collections;
+using iBardWpfClient.ViewModels.Items.Tasks;
 
 
 namespace iBardWpfClient.ViewModels.Items.ListView

@@ -10,7 +10,6 @@ using Language;
 using ServiceClientCommon;
 using Themes.ViewModels.Tree;
 using Utils;
-using iBardWpfClient.ViewModels.Modals.Actions.Backups;
 using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.Common.Collections;
 using iBardWpfClient.Infrastructure.Helpers;
@@ -122,6 +121,15 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
 		{
 			_backupTask = null;
 			base.OnClose();
+		}
+
+		[Unity.InjectionMethod]
+		public void Inject(IServiceFacade serviceFacade)
+		{
+			_serviceFacade = serviceFacade;
+			_userQueriesFacade = serviceFacade.UserQueriesFacade;
+			_synchDatabase = serviceFacade.SynchronizationDatabase;
+			DatabaseBackupDetailsGetter = serviceFacade.UserQueriesFacade.GetDatabaseBackupDetails;
 		}
 
 		#endregion

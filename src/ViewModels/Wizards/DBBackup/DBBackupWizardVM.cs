@@ -8,7 +8,6 @@ using IBardCoreStructure.FunctionalSubsystems.Crypt;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
 using iBardWpfClient.Common.Remoting;
-using iBardWpfClient.Models.TaskManagement;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.TaskScheduler;
 using iBardWpfClient.ViewModels.Items.Tree;

@@ -12,7 +12,6 @@ using ScheduleContentVM = iBardWpfClient.ViewModels.Workspaces.SchedulesVM;
 using Language;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.General;
-using iBardWpfClient.Models.TaskManagement;
 using Utils;
 
 namespace iBardWpfClient.ViewModels.Wizards.FilesBackupVMs

@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using iBardWpfClient.Common.Helpers;
 using iBardWpfClient.Infrastructure;
-using iBardWpfClient.Messages;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.TaskScheduler;

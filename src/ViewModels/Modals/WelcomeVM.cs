@@ -126,10 +126,13 @@ namespace iBardWpfClient.ViewModels.Modals
         }
         protected override void OnOpen()
         {
-            // If no feature is available, Close is called, but execution continues. The fields
-            // below are still filled in.
+            // If no feature is available, the dialog is not shown, but execution continues. The
+            // fields below are still filled in.
             if(!_featuresService.IsDbBackupAvailable && !_featuresService.IsFileBackupAvailable && !_featuresService.IsNetworkBackupAvailable)
+            {
                 Close();
+                CancelOpen = true;
+            }
 
             _showWelcomeWindow = _settingsService.ShowWelcomeWindow;            
             _isDbBackupAvailable = _featuresService.IsDbBackupAvailable;

@@ -80,9 +80,8 @@ namespace iBardWpfClient.ViewModels.Wizards.FilesBackupVMs
                 _filtersVM.SelectedFilter = value;
                 if (_filtersVM.SelectedFilter != null)
                 {
-                    // Passes the selected filter's ItemIndex, or -1 when there is none, as the
-                    // edit command's parameter.
-                    _filtersVM.EditFilterCommand.Execute(SelectedIndex);
+                    // The edit command takes the filter itself, which it expands for editing.
+                    _filtersVM.EditFilterCommand.Execute(value);
                     RaisePropertyChanged(() => SelectedFilter);
                     RaisePropertyChanged(() => ForEdit);
                     RaisePropertyChanged(() => SelectedIndex);

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace iBardWpfClient.Views.Wizards
+{
+    public partial class BackupWizardWindow : Window
+    {
+        public BackupWizardWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace iBardWpfClient.Views.Wizards
+{
+    public partial class WizardWindow : Window
+    {
+        public WizardWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace iBardWpfClient.Models.Tree
@@ -13,6 +12,11 @@ namespace iBardWpfClient.Models.Tree
     /// </summary>
     public class TreeModel
     {
+        /// <summary>
+        /// The separator of the paths that PathNode joins.
+        /// </summary>
+        private const char Separator = '\\';
+
         private readonly RootNode _rootNode = new RootNode();
 
         /// <summary>
@@ -108,7 +112,7 @@ namespace iBardWpfClient.Models.Tree
         private PathNode FindNode(string path, bool create)
         {
             PathNode current = _rootNode;
-            foreach (string name in path.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string name in path.Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries))
             {
                 PathNode next = current.Succesors.FirstOrDefault(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
                 if (next == null)
@@ -159,7 +163,7 @@ namespace iBardWpfClient.Models.Tree
         private static string ToFolderPath(PathNode node)
         {
             string path = node.FullPath;
-            return path.EndsWith(":") ? path + Path.DirectorySeparatorChar : path;
+            return path.EndsWith(":") ? path + Separator : path;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace IBardCoreStructure.FunctionalSubsystems.DatabaseBackup
         string Server { get; }
         string DatabaseName { get; }
         IBardVisualRemotePath TargetRemotePath { get; }
-        bool Compression { get; }
+        bool Compression { get; set; }
 
         /// <summary>1 when encrypted, 0 when not.</summary>
         int Encrypted { get; }

@@ -46,7 +46,7 @@ namespace IBardCoreStructure.FunctionalSubsystems.LocalDBManagement
         IBardLocalPath LocalPath { get; }
         IBardVisualRemotePath TargetRemotePath { get; }
         bool TwoWaySync { get; }
-        bool Compression { get; }
+        bool Compression { get; set; }
         EncryptionType Encrypted { get; }
         long FilterID { get; set; }
         long? ScheduleID { get; set; }

@@ -182,6 +182,9 @@ namespace IBardCoreStructure.HighLevelLogic
         /// <summary>A connection to the source of a local path (a drive, SMB share or FTP server).</summary>
         ISourceConnection CreateConnection(IBardLocalPath path, Credentials credentials = null);
 
+        /// <summary>What the server keeps of the backups of a database (by its backup info id).</summary>
+        IRemoteDatabaseBackupDetails GetDatabaseBackupDetails(long backupInfoId);
+
         IFilePermissions GetFilePermissions(IFileSystemHandle element);
         ICollection<string> GetAccountGroups();
         ICollection<string> GetAccountSubusers();

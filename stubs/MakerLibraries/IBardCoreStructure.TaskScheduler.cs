@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
+using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using IBardCoreStructure.HighLevelLogic.BGSynchronizationManagement;
 using IBardCoreStructure.TaskScheduler.Enums;
 
@@ -128,6 +129,9 @@ namespace IBardCoreStructure.TaskScheduler
         void Persist(Schedule schedule);
 
         void Delete(long scheduleId, string name);
+
+        /// <summary>Makes the task run by the schedule (by its server's when the id is 0, by none when null).</summary>
+        void UpdateTaskSchedule(IBackupTask task, long? scheduleId);
 
         /// <summary>Runs now what the trigger would start: synchronizations and database backups.</summary>
         void RunTrigger(long triggerId, ISynchronizationManager synchronizationManager, ISQLServerBackupFeature sqlServerBackup);

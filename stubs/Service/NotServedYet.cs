@@ -301,6 +301,11 @@ namespace StandInService
             throw new NotImplementedException();
         }
 
+        public IRemoteDatabaseBackupDetails GetDatabaseBackupDetails(long backupInfoId)
+        {
+            throw new NotImplementedException();
+        }
+
         public IFilePermissions GetFilePermissions(IFileSystemHandle element)
         {
             throw new NotImplementedException();

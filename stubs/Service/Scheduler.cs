@@ -72,6 +72,26 @@ namespace StandInService
             OnScheduleChanged();
         }
 
+        public void UpdateTaskSchedule(IBackupTask task, long? scheduleId)
+        {
+            var root = task as SyncRoot;
+            if (root != null)
+            {
+                root.ScheduleID = scheduleId;
+            }
+            var database = task as DatabaseTask;
+            if (database != null)
+            {
+                database.ScheduleId = scheduleId ?? 0;
+            }
+            var server = task as DatabaseServerTask;
+            if (server != null)
+            {
+                server.ScheduleId = scheduleId ?? 0;
+            }
+            OnScheduleChanged();
+        }
+
         /// <summary>Runs the file tasks and the database tasks of the trigger's schedule.</summary>
         public void RunTrigger(long triggerId, ISynchronizationManager synchronizationManager, ISQLServerBackupFeature sqlServerBackup)
         {

@@ -56,7 +56,7 @@ namespace StandInService
         public void Stop()
         {
             _ready.Reset();
-            foreach (IChannel channel in _channels)
+            foreach (IChannel channel in _channels.Where(ChannelServices.RegisteredChannels.Contains))
             {
                 ChannelServices.UnregisterChannel(channel);
             }

@@ -7,6 +7,7 @@ using System.Threading;
 using GalaSoft.MvvmLight;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Views.Helpers;
+using Unity;
 using Utils;
 using WpfUtil.LongBindingCache;
 

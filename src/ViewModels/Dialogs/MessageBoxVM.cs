@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Language;
 using IBardHighLevel.UserActionsFacadeHelpers;
 using Utils;

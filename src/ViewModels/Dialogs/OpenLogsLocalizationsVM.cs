@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using iBardWpfClient.Helpers;
 using iBardWpfClient.Services;

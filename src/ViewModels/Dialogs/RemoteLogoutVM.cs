@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.General;
 using WpfUtil.Collections;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using ServiceClientCommon;
 using Utils;

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.FunctionalSubsystems.Crypt;
 using IBardCoreStructure.HighLevelLogic.Exceptions;
 using IBardCommon.Paths;

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.ViewModels.General;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
 using iBardWpfClient.Services;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.DataElements;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
 using Unity;

@@ -2,7 +2,7 @@ namespace iBardWpfClient.ViewModels.Modals
 {
     using System.Windows.Input;
 
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using global::Language;
     using iBardWpfClient.ViewModels.General;
     using iBardWpfClient.ViewModels.Helpers;

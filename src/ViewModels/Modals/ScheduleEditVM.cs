@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.TaskScheduler;
 using System.Windows.Input;

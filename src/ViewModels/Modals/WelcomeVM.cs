@@ -41,7 +41,7 @@ namespace iBardWpfClient.ViewModels.Modals
             get
             {
                 return this.LazyInit(ref _nextCommand,
-                                     () => new GalaSoft.MvvmLight.Command.RelayCommand(() =>
+                                     () => new GalaSoft.MvvmLight.CommandWpf.RelayCommand(() =>
                                      {
                                          // An unmatched wizard type opens nothing but still closes
                                          // the dialog.
@@ -72,7 +72,7 @@ namespace iBardWpfClient.ViewModels.Modals
             get
             {
                 return this.LazyInit(ref _cancelCommands,
-                                    () => new GalaSoft.MvvmLight.Command.RelayCommand(Close));
+                                    () => new GalaSoft.MvvmLight.CommandWpf.RelayCommand(Close));
             }
         }
 

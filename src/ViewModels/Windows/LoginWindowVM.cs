@@ -7,7 +7,7 @@ namespace iBardWpfClient.ViewModels.Windows
     using System.Windows.Input;
 
 
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using global::Language;
     using IBardCore;
     using IBardCore.Communication.WebServices.Exceptions;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCommon.Paths;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.FunctionalSubsystems.Crypt;

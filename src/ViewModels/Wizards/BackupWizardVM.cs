@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Wizards.DBBackup;
 using iBardWpfClient.ViewModels.Wizards.FilesBackupVMs;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IBardCoreStructure.DataElements;
 using iBardWpfClient.Services;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Services.Providers;
 using iBardWpfClient.ViewModels.General;
 using Unity;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Input;
 using System.Windows.Media;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using iBardWpfClient.Views.Helpers;
 using Themes.ViewModels.Menu;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Providers;

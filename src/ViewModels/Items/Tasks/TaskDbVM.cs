@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.RemoteCommunication;
 using iBardWpfClient.Common.Helpers;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Common.Collections;
 using iBardWpfClient.ViewModels.Modals.Actions;
 using iBardWpfClient.Infrastructure;

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using iBardWpfClient.Services;

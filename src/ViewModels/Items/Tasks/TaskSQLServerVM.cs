@@ -6,7 +6,7 @@ using System.Linq.Expressions;
 using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using iBardWpfClient.ViewModels.Items.ListView;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.Services;

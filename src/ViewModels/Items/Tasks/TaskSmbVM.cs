@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using iBardWpfClient.ViewModels.Modals.Actions;
 using System.Windows.Input;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Language;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;

@@ -7,7 +7,7 @@ using iBardWpfClient.Views.Helpers;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.FunctionalSubsystems.CommonTypes;
 using iBardWpfClient.Services;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Windows;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Dialogs;

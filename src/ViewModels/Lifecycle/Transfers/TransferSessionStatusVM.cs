@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
 using IBardHighLevel.UserActionsFacadeHelpers;

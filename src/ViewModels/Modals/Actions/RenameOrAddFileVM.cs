@@ -1,5 +1,5 @@
 using System;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Common.Helpers;
 using iBardWpfClient.Infrastructure.Helpers;
 using iBardWpfClient.ViewModels.General;

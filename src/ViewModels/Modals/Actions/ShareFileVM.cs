@@ -18,7 +18,7 @@ using System.Text.RegularExpressions;
 using Utils;
 using WpfUtil;
 using WpfUtil.Helpers;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 
 namespace iBardWpfClient.ViewModels.Modals.Actions

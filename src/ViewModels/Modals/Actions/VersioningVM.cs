@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Infrastructure.Helpers;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Providers;

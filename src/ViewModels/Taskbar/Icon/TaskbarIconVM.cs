@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using IBardCoreStructure.HighLevelLogic;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;

@@ -39,7 +39,7 @@ namespace iBardWpfClient.ViewModels.Wizards.DBBackup
             get
             {
                 return this.LazyInit(ref _selectIBardPath,
-                                     () => new GalaSoft.MvvmLight.Command.RelayCommand(() =>
+                                     () => new GalaSoft.MvvmLight.CommandWpf.RelayCommand(() =>
                                          {
                                              RemoteContentWindowVM remoteContentWindowVM = VMContainer.Resolve<RemoteContentWindowVM>();
                                              remoteContentWindowVM.RemoteAction = RemoteContentAction.FolderSelectionOnly;

@@ -12,7 +12,7 @@ using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.TaskScheduler;
 using iBardWpfClient.ViewModels.Items.Tree;
 using IBardCommon.Paths;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Utils;
 
 

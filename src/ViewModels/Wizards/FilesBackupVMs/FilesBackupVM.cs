@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Threading;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCommon.Paths;
 using IBardCommon.Paths.LocalPaths;
 using IBardCoreStructure.HighLevelLogic.GUI;

@@ -1,4 +1,4 @@
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.Wizards.General;

@@ -1,4 +1,4 @@
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.ViewModels.Helpers.Collections;
 using iBardWpfClient.ViewModels.Items.TaskScheduler;
 using iBardWpfClient.ViewModels.Wizards.General;

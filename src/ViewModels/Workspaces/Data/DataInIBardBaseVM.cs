@@ -9,7 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCommon.Paths;
 using IBardCoreStructure.FunctionalSubsystems;
 using IBardCoreStructure.FunctionalSubsystems.CachedFileSystem;

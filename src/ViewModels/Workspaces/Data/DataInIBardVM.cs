@@ -6,7 +6,7 @@ using Themes.ViewModels.Tree;
 using Themes.ViewModels;
 using System.Windows;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using ServiceClientCommon;
 using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.Infrastructure.Helpers;

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCommon.Paths;
 using IBardCoreStructure.HighLevelLogic.Exceptions;
 using IBardCoreStructure.HighLevelLogic.GUI;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.General;

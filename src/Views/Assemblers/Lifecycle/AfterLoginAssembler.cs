@@ -2,9 +2,15 @@ using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services.Lifecycle;
 using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.Modals.Actions;
+using iBardWpfClient.ViewModels.Modals.Actions.FileProperties;
+using iBardWpfClient.ViewModels.Wizards;
+using iBardWpfClient.ViewModels.Wizards.DBBackup;
+using iBardWpfClient.ViewModels.Wizards.FilesBackupVMs;
+using iBardWpfClient.ViewModels.Wizards.NetworkBackupVM;
 using iBardWpfClient.Views.Assemblers.General;
 using iBardWpfClient.Views.Modals;
 using iBardWpfClient.Views.Modals.Actions;
+using iBardWpfClient.Views.Wizards;
 using Unity;
 using WpfUtil.Helpers;
 
@@ -36,7 +42,19 @@ namespace iBardWpfClient.Views.Assemblers.Lifecycle
             RegisterAndAssembly<ShareFileModal, ShareFileVM>();
             RegisterAndAssembly<GenerateCypherKeyModal, GenerateCypherKeyVM>();
             RegisterAndAssembly<LoadCypherKeyModal, LoadCypherKeyVM>();
-            VMContainer.RegisterViewModel<WelcomeVM, WelcomeVM>();
+            RegisterAndAssembly<WelcomeModal, WelcomeVM>();
+            RegisterAndAssembly<PropertiesModal, PropertiesVM>();
+            RegisterAndAssembly<VersioningModal, VersioningVM>();
+            RegisterAndAssembly<FilePermissionsModal, FilePermissionsVM>();
+            RegisterAndAssembly<ConfigureSQLServerModal, ConfigureSQLServerVM>();
+            RegisterAndAssembly<BackupNotificationsModal, FileBackupNotificationsVM>();
+            RegisterAndAssembly<BackupNotificationsModal, DatabaseBackupNotificationsVM>();
+            RegisterAndAssembly<BackupWizardWindow, BackupWizardVM>();
+            RegisterAndAssembly<WizardWindow, FilesBackupWizardVM>();
+            RegisterAndAssembly<WizardWindow, NetworkBackupWizardVM>();
+            RegisterAndAssembly<WizardWindow, DBBackupWizardVM>();
+            RegisterAndAssembly<ScheduleEditModal, ScheduleEditVM>();
+            RegisterAndAssembly<FilterForEditModal, FilterForEditVM>();
         }
 
         private static void RegisterAndAssembly<Wnd, WndVM>()

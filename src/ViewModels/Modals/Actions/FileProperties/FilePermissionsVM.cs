@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.FunctionalSubsystems.CachedFileSystem;
 using iBardWpfClient.Infrastructure.Helpers;
 using iBardWpfClient.Services;

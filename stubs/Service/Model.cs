@@ -25,7 +25,7 @@ namespace StandInService
     }
 
     /// <summary>An account of the backup service with all it holds.</summary>
-    public class Account
+    public partial class Account
     {
         private static long _lastId = 1000;
 
@@ -167,7 +167,7 @@ namespace StandInService
     }
 
     /// <summary>An element of the service's remote file system; its owner is the account whose root holds it.</summary>
-    public abstract class RemoteElement
+    public abstract partial class RemoteElement
     {
         protected RemoteElement(RemoteFolder parent, string name)
         {
@@ -202,7 +202,7 @@ namespace StandInService
         }
     }
 
-    public class RemoteFolder : RemoteElement
+    public partial class RemoteFolder : RemoteElement
     {
         public RemoteFolder(RemoteFolder parent, string name)
             : base(parent, name)
@@ -268,7 +268,7 @@ namespace StandInService
         }
     }
 
-    public class RemoteFile : RemoteElement
+    public partial class RemoteFile : RemoteElement
     {
         public RemoteFile(RemoteFolder parent, string name)
             : base(parent, name)
@@ -305,7 +305,7 @@ namespace StandInService
     }
 
     /// <summary>A file backup, network location backup or two-way synchronization task.</summary>
-    public class SyncRoot : ServiceObject, ISynchronizationRoot
+    public partial class SyncRoot : ServiceObject, ISynchronizationRoot
     {
         public long Id { get; set; }
         public IBardLocalPath LocalPath { get; set; }
@@ -327,7 +327,7 @@ namespace StandInService
     }
 
     /// <summary>The backup of one database of a SQL Server.</summary>
-    public class DatabaseTask : ServiceObject, IDatabaseBackupTask
+    public partial class DatabaseTask : ServiceObject, IDatabaseBackupTask
     {
         public long Id { get; set; }
         public string Server { get; set; }
@@ -346,7 +346,7 @@ namespace StandInService
     }
 
     /// <summary>The settings of the backups of one SQL Server.</summary>
-    public class DatabaseServerTask : ServiceObject, IDatabaseServerTask
+    public partial class DatabaseServerTask : ServiceObject, IDatabaseServerTask
     {
         public string Server { get; set; }
         public AuthenticationType AuthenticationType { get; set; }

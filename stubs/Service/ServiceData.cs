@@ -28,7 +28,7 @@ namespace StandInService
         public bool AutoLoginService { get; set; }
     }
 
-    public class ServiceData
+    public partial class ServiceData
     {
         public ServiceData()
         {

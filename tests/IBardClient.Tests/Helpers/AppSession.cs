@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using iBardWpfClient.Infrastructure;
+using iBardWpfClient.Services.General;
+using IBardCoreStructure.HighLevelLogic.GUI;
+using IBardCoreStructure.RemoteCommunication;
+using IBardCoreStructure.TaskScheduler;
+using ServiceClientCommon;
+using StandInService;
+using Utils.Helpers;
+
+namespace IBardClient.Tests.Helpers
+{
+    /// <summary>
+    /// A logged-in client over a stand-in service of its own (in this process, no remoting): the
+    /// containers hold what PreInitService, InitService and AfterLoginService register, so the
+    /// client's services and view models can be opened and resolved as the program does.
+    /// </summary>
+    public class AppSession : IDisposable
+    {
+        public AppSession(string login = "demo@example.com", string password = "demo")
+        {
+            Administrator = new ServiceAdministrator(ServiceData.Load(ServiceFixture.DataFile),
+                Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
+            Controller = new ContainerController();
+            ModelContainer.Init(Controller);
+            VMContainer.Init(Controller);
+            ViewContainer.Init(Controller);
+            Gui = new FakeGui();
+            ModelContainer.RegisterInstance<IServiceAdministrator>(Administrator);
+            ModelContainer.RegisterInstance<IGuiProvider>(Gui.Provider);
+
+            Controller.SetToAfterLoginMode();
+            Facade = Administrator.Logon(new PlainAuthCredentials(login, WindowsPrincipalHelper.UserSid, password.ToCharArray()), null, false);
+            Facade.RegisterProvider(Gui.Provider);
+            ModelContainer.RegisterInstance<IServiceFacade>(Facade);
+            ModelContainer.RegisterInstance<IScheduler>(Facade.ScheduleFacade);
+        }
+
+        public ContainerController Controller { get; private set; }
+        public ServiceAdministrator Administrator { get; private set; }
+        public ServiceFacade Facade { get; private set; }
+        public FakeGui Gui { get; private set; }
+
+        public Account Account
+        {
+            get { return Facade.Account; }
+        }
+
+        /// <summary>Registers and opens a client service as AfterLoginService does.</summary>
+        public T Open<T>() where T : IServiceBase, new()
+        {
+            return ModelContainer.RegisterAndOpenService<T, T>();
+        }
+
+        public void Dispose()
+        {
+            Administrator.Logoff(Facade);
+        }
+    }
+}

@@ -530,32 +530,6 @@ namespace StandInService
         public bool IsEnabled { get { throw new NotImplementedException(); } }
     }
 
-    public partial class TransferSession
-    {
-        public TransferSessionStatistics CurrentStatistics { get { throw new NotImplementedException(); } }
-
-        public ITransferTask CurrentTaskInfo { get { throw new NotImplementedException(); } }
-
-        public bool Idle { get { throw new NotImplementedException(); } }
-
-        public bool IsPaused { get { throw new NotImplementedException(); } }
-
-        public void Pause()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void Resume()
-        {
-            throw new NotImplementedException();
-        }
-
-        public void Stop()
-        {
-            throw new NotImplementedException();
-        }
-    }
-
     public partial class SQLServerBackupFeature
     {
         public bool Enabled { get { throw new NotImplementedException(); } }

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services.Lifecycle;
 
@@ -41,22 +43,26 @@ namespace iBardWpfClient
         }
 
         /// <summary>
-        /// Kept apart from Main so that the command-line path never loads a WPF type.
+        /// Kept apart from Main so that the command-line path never loads a WPF type. The updater's
+        /// restart events are joined once Init has registered the updater; a restart that is still
+        /// requested when the application ends starts the client again.
         /// </summary>
         private static void RunGui(bool shutdown)
         {
             PreInitService.ShutdownIfPossible = shutdown;
 
+            bool restartRequested = false;
             AppInitializer appInitializer = new AppInitializer();
-            appInitializer.RestartRequest += (sender, args) => Restart();
             appInitializer.Init();
+            appInitializer.RestartRequest += (sender, args) => restartRequested = true;
+            appInitializer.CancelRestart += (sender, args) => restartRequested = false;
             appInitializer.SetupAppEvents();
             appInitializer.Run();
-        }
 
-        private static void Restart()
-        {
-            System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location);
+            if (restartRequested)
+            {
+                Process.Start(Assembly.GetEntryAssembly().Location);
+            }
         }
     }
 }

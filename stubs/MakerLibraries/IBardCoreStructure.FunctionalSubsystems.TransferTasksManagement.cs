@@ -167,8 +167,9 @@ namespace IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement
         void OnRemovedFromQueue(bool ommited);
     }
 
+    /// <summary>The figures of a session, a value: the client reads them before its first fetch.</summary>
     [Serializable]
-    public class TransferSessionStatistics
+    public struct TransferSessionStatistics
     {
         public TransferSessionStatistics(long totalDataAmount, long transferredDataAmount, int totalFilesCount, int transferredFilesCount)
         {

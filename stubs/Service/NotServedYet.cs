@@ -331,10 +331,6 @@ namespace StandInService
             throw new NotImplementedException();
         }
 
-        public void RefreshAccountInfo()
-        {
-            throw new NotImplementedException();
-        }
     }
 
     public partial class TaskManagementFacade
@@ -553,10 +549,6 @@ namespace StandInService
 
     public partial class ServiceFacade
     {
-        public IAccount GetAccountInformation()
-        {
-            throw new NotImplementedException();
-        }
 
         public void ChangePassword(string oldPassword, string newPassword)
         {

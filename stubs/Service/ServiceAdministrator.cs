@@ -13,9 +13,11 @@ using ServiceClientCommon.API;
 
 namespace StandInService
 {
-    /// <summary>A saved profile as the client sees it: no password leaves the service.</summary>
-    [Serializable]
-    public class StoredCredentials : IAuthCredentials
+    /// <summary>
+    /// A saved profile as the client sees it: no password leaves the service. The client holds it
+    /// by reference (it does not have the service's assembly) and hands it back to log on.
+    /// </summary>
+    public class StoredCredentials : ServiceObject, IAuthCredentials
     {
         public StoredCredentials(string login, string sid)
         {
@@ -141,9 +143,9 @@ namespace StandInService
             }
             lock (account)
             {
-                if (sidToLogout != null)
+                if (sidToLogout != null && account.OtherComputers.Remove(sidToLogout))
                 {
-                    account.OtherComputers.Remove(sidToLogout);
+                    Report(string.Format("computer {0} logged out of {1}", sidToLogout, account.Login));
                 }
                 if (FindFacade(f => f.Account == account) == null && account.OtherComputers.Count >= account.SessionLimit)
                 {
@@ -251,14 +253,23 @@ namespace StandInService
 
         public IList<IAuthCredentials> GetProfiles(string sid)
         {
-            return Profiles(p => p.Sid == sid).Select(Credentials).ToList();
+            return Profiles(p => p.Sid == sid && !p.RemovedFromGui).Select(Credentials).ToList();
         }
 
+        /// <summary>
+        /// Without removeServiceLogon, a profile that the service logs on with stays for the
+        /// service and leaves the GUI's list only.
+        /// </summary>
         public void RemoveCredentialsByLogin(string login, string sid, bool removeServiceLogon)
         {
             lock (_data.Profiles)
             {
                 _data.Profiles.RemoveAll(p => Matches(p, login) && p.Sid == sid && (removeServiceLogon || !p.AutoLoginService));
+                foreach (SavedProfile profile in _data.Profiles.Where(p => Matches(p, login) && p.Sid == sid))
+                {
+                    profile.RemovedFromGui = true;
+                    profile.AutoLoginGui = false;
+                }
             }
         }
 
@@ -294,6 +305,7 @@ namespace StandInService
                     _data.Profiles.Add(profile = new SavedProfile { Login = login, Sid = sid });
                 }
                 profile.Password = password;
+                profile.RemovedFromGui = false;
             }
         }
 

@@ -26,6 +26,9 @@ namespace StandInService
 
         /// <summary>The service logs on with it by itself.</summary>
         public bool AutoLoginService { get; set; }
+
+        /// <summary>Removed from the GUI's list while the service still logs on with it.</summary>
+        public bool RemovedFromGui { get; set; }
     }
 
     public partial class ServiceData
@@ -94,6 +97,7 @@ namespace StandInService
             {
                 SessionLimit = (int?)element.Attribute("sessionLimit") ?? 1
             };
+            Account.LoadSpace(account, element);
             foreach (XElement computer in element.Elements("computer"))
             {
                 account.OtherComputers[(string)computer.Attribute("sid")] = (string)computer.Attribute("name");

@@ -24,7 +24,7 @@ namespace StandInService
 
         public bool Idle
         {
-            get { lock (_lock) return _transferredFiles + _skippedFiles == _totalFiles; }
+            get { lock (_lock) return _transferredFiles == _totalFiles; }
         }
 
         public bool IsPaused
@@ -49,8 +49,6 @@ namespace StandInService
             _paused = false;
         }
 
-        private int _skippedFiles;
-
         /// <summary>
         /// Runs one transfer of the session: it waits while the session is paused and is skipped
         /// once the session is stopped. True when the work was done.
@@ -72,7 +70,12 @@ namespace StandInService
             }
             if (_stopped)
             {
-                lock (_lock) _skippedFiles++;
+                // A skipped transfer leaves the session's figures.
+                lock (_lock)
+                {
+                    _totalData -= size;
+                    _totalFiles--;
+                }
                 return false;
             }
             work();

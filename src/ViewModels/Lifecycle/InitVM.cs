@@ -4,6 +4,7 @@ namespace iBardWpfClient.ViewModels.Lifecycle
     using iBardWpfClient.Infrastructure;
     using iBardWpfClient.ViewModels.Dialogs;
     using iBardWpfClient.ViewModels.Items;
+    using iBardWpfClient.ViewModels.Modals;
     using iBardWpfClient.ViewModels.Modals.Actions;
     using iBardWpfClient.ViewModels.Taskbar.Icon;
     using iBardWpfClient.ViewModels.Windows;
@@ -39,6 +40,7 @@ namespace iBardWpfClient.ViewModels.Lifecycle
             VMContainer.RegisterViewModel<OpenLogsLocalizationsVM, OpenLogsLocalizationsVM>();
             VMContainer.RegisterViewModel<YesNoVM, YesNoVM>();
             VMContainer.RegisterViewModel<TopShortcutsPanelVM, TopShortcutsPanelVM>();
+            VMContainer.RegisterViewModel<MessagesVM, MessagesVM>();
 
             // Event handlers are attached before the login window becomes the main window model,
             // so a login that finishes during the first open already finds its LogedIn and

@@ -7,6 +7,7 @@ using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;
 using iBardWpfClient.ViewModels.General;
+using iBardWpfClient.ViewModels.Lifecycle.Transfers;
 using iBardWpfClient.ViewModels.Taskbar.ContextMenu;
 using iBardWpfClient.ViewModels.Windows;
 using Unity;
@@ -175,6 +176,9 @@ namespace iBardWpfClient.ViewModels.Taskbar.Icon
         private void OnLoginSuccessful(object sender, LogingEndedEventArgs e)
         {
             // Each sign-in builds a fresh popup and opens it before publishing it through PopupVM.
+            // The session's status view model is registered first: the popup follows the one that
+            // the main window's status panel opens.
+            VMContainer.RegisterViewModel<StatusVM, StatusVM>();
             var popup = new PopupToolTipVM();
             popup.Open();
             PopupVM = popup;

@@ -9,6 +9,7 @@ using iBardWpfClient.ViewModels.Windows;
 using iBardWpfClient.Views.Windows;
 using WpfUtil.Helpers;
 using System.Windows;
+using iBardWpfClient.ViewModels.Modals;
 using iBardWpfClient.ViewModels.Modals.Actions;
 using iBardWpfClient.Views.Modals.Actions;
 
@@ -43,6 +44,7 @@ namespace iBardWpfClient.Views.Assemblers.Lifecycle {
                 ViewContainer.AssemblyWindowAndVM<RemoteLogoutDialog, RemoteLogoutVM>();
                 ViewContainer.AssemblyWindowAndVM<AnotherProcessUseAPIDialog, AnotherProcessUseAPIVM>();
                 ViewContainer.AssemblyWindowAndVM<RemoteContentWindow, RemoteContentWindowVM>();
+                ViewContainer.AssemblyWindowAndVM<MessagesDialog, MessagesVM>();
                 RegisterCategoriesList();
             });
         }

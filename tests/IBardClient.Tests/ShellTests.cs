@@ -1,0 +1,532 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Channels;
+using System.Threading;
+using System.Windows.Threading;
+using IBardClient.Tests.Helpers;
+using IBardCommon;
+using IBardCoreStructure.HighLevelLogic.GUI;
+using IBardCoreStructure.RemoteCommunication;
+using iBardWpfClient.Common.Remoting;
+using iBardWpfClient.Infrastructure;
+using iBardWpfClient.Infrastructure.Helpers;
+using iBardWpfClient.Services;
+using iBardWpfClient.Services.Lifecycle;
+using iBardWpfClient.ViewModels.Dialogs;
+using iBardWpfClient.ViewModels.General;
+using iBardWpfClient.ViewModels.Items;
+using iBardWpfClient.ViewModels.Lifecycle;
+using iBardWpfClient.ViewModels.Lifecycle.Transfers;
+using iBardWpfClient.ViewModels.Modals;
+using iBardWpfClient.ViewModels.Taskbar.ContextMenu;
+using iBardWpfClient.ViewModels.Taskbar.Icon;
+using iBardWpfClient.ViewModels.Windows;
+using ServiceClientCommon;
+using StandInService;
+using Utils.Helpers;
+using Xunit;
+
+namespace IBardClient.Tests
+{
+    /// <summary>
+    /// The GUI's remoting as PreInitService.Start sets it up, once per process: the service's
+    /// administrator over port 9091, the GUI served on a port of its own and ClientAPI on 19090.
+    /// </summary>
+    public static class GuiRemoting
+    {
+        private static IServiceAdministrator _administrator;
+
+        public static IServiceAdministrator Start(ServiceFixture service)
+        {
+            if (_administrator == null)
+            {
+                service.Serve();
+                string directory = Environment.CurrentDirectory;
+                ModelContainer.Init(new ContainerController());
+                new PreInitService().Start();
+                _administrator = ModelContainer.Resolve<IServiceAdministrator>();
+                Environment.CurrentDirectory = directory;
+            }
+            else if (!ChannelServices.RegisteredChannels.Any(channel => channel.ChannelName.StartsWith("api")))
+            {
+                // The command line's tests unregister every channel of the process: the service is
+                // served again, the GUI's objects stay registered and their channels open again.
+                service.Serve();
+                int guiPort = new Uri(GuiServiceProvider.HostAddress).Port;
+                ChannelServices.RegisterChannel(IBardChannelConfigurator.GetCurrentConfigurator(guiPort).ConfigureServerChannel(), false);
+                ChannelServices.RegisterChannel(IBardChannelConfigurator.GetCurrentConfigurator(19090).ConfigureServerChannel("api"), false);
+            }
+            return _administrator;
+        }
+    }
+
+    /// <summary>
+    /// A client before login over a stand-in service of its own (in this process), joined as
+    /// PreInitService, InitService, InitVM and AppInitializer.SetupAppEvents join it, without their
+    /// WPF parts. The GUI is the WpfGuiProvider, or a FakeGui where the test answers for the user.
+    /// </summary>
+    public class ShellClient
+    {
+        public ShellClient(bool fakeGui = false)
+        {
+            Service = new ServiceAdministrator(ServiceData.Load(ServiceFixture.DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
+            Service.ProxyProperties = new MiddleLayerSubsystems.Proxy.ProxyProperties();
+            Controller = new ContainerController();
+            ModelContainer.Init(Controller);
+            VMContainer.Init(Controller);
+            ViewContainer.Init(Controller);
+            ModelContainer.RegisterInstance<IServiceAdministrator>(Service);
+            var startup = ModelContainer.RegisterAndOpenService<AppStartupMonitoringService>();
+
+            Fake = new FakeGui();
+            Gui = fakeGui ? Fake.Provider : new WpfGuiProvider(Dispatcher.CurrentDispatcher);
+            ModelContainer.RegisterInstance(Gui);
+            var links = ModelContainer.RegisterAndOpenService<LinksService>();
+            ModelContainer.RegisterAndOpenService<ErrorCollectingService>();
+            LoginService = ModelContainer.RegisterService<LoginService>();
+
+            // Under Mono the container can't build up a view model that has a property of a WPF
+            // type (a window's WindowState, the tray icon's Visibility): those are injected here.
+            // The tray icon is left out of the login's events: at login it opens its popup over
+            // StatusService, which can't be built under Mono.
+            var splash = new SplashWindowVM();
+            splash.Inject(startup);
+            var taskbarIcon = new TaskbarIconVM();
+            taskbarIcon.RaiseRegister();
+            LoginWindow = new LoginWindowVM();
+            LoginWindow.Inject(LoginService, links, startup, taskbarIcon, splash);
+            VMContainer.RegisterInstance(splash);
+            VMContainer.RegisterInstance(taskbarIcon);
+            VMContainer.RegisterInstance(LoginWindow);
+            VMContainer.RegisterInstance(new RemoteLogoutVM());
+            VMContainer.RegisterInstance(new MessagesVM());
+            VMContainer.RegisterViewModel<AppVM, AppVM>();
+            Controller.SetToAfterLoginMode();
+        }
+
+        public ServiceAdministrator Service { get; private set; }
+        public ContainerController Controller { get; private set; }
+        public FakeGui Fake { get; private set; }
+        public IGuiProvider Gui { get; private set; }
+        public LoginService LoginService { get; private set; }
+        public LoginWindowVM LoginWindow { get; private set; }
+
+        public ServiceFacade Facade
+        {
+            get { return (ServiceFacade)Service.FindLoggedUser(Service.Data.FindAccount(LoginService.LoggedUser).ProfileHash); }
+        }
+
+        /// <summary>Types the login and password into the open login window, validated as its bindings validate them.</summary>
+        public void Type(string login, string password)
+        {
+            LoginWindow.UserName = login;
+            LoginWindow.Password = password;
+            Assert.NotNull(LoginWindow["UserName"]);
+            Assert.NotNull(LoginWindow["Password"]);
+        }
+
+        /// <summary>
+        /// What the login button does once the fields are valid, after saving the proxy settings
+        /// (ProxySettingsVM can't be built under Mono: it is injected with the main window's view model).
+        /// </summary>
+        public void TypeAndLogIn(string login, string password)
+        {
+            Type(login, password);
+            Assert.False(LoginWindow.HasError);
+            LoginWindow.LogIn();
+        }
+
+        public void LogInAndWait(string login = "demo@example.com", string password = "demo")
+        {
+            LoginWindow.Open();
+            TypeAndLogIn(login, password);
+            ShellTests.WaitFor(() => LoginService.LoginState == LoginState.Logged);
+        }
+    }
+
+    [Collection("Service")]
+    public class ShellTests
+    {
+        private readonly ServiceFixture _service;
+
+        public ShellTests(ServiceFixture service)
+        {
+            _service = service;
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int waited = 0; !condition(); waited += 20)
+            {
+                Assert.True(waited < 10000, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        private class UserMessage : IUserMessage
+        {
+            public bool HasMessage { get; set; }
+
+            public override string ToString()
+            {
+                return "Your plan ends soon.";
+            }
+        }
+
+        #region Session (A1-A11)
+
+        [Fact]
+        public void StartRegistersTheServiceAdministratorOverRemotingAndServesTheGui()
+        {
+            IServiceAdministrator administrator = GuiRemoting.Start(_service);
+
+            Assert.Equal(_service.Administrator.UserDataDirectory, administrator.UserDataDirectory);
+            Assert.Equal(administrator.UserDataDirectory, IBardCore.CoreSettings.UserDataDirectory);
+            var served = (IGuiServiceProvider)Activator.GetObject(typeof(IGuiServiceProvider), GuiServiceProvider.HostAddress);
+            Assert.Null(served.GuiProvider);
+        }
+
+        [Fact]
+        public void SavedDefaultProfileLogsOnAtStartInsteadOfOpeningTheLoginWindow()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            client.Service.Data.Profiles.Single().AutoLoginGui = true;
+
+            client.LoginWindow.Open();
+
+            WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
+            Assert.False(client.LoginWindow.IsOpened);
+            Assert.Equal("demo@example.com", client.LoginService.LoggedUser);
+            Assert.Equal(WindowsPrincipalHelper.Name, client.Facade.Gui.GetGuiUserName());
+        }
+
+        [Fact]
+        public void TypedLoginLogsOnRegistersTheGuiAndSavesTheProfile()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            client.Service.Data.Profiles.Clear();
+
+            client.LogInAndWait();
+
+            Assert.True(client.Facade.HasGui);
+            Assert.Equal(WindowsPrincipalHelper.Name, client.Facade.Gui.GetGuiUserName());
+            Assert.Equal("demo@example.com", client.Service.ProfilesManager.GetProfiles(WindowsPrincipalHelper.UserSid).Single().Login);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWithTheServiceMessage()
+        {
+            var client = new ShellClient();
+            client.LoginWindow.Open();
+
+            client.TypeAndLogIn("demo@example.com", "wrong");
+
+            WaitFor(() => !string.IsNullOrEmpty(client.LoginWindow.ErrorMessage));
+            Assert.Equal(Language.Resource.NotCorrectLoginData, client.LoginWindow.ErrorMessage);
+            Assert.Equal(LoginState.Unlogged, client.LoginService.LoginState);
+            Assert.True(client.LoginWindow.EnableTyping);
+        }
+
+        [Fact]
+        public void EmptyLoginOrPasswordIsNotSent()
+        {
+            var client = new ShellClient();
+            client.LoginWindow.Open();
+
+            client.Type("demo@example.com", "");
+            client.LoginWindow.OKCommand.Execute(null);
+            Assert.Equal(Language.Resource.EmptyPassword, client.LoginWindow["Password"]);
+            client.Type("", "demo");
+            client.LoginWindow.OKCommand.Execute(null);
+
+            Assert.Equal(LoginState.NotLogged, client.LoginService.LoginState);
+            Assert.False(client.LoginWindow.EnableLogin);
+            Assert.Null(client.Service.FindLoggedUser(client.Service.Data.FindAccount("demo@example.com").ProfileHash));
+        }
+
+        [Fact]
+        public void ChosenSavedProfileLogsOnWithThePasswordTheServiceKeeps()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            client.LoginWindow.Open();
+
+            client.LoginWindow.SelectedProfile = client.LoginWindow.Profiles.Single();
+            client.LoginWindow.LogIn();
+
+            WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
+            Assert.Equal("demo@example.com", client.LoginService.LoggedUser);
+        }
+
+        [Fact]
+        public void RemovingASavedProfileAsksTheUserFirst()
+        {
+            var client = new ShellClient(fakeGui: true);
+            client.LoginWindow.Open();
+            Action remove = () => client.LoginWindow.Profiles.Single().RemoveProfile.Execute(null);
+
+            client.Fake.Answers["ShowRemoveProfileConfirmation"] = YesNoDialogResult.No;
+            remove();
+            Assert.Single(client.LoginWindow.Profiles);
+
+            client.Fake.Answers["ShowRemoveProfileConfirmation"] = YesNoDialogResult.Yes;
+            remove();
+            Assert.Equal("demo@example.com", client.Fake.CallsOf("ShowRemoveProfileConfirmation").Last()[0]);
+            Assert.Empty(client.LoginWindow.Profiles);
+            Assert.Empty(client.LoginService.LoadSavedCredentials());
+        }
+
+        [Fact]
+        public void SessionLimitOffersTheOtherComputersAndLogsOneOut()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            client.LoginWindow.Open();
+            var remoteLogout = VMContainer.Resolve<RemoteLogoutVM>();
+
+            client.TypeAndLogIn("busy@example.com", "busy");
+
+            WaitFor(() => remoteLogout.Computers != null && remoteLogout.Computers.Count > 0);
+            ComputerDataVM laptop = remoteLogout.Computers.Single();
+            Assert.Equal("LAPTOP", laptop.Name);
+            laptop.LogoutCommand.Execute(null);
+            WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
+            Assert.Empty(client.Service.Data.FindAccount("busy@example.com").OtherComputers);
+        }
+
+        [Fact]
+        public void LoginWindowLinksComeFromTheService()
+        {
+            var client = new ShellClient();
+
+            Assert.Equal("https://www.example.com/register", client.LoginWindow.CreateAccountURL);
+            Assert.Equal("https://www.example.com/recover", client.LoginWindow.PasswordRecoveryURL);
+        }
+
+        [Fact]
+        public void LogoutDropsTheSessionAndShowsTheLoginWindowAgain()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            var appVM = VMContainer.Resolve<AppVM>();
+            // As AppInitializer.SetupAppEvents and InitVM join them (their WPF parts left out).
+            appVM.Logout += (sender, args) =>
+            {
+                client.Controller.ClearAfterLoginData();
+                VMContainer.Resolve<LoginWindowVM>().Open();
+            };
+            client.LoginWindow.LogedOut += (sender, args) => appVM.DoLogout();
+            client.LogInAndWait();
+            ServiceFacade facade = client.Facade;
+            ModelContainer.RegisterInstance<IServiceFacade>(client.LoginService.ServiceFacade);
+            client.LoginWindow.Close();
+            var menu = VMContainer.Resolve<ContextMenuVM>();
+            menu.ShowLogoutMenuItemAndHideLogin();
+
+            menu.LogoutCommand.Execute(null);
+
+            Assert.False(ModelContainer.Instance.Contains<IServiceFacade>());
+            Assert.True(client.LoginWindow.IsOpened);
+            Assert.True(menu.IsLoginVisible);
+            WaitFor(() => !facade.HasGui);
+            Assert.Equal(LoginState.NotLogged, client.LoginService.LoginState);
+        }
+
+        [Fact]
+        public void ExitWhileLoggedInDropsTheGuiFirst()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            client.LogInAndWait();
+            ServiceFacade facade = client.Facade;
+            bool closed = false;
+            VMContainer.Resolve<AppVM>().Closed += (sender, args) => closed = !facade.HasGui;
+
+            VMContainer.Resolve<ContextMenuVM>().ExitCommand.Execute(null);
+
+            WaitFor(() => closed);
+        }
+
+        [Fact]
+        public void SecondLaunchShowsOrClosesTheRunningClient()
+        {
+            GuiRemoting.Start(_service);
+            new ShellClient();
+            var window = new WindowViewModel();
+            ClientActivator.MainWindowViewModel = window;
+            bool closed = false;
+            VMContainer.Resolve<AppVM>().Closed += (sender, args) => closed = true;
+            var configurator = IBardChannelConfigurator.GetCurrentConfigurator(0);
+            var running = (IClientActivator)Activator.GetObject(typeof(IClientActivator), configurator.GetChannelUri(19090) + "/ClientAPI");
+
+            running.ShowMainWindow();
+            Assert.True(window.IsOpened);
+
+            running.Shutdown();
+            Assert.True(closed);
+            ClientActivator.MainWindowViewModel = null;
+        }
+
+        #endregion
+
+        #region Status and transfers (F1, F2, J8)
+
+        [Fact]
+        public void TransferFiguresComeFromTheServiceSession()
+        {
+            using (var session = new AppSession())
+            {
+                // As StatusService and StatusVM join the upload session.
+                var sessionService = new TransferSessionService { UnderlyingSesssion = session.Facade.UploadSession };
+                var status = new TransferSessionStatusVM { UnderlyingSessionService = sessionService };
+                status.Open();
+                Assert.False(status.IsInProgress);
+                var upload = (TransferSession)session.Facade.UploadSession;
+
+                upload.Transfer(300, () => { });
+                upload.Transfer(100, () => { });
+                sessionService.FetchSessionParams(null);
+
+                Assert.Equal(400, status.TotalDataAmount);
+                Assert.Equal(2, status.TransferredFilesCount);
+                Assert.Equal(100.0, status.PercentageDataTransferred);
+                Assert.False(status.IsInProgress);
+            }
+        }
+
+        [Fact]
+        public void TransferIsPausedResumedAndStopped()
+        {
+            using (var session = new AppSession())
+            {
+                var upload = (TransferSession)session.Facade.UploadSession;
+                var sessionService = new TransferSessionService { UnderlyingSesssion = upload };
+                var status = new TransferSessionStatusVM { UnderlyingSessionService = sessionService };
+                status.Open();
+
+                status.PauseOrResumeCommand.Execute(null);
+                Assert.True(status.IsPaused);
+                WaitFor(() => upload.IsPaused);
+                bool stored = false;
+                var first = new Thread(() => upload.Transfer(10, () => stored = true));
+                first.Start();
+                WaitFor(() => !upload.Idle);
+                sessionService.FetchSessionParams(null);
+                Assert.True(status.IsInProgress);
+                Assert.False(stored);
+
+                status.PauseOrResumeCommand.Execute(null);
+                first.Join();
+                Assert.False(status.IsPaused);
+                Assert.True(stored);
+
+                status.PauseOrResumeCommand.Execute(null);
+                WaitFor(() => upload.IsPaused);
+                bool skipped = false;
+                var second = new Thread(() => skipped = !upload.Transfer(10, () => { }));
+                second.Start();
+                WaitFor(() => !upload.Idle);
+                status.StopCommand.Execute(null);
+                second.Join();
+                sessionService.FetchSessionParams(null);
+                Assert.True(skipped);
+                Assert.False(status.IsPaused);
+                Assert.False(status.IsInProgress);
+            }
+        }
+
+        [Fact]
+        public void QuickDownloadIsFollowedUntilItsSessionIsIdle()
+        {
+            using (var session = new AppSession())
+            {
+                var download = new TransferSession(session.Facade);
+                download.Pause();
+                var transfer = new Thread(() => download.Transfer(10, () => { }));
+                transfer.Start();
+                WaitFor(() => !download.Idle);
+                // As StatusService.ConnectToSession follows a session that the service hands to the GUI.
+                var followed = new TransferSessionService { UnderlyingSesssion = download };
+                followed.CloseWhenIdle(true);
+                bool closed = false;
+                followed.SessionClosed += (sender, args) => closed = true;
+                followed.Open();
+                Assert.False(closed);
+
+                download.Resume();
+                transfer.Join();
+                followed.FetchSessionParams(null);
+
+                Assert.True(closed);
+                Assert.True(followed.Closed);
+            }
+        }
+
+        #endregion
+
+        #region The service's calls into the GUI (J3, J4, J9)
+
+        [Fact]
+        public void QuestionsAnswerWhatTheUserChoseAndCancelWhenClosed()
+        {
+            var overwrite = new FilesOverwriteQueryVM { FileName = "notes.txt" };
+            overwrite.OpenDialog();
+            overwrite.OverwriteAllCommand.Execute(null);
+            Assert.Equal(FilesSequenceUserQueryResult.OverwriteAll, overwrite.Result);
+            Assert.False(overwrite.IsOpened);
+
+            var quota = new FileExceedsQuotaDialogVM { FileName = "big.iso" };
+            quota.Open();
+            quota.Close();
+            Assert.Equal(IgnoreRetryCancelResult.Cancel, quota.Result);
+        }
+
+        [Fact]
+        public void UserMessageIsShown()
+        {
+            var client = new ShellClient();
+            var message = VMContainer.Resolve<MessagesVM>();
+
+            client.Gui.ShowUserMessagesWindow(new UserMessage { HasMessage = true });
+
+            WaitFor(() => message.IsOpened);
+            Assert.True(message.UserMessage.HasMessage);
+        }
+
+        [Fact]
+        public void RepeatedBackgroundErrorIsCountedAndNotShownAgain()
+        {
+            var client = new ShellClient();
+            var errors = ModelContainer.Resolve<ErrorCollectingService>();
+
+            Assert.True(errors.PostErrorMessage(new IOException("disk full"), client.Gui));
+            Assert.False(errors.PostErrorMessage(new IOException("disk full"), client.Gui));
+
+            Assert.Equal(2, errors.Errors.Single().RepeatCount);
+        }
+
+        [Fact]
+        public void ServiceLogsTheGuiOutAndQueriesIt()
+        {
+            GuiRemoting.Start(_service);
+            var client = new ShellClient();
+            client.LogInAndWait();
+            IGuiProvider gui = client.Facade.Gui;
+
+            Assert.True(gui.IsInteractive);
+            Assert.True(gui.MatchesContext(GuiProviderContext.InteractiveGui));
+            Assert.False(gui.MatchesContext(new GuiProviderContext("someone else")));
+            Assert.NotNull(gui.GetNewTaskCompletionProcessRunner("/tmp"));
+            gui.Ping();
+            gui.LogoutGui();
+
+            WaitFor(() => !client.Facade.HasGui);
+            Assert.True(VMContainer.Resolve<ContextMenuVM>().IsLoginVisible);
+        }
+
+        #endregion
+    }
+}

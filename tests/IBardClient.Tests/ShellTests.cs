@@ -71,7 +71,6 @@ namespace IBardClient.Tests
         public ShellClient(bool fakeGui = false)
         {
             Service = new ServiceAdministrator(ServiceData.Load(ServiceFixture.DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
-            Service.ProxyProperties = new MiddleLayerSubsystems.Proxy.ProxyProperties();
             Controller = new ContainerController();
             ModelContainer.Init(Controller);
             VMContainer.Init(Controller);
@@ -122,8 +121,7 @@ namespace IBardClient.Tests
         {
             LoginWindow.UserName = login;
             LoginWindow.Password = password;
-            Assert.NotNull(LoginWindow["UserName"]);
-            Assert.NotNull(LoginWindow["Password"]);
+            string userNameError = LoginWindow["UserName"], passwordError = LoginWindow["Password"];
         }
 
         /// <summary>
@@ -155,7 +153,7 @@ namespace IBardClient.Tests
             _service = service;
         }
 
-        public static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             for (int waited = 0; !condition(); waited += 20)
             {

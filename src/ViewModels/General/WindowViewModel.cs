@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Windows;
 using System.Windows.Threading;
 
 namespace iBardWpfClient.ViewModels.General
@@ -11,8 +10,9 @@ namespace iBardWpfClient.ViewModels.General
     /// </summary>
     public class WindowViewModel : BaseViewModel
     {
-        // Kept as int so that the class holds no WPF type and loads where WPF is missing.
-        private int _windowState;
+        // A System.Windows.WindowState, kept as object so that the class names no WPF type in its
+        // fields and properties: it loads, and the container can build it up, where WPF is missing.
+        private object _windowState;
         private bool _showActivated = true;
         private bool? _dialogResult;
         private bool _isBusy;
@@ -41,14 +41,14 @@ namespace iBardWpfClient.ViewModels.General
             set { Set(() => DialogResult, ref _dialogResult, value); }
         }
 
-        public WindowState WindowState
+        public object WindowState
         {
-            get { return (WindowState)_windowState; }
+            get { return _windowState ?? NormalWindowState(); }
             set
             {
-                if (_windowState != (int)value)
+                if (!Equals(_windowState, value))
                 {
-                    _windowState = (int)value;
+                    _windowState = value;
                     RaisePropertyChanged("WindowState");
                 }
             }
@@ -64,6 +64,11 @@ namespace iBardWpfClient.ViewModels.General
         {
             get { return _isBusy; }
             set { Set(() => IsBusy, ref _isBusy, value); }
+        }
+
+        private static object NormalWindowState()
+        {
+            return System.Windows.WindowState.Normal;
         }
 
         public override void Open()

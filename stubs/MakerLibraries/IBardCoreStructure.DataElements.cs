@@ -111,26 +111,25 @@ namespace IBardCoreStructure.DataElements
     public class ScheduleDescriptor : IScheduleDescriptor
     {
         public ScheduleDescriptor(Schedule schedule)
-            : this(schedule.Id, null, schedule.Name)
+            : this(schedule.Id, null, schedule.Name, schedule.IsDefault)
         {
         }
 
         /// <param name="type">The kind of schedule, as the caller classifies schedules.</param>
-        public ScheduleDescriptor(long profileId, Enum type, string name)
+        public ScheduleDescriptor(long profileId, Enum type, string name, bool isDefaultProfile = false)
         {
             ProfileId = profileId;
             Type = type;
             Name = name;
+            IsDefaultProfile = isDefaultProfile;
         }
 
         public long ProfileId { get; private set; }
         public Enum Type { get; private set; }
         public string Name { get; private set; }
 
-        public bool IsDefaultProfile
-        {
-            get { return ProfileId == 0; }
-        }
+        /// <summary>The account's default schedule, which stays when others are removed.</summary>
+        public bool IsDefaultProfile { get; private set; }
 
         public string UserFriendlyName
         {

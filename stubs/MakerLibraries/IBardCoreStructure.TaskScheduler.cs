@@ -111,6 +111,9 @@ namespace IBardCoreStructure.TaskScheduler
         public long Id { get; set; }
         public string Name { get; set; }
 
+        /// <summary>The account's default schedule.</summary>
+        public bool IsDefault { get; set; }
+
         public IList<Trigger> Triggers
         {
             get { return _triggers; }

@@ -95,9 +95,14 @@ namespace StandInService
             return Root.Parent.GetOrCreateFolder(path);
         }
 
-        /// <summary>Backs up the root's local file or folder into its remote folder now.</summary>
+        /// <summary>Backs up the root's local file or folder into its remote folder now (synchronizes a two-way root).</summary>
         public void RunBackup(SyncRoot root)
         {
+            if (root.TwoWaySync)
+            {
+                Synchronize(root);
+                return;
+            }
             RemoteFolder target = Folder(root.TargetRemotePath.FullPath);
             string local = root.LocalPath.FullPath;
             if (File.Exists(local))

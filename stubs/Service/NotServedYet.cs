@@ -63,11 +63,6 @@ namespace StandInService
             throw new NotImplementedException();
         }
 
-        public void SynchronizeNow(IBardLocalPath localPath, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
-
         public void ShowProperties(InternalPath element, GuiProviderContext context)
         {
             throw new NotImplementedException();
@@ -212,36 +207,6 @@ namespace StandInService
         {
             throw new NotImplementedException();
         }
-
-        public IEnumerable<IBackupNotificationsSetting> GetFileBackupNotifications(long taskId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool UpdateFileBackupNotifications(long taskId, List<IBackupNotificationsSetting> settings)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IEnumerable<IBackupNotificationsSetting> GetDatabaseBackupNotifications(long taskId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool UpdateDatabaseBackupNotifications(long taskId, List<IBackupNotificationsSetting> settings)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IList<IBackupLog> GetFileBackupsLogs(long taskId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IList<IBackupLog> GetDatabaseBackupLogs(long taskId)
-        {
-            throw new NotImplementedException();
-        }
     }
 
     public partial class UserQueriesFacade
@@ -296,16 +261,6 @@ namespace StandInService
             throw new NotImplementedException();
         }
 
-        public ISourceConnection CreateConnection(IBardLocalPath path, Credentials credentials)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IRemoteDatabaseBackupDetails GetDatabaseBackupDetails(long backupInfoId)
-        {
-            throw new NotImplementedException();
-        }
-
         public IFilePermissions GetFilePermissions(IFileSystemHandle element)
         {
             throw new NotImplementedException();
@@ -332,129 +287,6 @@ namespace StandInService
         }
 
         public void RefreshAccountInfo()
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public partial class TaskManagementFacade
-    {
-        public IBardLocalPath DefaultTwoWayLocalPath { get { throw new NotImplementedException(); } }
-
-        public event EventHandler<TasksInProgressChangedEventArgs> TasksInProgressChanged;
-
-        public void AddDatabasesBackupTasks(List<string> databases, NewDBBackupParams parameters, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void AddFilesBackupTasks(IFileSystemHandle remoteFolder, NewFilesBackupParams parameters, GuiProviderContext context, params IBardLocalPath[] localRoots)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void AddFilesTwoWaySynchronizationTasks(IFileSystemHandle remoteFolder, NewFilesBackupParams parameters, GuiProviderContext context, bool synchronizeContent, params IBardLocalPath[] localRoots)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void AddNetworkLocationBackupTask(IFileSystemHandle remoteFolder, IBardLocalPath sourceLocation, NewNetworkLocationBackupParams parameters, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void RemoveBackupTasks(List<IBackupTask> tasks, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateTaskCredentials(ISynchronizationRoot task, OrdinaryCredentials credentials)
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public partial class SynchronizationDatabase
-    {
-        public ICollection<ISynchronizationRoot> GetRootElements()
-        {
-            throw new NotImplementedException();
-        }
-
-        public ISynchronizationRoot GetRootNode(IBardLocalPath localPath)
-        {
-            throw new NotImplementedException();
-        }
-
-        public FilterData GetDefaultFilter()
-        {
-            throw new NotImplementedException();
-        }
-
-        public IList<IScheduleDescriptor> GetSchedulesDescriptors()
-        {
-            throw new NotImplementedException();
-        }
-
-        public string GetScheduleName(long scheduleId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SetFilter(ISynchronizationRoot root, long filterId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateCompression(ISynchronizationRoot root, bool compression)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateForceVSS(ISynchronizationRoot root, bool forceVss)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateTaskDatabaseID(ISynchronizationRoot root, long? databaseId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public ProfiledItemsCollection<FilterData> GetAllFilters()
-        {
-            throw new NotImplementedException();
-        }
-
-        public FilterData CreateNewFilter(string name)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateFilter(FilterData filter)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DeleteFilter(FilterData filter)
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public partial class CredentialsStore
-    {
-        public Credentials TryFindCredentials(int id)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int SaveCredential(OrdinaryCredentials credentials, int? id)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DeleteCredentials(int id)
         {
             throw new NotImplementedException();
         }
@@ -528,27 +360,6 @@ namespace StandInService
     public partial class PackageCompressionFeature
     {
         public bool IsEnabled { get { throw new NotImplementedException(); } }
-    }
-
-    public partial class SQLServerBackupFeature
-    {
-        public bool Enabled { get { throw new NotImplementedException(); } }
-
-        public ISQLBackupConfiguration BackupConfiguration { get { throw new NotImplementedException(); } }
-
-        public ISQLServerInfo SQLServerInfo { get { throw new NotImplementedException(); } }
-
-        public IProfileConfiguration ProfileConfiguration { get { throw new NotImplementedException(); } }
-
-        public void UpdateDatabaseBackupTask(IDatabaseBackupTask task, uint maxBackups)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void RemoveDatabaseBackupTask(IDatabaseBackupTask task)
-        {
-            throw new NotImplementedException();
-        }
     }
 
     public partial class ServiceFacade

@@ -23,7 +23,7 @@ namespace StandInService
         {
             lock (Account.Schedules)
             {
-                return Account.Schedules.Select(schedule => (IScheduleDescriptor)new ScheduleDescriptor(schedule)).ToList();
+                return Account.Schedules.Select(schedule => Account.Describe(schedule)).ToList();
             }
         }
 

@@ -150,6 +150,7 @@ namespace StandInService
                     });
                 }
             }
+            LoadTasks(account, element);
             return account;
         }
 

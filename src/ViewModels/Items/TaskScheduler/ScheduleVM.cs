@@ -35,11 +35,12 @@ namespace iBardWpfClient.ViewModels.Items.TaskScheduler
         public TriggerVMsCollection Triggers { get; private set; }
 
         /// <summary>
-        /// The schedule with the edited name and triggers; its id is that of the schedule given.
+        /// The schedule with the edited name and triggers; its id and default flag are those of
+        /// the schedule given.
         /// </summary>
         public Schedule ToSchedule()
         {
-            var schedule = new Schedule { Id = _schedule.Id, Name = Name };
+            var schedule = new Schedule { Id = _schedule.Id, Name = Name, IsDefault = _schedule.IsDefault };
             foreach (Trigger trigger in Triggers.Select(trigger => trigger.Trigger).Concat(_hiddenTriggers))
                 schedule.Triggers.Add(trigger);
             return schedule;

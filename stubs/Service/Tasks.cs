@@ -792,7 +792,7 @@ namespace StandInService
             List<string> databases;
             if (server == null || !Account.SqlServers.TryGetValue(server, out databases))
             {
-                throw new InvalidOperationException("The SQL Server " + server + " can't be reached.");
+                throw new IBard.SQLServerDatabaseBackup.Exceptions.ServerConectionFailedException("The SQL Server " + server + " can't be reached.");
             }
             return databases.Select(database => new DatabaseEntry(database)).ToList();
         }

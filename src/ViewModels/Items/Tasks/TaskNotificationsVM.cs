@@ -30,6 +30,8 @@ namespace iBardWpfClient.ViewModels.Items.Tasks
             var root = task as ISynchronizationRoot;
             var database = task as IDatabaseBackupTask;
             _isCompressed = root != null ? root.Compression : database != null && database.Compression;
+            if (database != null)
+                Name = database.DatabaseName;
             TaskId = root != null ? root.DatabaseID : database != null ? database.BackupInfoIdOnServer : null;
             LongBindingSet.RegisterPropertyToLoad(AreNotificationsSetProperty,
                 () => TaskId != null && _notificationsService.GetNotifications(TaskId.Value).Any(n => n.IsEmailNotification || n.IsSmsNotification), true);

@@ -1,0 +1,613 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using IBardClient.Tests.Helpers;
+using IBardCommon.Paths;
+using IBardCoreStructure.DataElements;
+using IBardCoreStructure.FunctionalSubsystems.CredentialsStore;
+using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
+using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Data;
+using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
+using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
+using IBardCoreStructure.RemoteCommunication;
+using IBardCoreStructure.TaskScheduler;
+using iBardWpfClient.Common.Collections;
+using iBardWpfClient.Common.Helpers;
+using iBardWpfClient.Common.Visitors;
+using iBardWpfClient.Infrastructure;
+using iBardWpfClient.Models.Tree;
+using iBardWpfClient.Services;
+using iBardWpfClient.Services.Providers;
+using iBardWpfClient.ViewModels.Dialogs;
+using iBardWpfClient.ViewModels.Items.ListView;
+using iBardWpfClient.ViewModels.Items.Tasks;
+using iBardWpfClient.ViewModels.Items.TaskScheduler;
+using iBardWpfClient.ViewModels.Items.Tree;
+using iBardWpfClient.ViewModels.Modals;
+using iBardWpfClient.ViewModels.Wizards;
+using iBardWpfClient.ViewModels.Wizards.DBBackup;
+using iBardWpfClient.ViewModels.Wizards.FilesBackupVMs;
+using iBardWpfClient.ViewModels.Wizards.FilesSynchronizationVM;
+using iBardWpfClient.ViewModels.Wizards.NetworkBackupVM;
+using iBardWpfClient.ViewModels.Workspaces;
+using StandInService;
+using Xunit;
+using FiltersTabVM = iBardWpfClient.ViewModels.Workspaces.FiltersVM;
+
+namespace IBardClient.Tests
+{
+    /// <summary>
+    /// The Tasks tab, the wizards that add tasks, and the Schedules and Filters tabs over a
+    /// logged-in session. Window view models can't be built by Unity under Mono (their WindowState
+    /// is a WPF type), so a test registers the dialog it expects as an instance and plays the
+    /// user's part when the dialog opens.
+    /// </summary>
+    public class TasksTests
+    {
+        private static readonly List<MessageBoxVM> Shown = new List<MessageBoxVM>();
+
+        /// <summary>
+        /// The session's services of the tasks, as AfterLoginService opens them, and the message
+        /// boxes that the client shows.
+        /// </summary>
+        private static AppSession Start()
+        {
+            var session = new AppSession();
+            session.Open<SchedulesService>();
+            session.Open<FiltersService>();
+            session.Open<BackupTasksService>();
+            session.Open<FileBackupNotificationsService>();
+            session.Open<DatabaseBackupNotificationsService>();
+            session.Open<DialogPromptsProvider>();
+            Shown.Clear();
+            var boxes = new iBardWpfClient.ViewModels.General.MultipleVMs<MessageBoxVM>();
+            boxes.VMCreated += (sender, args) => Shown.Add(args.ItemVm);
+            VMContainer.RegisterInstance(boxes);
+            // A registered type is not built up again, so each new box is taken as it is.
+            VMContainer.RegisterInstance(new MessageBoxVM());
+            return session;
+        }
+
+        /// <summary>The dialog as the container gives it, with what the user does once it opens.</summary>
+        private static T Dialog<T>(T dialog, Action<T> user = null) where T : iBardWpfClient.ViewModels.General.BaseViewModel
+        {
+            if (user != null)
+                dialog.Opened += (sender, args) => user(dialog);
+            VMContainer.RegisterInstance(dialog);
+            return dialog;
+        }
+
+        private static string ShownMessage
+        {
+            get { lock (Shown) return Shown.Select(box => box.Content).LastOrDefault(); }
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(25);
+            Assert.True(condition());
+        }
+
+        /// <summary>The rows of the Tasks tab for the file and database tasks, built as TasksVM.UpdateTaskList builds them.</summary>
+        private static List<TaskNotificationsVM> Rows()
+        {
+            var tasks = ModelContainer.Resolve<BackupTasksService>();
+            var schedules = ModelContainer.Resolve<SchedulesService>();
+            var filters = ModelContainer.Resolve<FiltersService>();
+            var rows = new List<TaskNotificationsVM>();
+            foreach (ISynchronizationRoot root in tasks.FilesBackupTasks)
+            {
+                rows.Add(root.LocalPath is IBardCommon.Paths.LocalPaths.SmbLocalPath
+                    ? new TaskSmbVM(root, schedules.FilesScheduleDatas, filters.FilterDatas, new FileBackupNotificationsVM(), ModelContainer.Resolve<FileBackupNotificationsService>()) { BackupTasksService = tasks }
+                    : new TaskFileVM(root, schedules.FilesScheduleDatas, filters.FilterDatas, new FileBackupNotificationsVM(), ModelContainer.Resolve<FileBackupNotificationsService>()) { BackupTasksService = tasks });
+            }
+            foreach (IDatabaseBackupTask task in tasks.DatabaseBackupTasks)
+            {
+                rows.Add(new TaskDbVM(task, schedules.DatabasesScheduleDatas, "demo@example.com", new DatabaseBackupNotificationsVM(), ModelContainer.Resolve<DatabaseBackupNotificationsService>()) { BackupTasksService = tasks });
+            }
+            return rows;
+        }
+
+        private static TaskSQLServerVM ServerRow(AppSession session, List<TaskNotificationsVM> rows)
+        {
+            var tasks = ModelContainer.Resolve<BackupTasksService>();
+            return new TaskSQLServerVM(tasks.SQLServerBackup.BackupConfiguration.GetServerTask("SQL1"), ModelContainer.Resolve<FiltersService>(),
+                ModelContainer.Resolve<SchedulesService>(), rows.OfType<TaskDbVM>().ToList(), ModelContainer.Resolve<SchedulesService>().DatabasesScheduleDatas,
+                null, session.Facade.CredentialsStore) { BackupTasksService = tasks };
+        }
+
+        private static string NewFolder(params string[] files)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "iBard-tasks-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(folder);
+            foreach (string file in files)
+                File.WriteAllText(Path.Combine(folder, file), file);
+            return folder;
+        }
+
+        #region Tasks tab (B1-B9)
+
+        [Fact]
+        public void TheTasksAreListedWithTheirLastAndNextRun()
+        {
+            using (Start())
+            {
+                List<TaskNotificationsVM> rows = Rows();
+
+                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskSmbVM share", "TaskDbVM Sales" }, rows.Select(row => row.GetType().Name + " " + row.Name));
+                Assert.All(rows, row => Assert.Equal(DateTime.MinValue, row.MostRecentRunTime));
+                Assert.All(rows, row => Assert.True(row.NextRunTime > DateTime.Now));
+            }
+        }
+
+        [Fact]
+        public void BackupNowRunsTheFileTaskAndTheDatabasesOfAServer()
+        {
+            using (var session = Start())
+            {
+                List<TaskNotificationsVM> rows = Rows();
+
+                rows[0].BackupNow();
+                ModelContainer.Resolve<BackupTasksService>().BackupNow(ServerRow(session, rows));
+
+                Assert.NotNull(session.Account.Folder("/demo@example.com/Backup").Child("service-data.xml"));
+                Assert.NotNull(session.Account.Folder("/demo@example.com/Backup").Child("Sales.bak"));
+                Assert.NotEqual(DateTime.MinValue, rows[0].MostRecentRunTime);
+                Assert.NotEqual(DateTime.MinValue, rows[2].MostRecentRunTime);
+            }
+        }
+
+        [Fact]
+        public void VisitorsActOnTheKindOfTask()
+        {
+            using (var session = Start())
+            {
+                var remove = new RemoveTaskVisitor { SqlBackupFeature = session.Facade.SQLServerBackup };
+                var backupNow = new BackupNowTaskVisitor { SqlBackupFeature = session.Facade.SQLServerBackup, BackgroudSynchronization = session.Facade.BackgroundSynchronization };
+
+                Assert.True(session.Account.ServerTasks[0].Accept(backupNow));
+                Assert.True(session.Account.Roots[0].Accept(remove));
+                Assert.True(session.Account.ServerTasks[0].Accept(remove));
+                Assert.Empty(session.Account.Logs);
+                Assert.Equal(2, session.Account.Roots.Count);
+                Assert.True(session.Account.DatabaseTasks[0].Accept(remove));
+                Assert.Empty(session.Account.DatabaseTasks);
+            }
+        }
+
+        [Fact]
+        public void RemovedTasksLeaveTheServiceAndTheListIsToldWhenTheChangeIsDone()
+        {
+            using (var session = Start())
+            {
+                var counts = new List<int>();
+                var tasks = ModelContainer.Resolve<BackupTasksService>();
+                tasks.TasksInProgressChanged += (sender, args) => counts.Add(args.OperationsCountInProgress);
+                List<TaskNotificationsVM> rows = Rows();
+
+                tasks.RemoveTasks(new List<TaskBaseVM> { rows[0], rows[2] });
+
+                Assert.Equal(new[] { @"\\fileserver\share" }, session.Account.Roots.Select(root => root.LocalPath.FullPath));
+                Assert.Empty(session.Account.DatabaseTasks);
+                Assert.Equal(new[] { 1, 0 }, counts);
+            }
+        }
+
+        [Fact]
+        public void ChangedTaskPropertiesAreSavedInTheService()
+        {
+            using (var session = Start())
+            {
+                List<TaskNotificationsVM> rows = Rows();
+                var file = (TaskFileVM)rows[0];
+                var database = (TaskDbVM)rows[2];
+                FilterData documents = session.Facade.SynchronizationDatabase.CreateNewFilter("Documents");
+                ModelContainer.Resolve<FiltersService>().Open();
+                IScheduleDescriptor weekend = ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas.Single(s => s.Name == "Weekend");
+
+                file.CurrentFilter = ModelContainer.Resolve<FiltersService>().FilterDatas.Single(f => f.Name == "Documents");
+                file.ForceVSS = true;
+                file.IsCompressed = true;
+                file.CurrentSchedule = weekend;
+                database.IsCompressed = true;
+                database.CurrentSchedule = weekend;
+
+                SyncRoot root = session.Account.Roots[0];
+                Assert.Equal(new object[] { documents.ProfileId, true, true, weekend.ProfileId }, new object[] { root.FilterID, root.ForceVSS, root.Compression, root.ScheduleID });
+                Assert.True(session.Account.DatabaseTasks[0].Compression);
+                Assert.Equal(weekend.ProfileId, session.Account.DatabaseTasks[0].ScheduleId);
+            }
+        }
+
+        [Fact]
+        public void NetworkTaskCredentialsAreReadFromTheStoreAndReplaced()
+        {
+            using (var session = Start())
+            {
+                var share = (TaskSmbVM)Rows()[1];
+                SyncRoot root = session.Account.Roots[1];
+
+                session.Facade.TaskManagementFacade.UpdateTaskCredentials(root, new OrdinaryCredentials("backup", "new"));
+                var credentials = (OrdinaryCredentials)session.Facade.CredentialsStore.TryFindCredentials(root.CredentialsId.Value);
+                session.Facade.TaskManagementFacade.UpdateTaskCredentials(root, null);
+
+                Assert.Equal("backup new", credentials.User + " " + credentials.Password);
+                Assert.Null(root.CredentialsId);
+                Assert.NotNull(share.ShowDetailedInfoCommand);
+            }
+        }
+
+        [Fact]
+        public void SqlServerTaskEditedInItsDialogKeepsTheLogonInTheCredentialsStore()
+        {
+            using (var session = Start())
+            {
+                TaskSQLServerVM server = ServerRow(session, Rows());
+                var dialog = new ConfigureSQLServerVM();
+                dialog.Inject(ModelContainer.Resolve<SchedulesService>());
+                Dialog(dialog, vm =>
+                {
+                    vm.UseSqlServerAuthentication = true;
+                    vm.SQLServerVM.Login = "sa";
+                    vm.SQLServerVM.Password = "secret";
+                    vm.OkCommand.Execute(null);
+                });
+
+                server.EditTaskCommand.Execute(null);
+
+                DatabaseServerTask stored = session.Account.ServerTasks[0];
+                var credentials = (OrdinaryCredentials)session.Facade.CredentialsStore.TryFindCredentials(stored.CredentialsId.Value);
+                Assert.Equal(AuthenticationType.SqlServer, stored.AuthenticationType);
+                Assert.Equal("sa secret", credentials.User + " " + credentials.Password);
+                Assert.True(dialog.DialogResult);
+            }
+        }
+
+        [Fact]
+        public void RestoreArgumentsAreQuotedByTheWindowsRules()
+        {
+            Assert.Equal(@"- -ssid=""S-1-5"" -ssrv=""SQL\\"" -sdb=""My \""Db\"""" -ib24user=""""",
+                AppStarter.SQLRecoveryArguments("S-1-5", @"SQL\", "My \"Db\"", null));
+        }
+
+        [Fact]
+        public void TaskNotificationsSavedAreReadBack()
+        {
+            using (Start())
+            {
+                var service = ModelContainer.Resolve<FileBackupNotificationsService>();
+                TaskNotificationsVM row = Rows()[0];
+                List<NotificationSettingVM> notifications = service.GetNotifications(row.TaskId.Value).ToList();
+                notifications[2].GetRawSetting().IsEmailNotification = true;
+
+                Assert.True(service.UpdateNotifications(row.TaskId.Value, notifications));
+
+                List<NotificationSettingVM> read = service.GetNotifications(row.TaskId.Value).ToList();
+                Assert.Equal(6, read.Count);
+                Assert.Equal(new[] { 3 }, read.Where(n => n.IsEmailNotification).Select(n => n.TaskType));
+            }
+        }
+
+        #endregion
+
+        #region Wizards (C1-C7)
+
+        [Fact]
+        public void BackupTypeOffersTheWizardOrTheUpgradeAsThePlanAllows()
+        {
+            using (var session = Start())
+            {
+                session.Open<CurtainControllersFactory>();
+                Dialog(new NetworkBackupControlWizardVM());
+                var wizard = new BackupWizardVM();
+                wizard.Inject(session.Facade, ModelContainer.Resolve<BackupTasksService>(), ModelContainer.Resolve<CurtainControllersFactory>());
+                wizard.OpenDialog();
+
+                wizard.AddNetworkLocationBackupCommand.Execute(null);
+
+                bool available = session.Facade.AvailableFeatures.NetworkLocationAvailable;
+                Assert.Equal(!available, wizard.UnavailableActionPerformed);
+                Assert.Equal(available, wizard.CurrentModel is NetworkBackupControlWizardVM);
+            }
+        }
+
+        [Fact]
+        public void FinishedFilesWizardAddsTheTaskAndBacksItUp()
+        {
+            using (var session = Start())
+            {
+                session.Open<RemoteActionsService>();
+                string folder = NewFolder("a.txt");
+                var wizard = new FilesBackupWizardVM();
+                wizard.CommonObject = new FilesBackupWizardObject
+                {
+                    Roots = new[] { folder },
+                    ResultSelectedPath = "/demo@example.com/Backup",
+                    SelectedSchedule = new ScheduleDescriptorVM(ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas[0]),
+                    SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0])
+                };
+
+                wizard.OKCommand.Execute(null);
+
+                WaitFor(() => session.Account.Folder("/demo@example.com/Backup/" + Path.GetFileName(folder)).Child("a.txt") != null);
+                Assert.Contains(session.Account.Roots, root => root.LocalPath.FullPath == folder);
+            }
+        }
+
+        [Fact]
+        public void FilesWizardThatTheServiceRefusesTellsWhy()
+        {
+            using (var session = Start())
+            {
+                session.Open<RemoteActionsService>();
+                var wizard = new FilesBackupWizardVM();
+                wizard.CommonObject = new FilesBackupWizardObject
+                {
+                    Roots = new[] { session.Account.Roots[0].LocalPath.FullPath },
+                    ResultSelectedPath = "/demo@example.com/Backup",
+                    SelectedSchedule = new ScheduleDescriptorVM(ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas[0]),
+                    SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0])
+                };
+
+                wizard.OKCommand.Execute(null);
+
+                WaitFor(() => ShownMessage != null);
+                Assert.Contains("backed up already", ShownMessage);
+                Assert.Equal(2, session.Account.Roots.Count);
+            }
+        }
+
+        [Fact]
+        public void NetworkWizardTestsTheConnectionAndAddsTheShareWithItsCredentials()
+        {
+            using (var session = Start())
+            {
+                session.Open<RemoteActionsService>();
+                var location = new SmbBackupLocationStepVM { CommonObject = new SmbBackupWizardObject() };
+                location.Open();
+                location.CurrentProtocol = location.Protocols.Single(p => p.Tag == RemoteProtocol.SmbTag);
+                location.SourceLocation = @"\\nas\photos";
+                location.UseCredentials = true;
+                location.Login = "office";
+                location.UserPassword = "pw";
+
+                location.TestConnectionCommandVM.Command.Execute(null);
+                WaitFor(() => ShownMessage != null);
+                var wizard = new NetworkBackupWizardVM { CommonObject = location.CommonObject };
+                location.CommonObject.ResultSelectedPath = "/demo@example.com/Backup";
+                location.CommonObject.SelectedSchedule = new ScheduleDescriptorVM(ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas[0]);
+                location.CommonObject.SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0]);
+                wizard.OKCommand.Execute(null);
+
+                Assert.Equal(string.Format(Language.Resource.SMB_NotFoundPath, @"\\nas\photos"), ShownMessage);
+                WaitFor(() => session.Account.Roots.Any(root => root.LocalPath.FullPath == @"\\nas\photos"));
+                SyncRoot added = session.Account.Roots.Single(root => root.LocalPath.FullPath == @"\\nas\photos");
+                Assert.Equal("office", ((OrdinaryCredentials)session.Facade.CredentialsStore.TryFindCredentials(added.CredentialsId.Value)).User);
+            }
+        }
+
+        [Fact]
+        public void DatabaseWizardAskedForByTheServiceOpensPrefilledAndAddsTheTasks()
+        {
+            using (var session = Start())
+            {
+                var wizard = Dialog(new DBBackupWizardVM(), vm =>
+                {
+                    vm.SelectedIndex = 1;
+                    vm.SelectedIndex = 2;
+                    vm.OkCommand.Execute(null);
+                });
+                wizard.Inject(session.Facade);
+                var requests = new DBBackupAddTasksList(session.Facade.UserQueriesFacade);
+
+                requests.Add(new DBBackupData { ServerName = "SQL1", UserLoginAuthorization = false, RemotePath = "/demo@example.com/Backup", Database = { "Stock" } });
+                requests.ViewModelsCreated();
+
+                WaitFor(() => session.Account.DatabaseTasks.Any(task => task.DatabaseName == "Stock"));
+                DatabaseTask added = session.Account.DatabaseTasks.Single(task => task.DatabaseName == "Stock");
+                Assert.Equal(session.Account.DatabaseScheduleId, added.ScheduleId);
+                Assert.Equal("/demo@example.com/Backup", added.TargetRemotePath.FullPath);
+            }
+        }
+
+        [Fact]
+        public void DatabaseStepsRefuseAMissingLogonAndAServerThatCantBeReached()
+        {
+            using (var session = Start())
+            {
+                var wizard = new DBBackupWizardVM();
+                wizard.Inject(session.Facade);
+                var steps = new DBBackupVMsContainer();
+                steps.ConnectionVM.AuthenticationType = AuthenticationType.SqlServer;
+                wizard.VmsContainer = steps;
+                Assert.NotEqual(string.Empty, steps.ConnectionVM["Login"]);
+
+                wizard.NextCommand.Execute(null);
+                Assert.Equal(0, wizard.SelectedIndex);
+
+                steps.ConnectionVM.AuthenticationType = AuthenticationType.Windows;
+                steps.ConnectionVM.SelectedServer = "NOSUCH";
+                Assert.Equal(string.Empty, steps.ConnectionVM["Login"]);
+                wizard.SelectedIndex = 1;
+
+                WaitFor(() => ShownMessage != null);
+                Assert.Equal(Language.Resource.SQL_DBConnectionExceptionMessage, ShownMessage);
+                Assert.Empty(steps.DatabasesVm.AvailableDB);
+            }
+        }
+
+        [Fact]
+        public void FinishedSynchronizationWizardAddsATwoWayTaskAndSynchronizesIt()
+        {
+            using (var session = Start())
+            {
+                session.Open<RemoteActionsService>();
+                string folder = NewFolder("here.txt");
+                session.Account.Folder("/demo@example.com/Shared").StoreFile("there.txt", new byte[] { 42 }, DateTime.Now);
+                var wizard = new FilesSynchronizationWizardVM();
+                wizard.CommonObject = new FilesBackupWizardObject
+                {
+                    Roots = new[] { folder },
+                    ResultSelectedPath = "/demo@example.com/Shared",
+                    SynchronizeContent = true,
+                    SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0])
+                };
+
+                wizard.OKCommand.Execute(null);
+
+                WaitFor(() => File.Exists(Path.Combine(folder, "there.txt")));
+                Assert.True(session.Account.Roots.Single(root => root.LocalPath.FullPath == folder).TwoWaySync);
+                Assert.NotNull(session.Account.Folder("/demo@example.com/Shared").Child("here.txt"));
+                Assert.Equal(folder, session.Facade.TaskManagementFacade.DefaultTwoWayLocalPath.FullPath);
+            }
+        }
+
+        [Fact]
+        public void QuickBackupOfTreeRootsAddsTheirTasksAndClearsNothingButCopies()
+        {
+            using (var session = Start())
+            {
+                string folder = NewFolder("q.txt");
+                var tree = new TreeContext { TreeModel = new TreeModel() };
+                tree.TreeModel.AddRoot(folder, NodeColor.Green);
+                var info = new FilesBackupWizardObject
+                {
+                    RemoteAction = iBardWpfClient.ViewModels.Windows.RemoteContentAction.Backup,
+                    ResultSelectedPath = "/demo@example.com/Backup",
+                    SelectedSchedule = new ScheduleDescriptorVM(ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas[0]),
+                    SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0])
+                };
+
+                session.Open<RemoteActionsService>().DoAction(info, tree.TreeModel.GetRootFoldres(), tree);
+
+                Assert.Contains(session.Account.Roots, root => root.LocalPath.FullPath == folder);
+                Assert.Equal(new[] { folder }, tree.TreeModel.GetRootFoldres(NodeColor.Green));
+            }
+        }
+
+        [Fact]
+        public void WelcomeDialogOpensTheChosenWizard()
+        {
+            using (var session = Start())
+            {
+                bool opened = false;
+                Dialog(new DBBackupWizardVM()).Opened += (sender, args) => opened = true;
+                var welcome = Dialog(new WelcomeVM());
+                welcome.BackupWizardType = BackupWizardType.Databases;
+
+                welcome.NextCommand.Execute(null);
+
+                Assert.True(opened);
+            }
+        }
+
+        #endregion
+
+        #region Schedules and filters (D1-D2)
+
+        [Fact]
+        public void SchedulesAddedEditedAndRemovedAreReadBackAndAnInvalidOneIsRefused()
+        {
+            using (var session = Start())
+            {
+                var schedules = VMContainer.Resolve<BaseSchedulesVM>();
+                schedules.Open();
+                Dialog(new ScheduleEditVM(), vm =>
+                {
+                    vm.Name = "Lunch";
+                    vm.OKCommand.Execute(null);
+                });
+
+                schedules.AddScheduleCommand.Execute(null);
+                long id = schedules.SelectedSchedule.ProfileId;
+                Assert.Equal("Lunch", session.Facade.ScheduleFacade.GetSchedule(id).Name);
+
+                Dialog(new ScheduleEditVM(), vm =>
+                {
+                    var weekly = new WeeklyTriggerVM(new WeeklyTrigger { RepeatInterval = new RepeatInterval() });
+                    vm.Triggers.Add(weekly);
+                    vm.OKCommand.Execute(null);
+                    Assert.NotEqual(true, vm.DialogResult);
+                    weekly.IsFridayIncluded = true;
+                    vm.Name = "Lunch and Friday";
+                    vm.OKCommand.Execute(null);
+                });
+                schedules.EditScheduleCommand.Execute(null);
+
+                Schedule saved = session.Facade.ScheduleFacade.GetSchedule(id);
+                Assert.Equal("Lunch and Friday", saved.Name);
+                Assert.Equal(2, saved.Triggers.Count);
+                ModelContainer.Resolve<SchedulesService>().Remove(schedules.SelectedSchedule.Descriptor);
+                Assert.Null(session.Facade.ScheduleFacade.GetSchedule(id));
+            }
+        }
+
+        [Fact]
+        public void FiltersAddedEditedAndRemovedAreReadBackAndAnEmptyNameIsRefused()
+        {
+            using (var session = Start())
+            {
+                var filters = new FiltersTabVM();
+                filters.Inject(ModelContainer.Resolve<FiltersService>(), ModelContainer.Resolve<DialogPromptsProvider>());
+                filters.Open();
+                Dialog(new FilterForEditVM(), vm =>
+                {
+                    vm.UserFriendlyName = "Documents";
+                    vm.Pattern = "*.doc";
+                    vm.SaveAndCloseCommand.Execute(null);
+                });
+
+                filters.AddCommand.Execute(null);
+                FilterData added = session.Account.Filters.Single(f => f.Name == "Documents");
+                Assert.Equal("*.doc", added.ExtensionFilter);
+
+                Dialog(new FilterForEditVM(), vm =>
+                {
+                    vm.UserFriendlyName = "";
+                    vm.SaveAndCloseCommand.Execute(null);
+                });
+                filters.SelectedFilter = filters.FiltersList.Single(f => f.Name == "Documents");
+                filters.OpenEditFilterWindowCommand.Execute(filters.SelectedFilter);
+                Assert.Equal(Language.Resource.FilterNameCannotBeNull, ShownMessage);
+                Assert.Equal("Documents", session.Account.Filters.Single(f => f.ProfileId == added.ProfileId).Name);
+
+                ModelContainer.Resolve<FiltersService>().Remove(filters.SelectedFilter.filterData);
+                Assert.DoesNotContain(session.Account.Filters, f => f.ProfileId == added.ProfileId);
+            }
+        }
+
+        #endregion
+
+        #region The tree of local folders
+
+        [Fact]
+        public void FolderFillsFullyWhenAllItsChildrenAreRootsAndPartlyWhenSomeAre()
+        {
+            var top = new RootNode();
+            var folder = new PathNode(top) { Name = "docs" };
+            top.AddSuccesor(folder);
+            var first = new PathNode(folder) { Name = "a" };
+            var second = new PathNode(folder) { Name = "b" };
+            folder.AddSuccesor(first);
+            folder.AddSuccesor(second);
+
+            first.IsRoot = true;
+            Assert.Equal(NodeFill.Part, folder.State);
+            second.IsRoot = true;
+            Assert.Equal(NodeFill.Full, folder.State);
+            Assert.Equal(NodeFill.Full, top.State);
+
+            var inside = new PathNode(first) { Name = "c" };
+            first.AddSuccesor(inside);
+            Assert.True(inside.IsContent);
+            Assert.Throws<InvalidOperationException>(() => inside.IsRoot = true);
+            second.IsRoot = false;
+            Assert.Equal(NodeFill.Part, top.State);
+        }
+
+        #endregion
+    }
+}

@@ -35,6 +35,7 @@ using iBardWpfClient.ViewModels.Workspaces;
 using StandInService;
 using Xunit;
 using FiltersTabVM = iBardWpfClient.ViewModels.Workspaces.FiltersVM;
+using SchedulesTabVM = iBardWpfClient.ViewModels.Workspaces.SchedulesVM;
 
 namespace IBardClient.Tests
 {
@@ -61,6 +62,7 @@ namespace IBardClient.Tests
             session.Open<FileBackupNotificationsService>();
             session.Open<DatabaseBackupNotificationsService>();
             session.Open<DialogPromptsProvider>();
+            VMContainer.RegisterInstance(new iBardWpfClient.ViewModels.Windows.MainWindowVM());
             Shown.Clear();
             var boxes = new iBardWpfClient.ViewModels.General.MultipleVMs<MessageBoxVM>();
             boxes.VMCreated += (sender, args) => Shown.Add(args.ItemVm);
@@ -287,7 +289,7 @@ namespace IBardClient.Tests
 
                 List<NotificationSettingVM> read = service.GetNotifications(row.TaskId.Value).ToList();
                 Assert.Equal(6, read.Count);
-                Assert.Equal(new[] { 3 }, read.Where(n => n.IsEmailNotification).Select(n => n.TaskType));
+                Assert.Equal(new[] { 3 }, read.Where(n => n.GetRawSetting().IsEmailNotification).Select(n => n.TaskType));
             }
         }
 
@@ -513,7 +515,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var schedules = VMContainer.Resolve<BaseSchedulesVM>();
+                var schedules = (SchedulesTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(SchedulesTabVM));
                 schedules.Open();
                 Dialog(new ScheduleEditVM(), vm =>
                 {
@@ -541,6 +543,7 @@ namespace IBardClient.Tests
                 Assert.Equal("Lunch and Friday", saved.Name);
                 Assert.Equal(2, saved.Triggers.Count);
                 ModelContainer.Resolve<SchedulesService>().Remove(schedules.SelectedSchedule.Descriptor);
+                Assert.Equal(2, session.Facade.ScheduleFacade.GetSchedulesDescriptors().Count);
                 Assert.Null(session.Facade.ScheduleFacade.GetSchedule(id));
             }
         }
@@ -550,8 +553,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var filters = new FiltersTabVM();
-                filters.Inject(ModelContainer.Resolve<FiltersService>(), ModelContainer.Resolve<DialogPromptsProvider>());
+                var filters = (FiltersTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(FiltersTabVM));
                 filters.Open();
                 Dialog(new FilterForEditVM(), vm =>
                 {

@@ -298,21 +298,24 @@ namespace IBardClient.Tests
         #region Wizards (C1-C7)
 
         [Fact]
-        public void BackupTypeOffersTheWizardOrTheUpgradeAsThePlanAllows()
+        public void ChosenBackupTypeShowsItsWizardWhosePrevReturnsToTheChoice()
         {
             using (var session = Start())
             {
                 session.Open<CurtainControllersFactory>();
-                Dialog(new NetworkBackupControlWizardVM());
+                var databases = Dialog(new DBBackupControlWizardVM());
+                databases.Inject(session.Facade);
                 var wizard = new BackupWizardVM();
                 wizard.Inject(session.Facade, ModelContainer.Resolve<BackupTasksService>(), ModelContainer.Resolve<CurtainControllersFactory>());
                 wizard.OpenDialog();
 
-                wizard.AddNetworkLocationBackupCommand.Execute(null);
+                wizard.AddDatabaseBackupCommand.Execute(null);
+                Assert.Same(databases, wizard.CurrentModel);
+                Assert.False(wizard.IsZeroStepVisible);
+                Assert.False(wizard.UnavailableActionPerformed);
 
-                bool available = session.Facade.AvailableFeatures.NetworkLocationAvailable;
-                Assert.Equal(!available, wizard.UnavailableActionPerformed);
-                Assert.Equal(available, wizard.CurrentModel is NetworkBackupControlWizardVM);
+                databases.PrevCommand.Execute(null);
+                Assert.True(wizard.IsZeroStepVisible);
             }
         }
 

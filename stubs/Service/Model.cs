@@ -286,7 +286,11 @@ namespace StandInService
 
         public void AddVersion(byte[] content, DateTime modified)
         {
-            lock (Versions) Versions.Add(new FileVersion(content, modified, DateTime.Now));
+            lock (Versions)
+            {
+                if (!IsVersioned) Versions.Clear();
+                Versions.Add(new FileVersion(content, modified, DateTime.Now));
+            }
         }
     }
 

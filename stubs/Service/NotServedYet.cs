@@ -28,145 +28,37 @@ namespace StandInService
 {
     public partial class UserActionsFacade
     {
-        public void CopyToIBard(IBardVisualRemotePath target, IBardLocalPath[] localPaths, AddItemEffect effect, RemoteFileDescription description, bool forceVss, GuiProviderContext context, Action copyEnqueued)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void CreateFolder(InternalPath parent, string name, EncryptionType encryption)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void CreateFolder(IBardVisualRemotePath parent, string name, EncryptionType encryption, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public bool RenameWithIBardWithGui(IBardLocalPath localPath, InternalPath element, string newName, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void DeleteFromIBard(FolderChildrenIdsGroup elements, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void Restore(IBardVisualRemotePath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void Restore(IBardVisualRemotePath element, MountedLocalPath targetFolder, string targetName, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
         public void SynchronizeNow(IBardLocalPath localPath, GuiProviderContext context)
         {
             throw new NotImplementedException();
         }
 
-        public void ShowProperties(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void ShowPermissions(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void ShowPreviousVersions(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void DownloadPreviousVersion(IBardVisualRemotePath element, IRemoteFileVersionData version, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void DeletePreviousVerion(IBardVisualRemotePath element, IRemoteFileVersionData version, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public bool DeleteAllPreviousVersions(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void TurnOnVersionControl(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void TurnOffVersionControl(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void ShareFile(InternalPath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void ShareFile(IBardVisualRemotePath element, string login, bool read, bool write, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IShareElementActions GetSharingInfo(IBardVisualRemotePath element, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public List<ISharingPrivileges> GetSharingInsideUsers(IBardVisualRemotePath element)
-        {
-            throw new NotImplementedException();
-        }
 
-        public ISharingOutside ShareFileOutside(IBardVisualRemotePath element)
-        {
-            throw new NotImplementedException();
-        }
 
-        public ISharingOutside GetSharingOutside(IBardVisualRemotePath element)
-        {
-            throw new NotImplementedException();
-        }
 
-        public ISharingOutside EditSharingOutside(ISharingOutside sharing)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void DeleteFileSharing(long sharingId)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void SetFilePrivileges(IFileSystemHandle element, IFilePermissions permissions)
-        {
-            throw new NotImplementedException();
-        }
 
-        public void ChangeFileOwner(IFileSystemHandle element, string owner)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IAvatar GetAvatar(string ssoUserHash, int size, DateTime? lastModified)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IAvatar GetUserAvatar(int size, DateTime? lastModified)
-        {
-            throw new NotImplementedException();
-        }
 
         public IUserProfile GetUserProfile()
         {
@@ -246,55 +138,15 @@ namespace StandInService
 
     public partial class UserQueriesFacade
     {
-        public IFileSystemHandle ObtainFileSystemHandle(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IFileSystemHandle ObtainFileSystemHandle(InternalPath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IFileSystemHandle GetFileSystemHandle(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IFileSystemHandle GetUserRootHandle()
-        {
-            throw new NotImplementedException();
-        }
 
-        public IEnumerable<IRemoteFileVersionData> GetFileVersions(IBardVisualRemotePath path, GuiProviderContext context)
-        {
-            throw new NotImplementedException();
-        }
 
-        public IBardLocalPath GetLocalPath(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public ISynchronizedElement GetSynchronizedElement(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public string GetSynchronizedElementLocalPath(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public bool IsSynchronized(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
-        public bool HasSynchronizedChildren(IBardVisualRemotePath path)
-        {
-            throw new NotImplementedException();
-        }
 
         public ISourceConnection CreateConnection(IBardLocalPath path, Credentials credentials)
         {
@@ -306,30 +158,10 @@ namespace StandInService
             throw new NotImplementedException();
         }
 
-        public IFilePermissions GetFilePermissions(IFileSystemHandle element)
-        {
-            throw new NotImplementedException();
-        }
 
-        public ICollection<string> GetAccountGroups()
-        {
-            throw new NotImplementedException();
-        }
 
-        public ICollection<string> GetAccountSubusers()
-        {
-            throw new NotImplementedException();
-        }
 
-        public void RefreshAccountGroups()
-        {
-            throw new NotImplementedException();
-        }
 
-        public void RefreshAccountSubusers()
-        {
-            throw new NotImplementedException();
-        }
 
         public void RefreshAccountInfo()
         {

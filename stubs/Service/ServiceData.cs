@@ -74,6 +74,7 @@ namespace StandInService
             {
                 data.Accounts.Add(LoadAccount(element, folder, data.Root));
             }
+            LoadFiles(data, service);
             foreach (XElement element in service.Elements("profile"))
             {
                 data.Profiles.Add(new SavedProfile

@@ -165,12 +165,13 @@ namespace IBardCoreStructure.HighLevelLogic.GUI
     {
     }
 
+    /// <summary>The delete box answers OK or Cancel, which its callers read as Yes or No.</summary>
     public enum YesNoDialogResult
     {
         Yes,
         No,
-        OK,
-        Cancel
+        OK = Yes,
+        Cancel = No
     }
 
     public enum OkCancelDialogResult

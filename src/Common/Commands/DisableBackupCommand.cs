@@ -8,14 +8,18 @@ namespace iBardWpfClient.Common.Commands
     public class DisableBackupCommand : RemoteFileCommand
     {
         /// <summary>
-        /// Removes the backup tasks whose remote folder is one of the selected elements. The
-        /// command fails when no task has such a folder.
+        /// Removes the backup tasks that back up the selected elements: a task whose local file or
+        /// folder is the local copy of an element or lies above it. The command fails when no task
+        /// backs them up.
         /// </summary>
         protected override Result ExecuteInternal(IList<IFileSystemHandle> objects)
         {
-            var paths = objects.Select(handle => handle.GetRemotePath()).ToList();
+            var localPaths = objects.Select(handle => UserQueriesFacade.GetSynchronizedElement(handle.GetRemotePath()))
+                .Where(element => element != null)
+                .Select(element => element.LocalPath)
+                .ToList();
             List<IBackupTask> tasks = SynchronizationDatabase.GetRootElements()
-                .Where(root => paths.Contains(root.TargetRemotePath))
+                .Where(root => localPaths.Any(local => root.LocalPath == local || root.LocalPath.IsAncestorOf(local)))
                 .Cast<IBackupTask>()
                 .ToList();
 

@@ -527,7 +527,7 @@ namespace StandInService
 
         public IFilePermissions GetFilePermissions(IFileSystemHandle element)
         {
-            RemoteElement remote = Check(((FileSystemHandle)element).Element);
+            RemoteElement remote = Check(Find(element.GetInternalPath()));
             return new FilePermissions
             {
                 Owner = remote.PermissionsOwner ?? remote.Owner.Login,
@@ -569,7 +569,10 @@ namespace StandInService
             Owner.Administrator.Report(Account.Login + ": " + line);
         }
 
-        /// <summary>Uploads the local files and folders into the remote folder; an element of the same name is kept as a new version, when asked, of the file.</summary>
+        /// <summary>
+        /// Uploads the local files and folders into the remote folder. A file of the same name takes
+        /// the upload as its new version, unless the user, asked through the GUI, skips it.
+        /// </summary>
         public void CopyToIBard(IBardVisualRemotePath target, IBardLocalPath[] localPaths, AddItemEffect effect, RemoteFileDescription description, bool forceVss, GuiProviderContext context, Action copyEnqueued)
         {
             RemoteFolder folder = Writable<RemoteFolder>(Queries.Find(target));
@@ -596,6 +599,7 @@ namespace StandInService
         public bool RenameWithIBardWithGui(IBardLocalPath localPath, InternalPath element, string newName, GuiProviderContext context)
         {
             RemoteElement remote = Writable<RemoteElement>(Queries.Find(element));
+            if (remote == Account.Root) throw new FileSystemElementException(remote.FullPath);
             CheckName(newName);
             lock (remote.Parent.Children)
             {
@@ -773,7 +777,7 @@ namespace StandInService
 
         public void SetFilePrivileges(IFileSystemHandle element, IFilePermissions permissions)
         {
-            RemoteElement remote = Own(((FileSystemHandle)element).Element);
+            RemoteElement remote = Own(Queries.Find(element.GetInternalPath()));
             remote.ReadGroups = permissions.ReadGroups.ToList();
             remote.WriteGroups = permissions.WriteGroups.ToList();
             Report(string.Format("groups of {0}: read {1}; write {2}", remote.FullPath, string.Join(", ", remote.ReadGroups), string.Join(", ", remote.WriteGroups)));
@@ -782,7 +786,7 @@ namespace StandInService
         /// <summary>The owner is the account or one of its sub-users.</summary>
         public void ChangeFileOwner(IFileSystemHandle element, string owner)
         {
-            RemoteElement remote = Own(((FileSystemHandle)element).Element);
+            RemoteElement remote = Own(Queries.Find(element.GetInternalPath()));
             if (owner != Account.Login && !Queries.GetAccountSubusers().Contains(owner))
                 throw new FileSystemElementException(owner + " is no user of the account");
             remote.PermissionsOwner = owner;

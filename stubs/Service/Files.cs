@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Linq;
 using IBardCommon.Paths;
 using IBardCommon.Paths.LocalPaths;
-using IBardCoreStructure.FunctionalSubsystems;
 using IBardCoreStructure.FunctionalSubsystems.CachedFileSystem;
 using IBardCoreStructure.FunctionalSubsystems.Crypt;
 using IBardCoreStructure.FunctionalSubsystems.Exceptions;

@@ -77,6 +77,7 @@ namespace StandInService
             {
                 data.Accounts.Add(LoadAccount(element, folder, data.Root));
             }
+            LoadFiles(data, service);
             foreach (XElement element in service.Elements("profile"))
             {
                 data.Profiles.Add(new SavedProfile
@@ -154,6 +155,7 @@ namespace StandInService
                     });
                 }
             }
+            LoadTasks(account, element);
             return account;
         }
 

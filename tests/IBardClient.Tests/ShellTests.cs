@@ -76,32 +76,28 @@ namespace IBardClient.Tests
             VMContainer.Init(Controller);
             ViewContainer.Init(Controller);
             ModelContainer.RegisterInstance<IServiceAdministrator>(Service);
-            var startup = ModelContainer.RegisterAndOpenService<AppStartupMonitoringService>();
+            ModelContainer.RegisterAndOpenService<AppStartupMonitoringService>();
 
             Fake = new FakeGui();
             Gui = fakeGui ? Fake.Provider : new WpfGuiProvider(Dispatcher.CurrentDispatcher);
             ModelContainer.RegisterInstance(Gui);
-            var links = ModelContainer.RegisterAndOpenService<LinksService>();
+            ModelContainer.RegisterAndOpenService<LinksService>();
             ModelContainer.RegisterAndOpenService<ErrorCollectingService>();
             LoginService = ModelContainer.RegisterService<LoginService>();
 
-            // Under Mono the container can't build up a view model that has a property of a WPF
-            // type (a window's WindowState, the tray icon's Visibility): those are injected here.
-            // The tray icon is left out of the login's events: at login it opens its popup over
-            // StatusService, which can't be built under Mono.
-            var splash = new SplashWindowVM();
-            splash.Inject(startup);
+            VMContainer.RegisterViewModel<SplashWindowVM, SplashWindowVM>();
+            // Under Mono the container can't build up the tray icon's view model (its Visibility is
+            // a WPF type); it is left out of the login's events too: at login it opens its popup
+            // over StatusService, which can't be built under Mono.
             var taskbarIcon = new TaskbarIconVM();
             taskbarIcon.RaiseRegister();
-            LoginWindow = new LoginWindowVM();
-            LoginWindow.Inject(LoginService, links, startup, taskbarIcon, splash);
-            VMContainer.RegisterInstance(splash);
             VMContainer.RegisterInstance(taskbarIcon);
-            VMContainer.RegisterInstance(LoginWindow);
-            VMContainer.RegisterInstance(new RemoteLogoutVM());
-            VMContainer.RegisterInstance(new MessagesVM());
+            VMContainer.RegisterViewModel<LoginWindowVM, LoginWindowVM>();
+            VMContainer.RegisterViewModel<RemoteLogoutVM, RemoteLogoutVM>();
+            VMContainer.RegisterViewModel<MessagesVM, MessagesVM>();
             VMContainer.RegisterViewModel<AppVM, AppVM>();
             Controller.SetToAfterLoginMode();
+            LoginWindow = VMContainer.Resolve<LoginWindowVM>();
         }
 
         public ServiceAdministrator Service { get; private set; }

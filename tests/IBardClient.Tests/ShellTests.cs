@@ -479,13 +479,19 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void UserMessageIsShown()
+        public void MessagesAndBlockingElementsAreShown()
         {
             var client = new ShellClient();
+            VMContainer.RegisterViewModel<OverwriteBlockingElementsInfoVM, OverwriteBlockingElementsInfoVM>();
+            OverwriteBlockingElementsInfoVM blocking = null;
+            VMContainer.Resolve<MultipleVMs<OverwriteBlockingElementsInfoVM>>().VMCreated += (sender, args) => blocking = args.ItemVm;
             var message = VMContainer.Resolve<MessagesVM>();
 
+            client.Gui.ShowOverwriteBlockingElements(new[] { IBardCommon.Paths.IBardVisualRemotePath.Wrap("/demo@example.com/Documents/notes.txt") });
             client.Gui.ShowUserMessagesWindow(new UserMessage { HasMessage = true });
 
+            Assert.True(blocking.IsOpened);
+            Assert.Equal("/demo@example.com/Documents/notes.txt", blocking.BlockingElements.Single());
             WaitFor(() => message.IsOpened);
             Assert.True(message.UserMessage.HasMessage);
         }

@@ -5,7 +5,7 @@ using ServiceClientCommon;
 
 namespace StandInService
 {
-    /// <summary>Held by the client by reference: it does not have the service's assembly.</summary>
+    /// <summary>Held by reference: the client's process does not load this assembly.</summary>
     public class Urls : ServiceObject, IURLs
     {
         public string CreateAccountURL { get; set; }

@@ -183,8 +183,7 @@ namespace StandInService
     }
 
     /// <summary>An element as one account sees it, handed to the client.</summary>
-    [Serializable]
-    public abstract class ElementData : IFileSystemElement
+    public abstract class ElementData : ServiceObject, IFileSystemElement
     {
         protected ElementData(RemoteElement element, ElementAccess access, bool synchronized)
         {
@@ -211,7 +210,6 @@ namespace StandInService
         public bool IsVisible { get; private set; }
     }
 
-    [Serializable]
     public class DirectoryData : ElementData, IDirectory
     {
         public DirectoryData(RemoteFolder folder, ElementAccess access, bool synchronized, List<ElementData> children)
@@ -227,7 +225,6 @@ namespace StandInService
         public IEnumerable<IFile> Files { get; private set; }
     }
 
-    [Serializable]
     public class FileData : ElementData, IFile
     {
         public FileData(RemoteFile file, ElementAccess access, bool synchronized)
@@ -282,8 +279,7 @@ namespace StandInService
         }
     }
 
-    [Serializable]
-    public class RemoteFileVersionData : IRemoteFileVersionData
+    public class RemoteFileVersionData : ServiceObject, IRemoteFileVersionData
     {
         public RemoteFileVersionData(FileVersion version, bool isMain)
         {
@@ -299,8 +295,7 @@ namespace StandInService
         public DateTime ServerCreationDate { get; private set; }
     }
 
-    [Serializable]
-    public class SharingPrivileges : ISharingPrivileges
+    public class SharingPrivileges : ServiceObject, ISharingPrivileges
     {
         public SharingPrivileges(string login, bool read, bool write)
         {
@@ -314,8 +309,7 @@ namespace StandInService
         public bool WritePrivilege { get; private set; }
     }
 
-    [Serializable]
-    public class SharingOutside : ISharingOutside
+    public class SharingOutside : ServiceObject, ISharingOutside
     {
         public long SharingId { get; set; }
         public string SharingLink { get; set; }
@@ -331,16 +325,14 @@ namespace StandInService
         }
     }
 
-    [Serializable]
-    public class FilePermissions : IFilePermissions
+    public class FilePermissions : ServiceObject, IFilePermissions
     {
         public string Owner { get; set; }
         public ICollection<string> ReadGroups { get; set; }
         public ICollection<string> WriteGroups { get; set; }
     }
 
-    [Serializable]
-    public class SynchronizedElement : ISynchronizedElement
+    public class SynchronizedElement : ServiceObject, ISynchronizedElement
     {
         public IBardLocalPath LocalPath { get; set; }
         public IBardVisualRemotePath RemotePath { get; set; }

@@ -160,8 +160,7 @@ namespace StandInService
         }
     }
 
-    [Serializable]
-    public class BackupLog : IBackupLog
+    public class BackupLog : ServiceObject, IBackupLog
     {
         public BackupLog(DateTime time)
         {

@@ -828,8 +828,7 @@ namespace StandInService
         }
     }
 
-    [Serializable]
-    public class DatabaseBackupFile : IRemoteDatabaseFileData
+    public class DatabaseBackupFile : ServiceObject, IRemoteDatabaseFileData
     {
         public DatabaseBackupFile(string name, DateTime created)
         {
@@ -841,8 +840,7 @@ namespace StandInService
         public DateTime Created { get; private set; }
     }
 
-    [Serializable]
-    public class DatabaseBackupDetails : IRemoteDatabaseBackupDetails
+    public class DatabaseBackupDetails : ServiceObject, IRemoteDatabaseBackupDetails
     {
         public DatabaseBackupDetails(int maxBackupsNumber, ICollection<IRemoteDatabaseFileData> files)
         {

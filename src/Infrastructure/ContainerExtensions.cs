@@ -35,19 +35,19 @@ namespace iBardWpfClient.Infrastructure
         }
 
         /// <summary>
-        /// The instance is registered first, then action runs, then BuildUp injects dependencies.
-        /// So action sees the item before injection.
+        /// BuildUp injects dependencies first (Unity does not build up an instance that is
+        /// registered already), then the instance is registered, then action runs.
         /// </summary>
         public static T Register<S, T>(this IUnityContainer container, T item, Action<T> action) where T : S
         {
+            container.BuildUp(item);
+
             container.RegisterInstance<S>(item);
 
             if (action != null)
             {
                 action(item);
             }
-
-            container.BuildUp(item);
 
             return item;
         }

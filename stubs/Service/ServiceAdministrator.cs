@@ -62,11 +62,12 @@ namespace StandInService
         public bool IsCompleted { get { return true; } }
     }
 
-    public class ServiceAdministrator : ServiceObject, IServiceAdministrator
+    public partial class ServiceAdministrator : ServiceObject, IServiceAdministrator
     {
         private readonly ServiceData _data;
         private readonly List<ServiceFacade> _logged = new List<ServiceFacade>();
         private readonly string _dataDirectory;
+        private IProxyProperties _proxyProperties = new MiddleLayerSubsystems.Proxy.ProxyProperties();
 
         public ServiceAdministrator(ServiceData data, string dataDirectory)
         {
@@ -92,7 +93,17 @@ namespace StandInService
         public string TempDirectory { get { return Path.Combine(_dataDirectory, "Temp"); } }
         public string CurrrentUserDirectory { get { return UserDataDirectory; } }
         public string SharedDataDirectory { get { return _dataDirectory; } }
-        public IProxyProperties ProxyProperties { get; set; }
+        /// <summary>The proxy settings, kept by the service; the client gets and sets a copy.</summary>
+        public IProxyProperties ProxyProperties
+        {
+            get { return _proxyProperties; }
+            set
+            {
+                _proxyProperties = value;
+                Report(value.IsProxed ? string.Format("proxy set: {0}:{1}", value.ProxyHost, value.ProxyPort) : "proxy turned off");
+            }
+        }
+
         public IProfilesManager ProfilesManager { get; private set; }
         public IStaticDataProvider StaticDataProvider { get; private set; }
         public IAutoUpdaterService AutoUpdaterService { get; private set; }
@@ -192,18 +203,26 @@ namespace StandInService
             return FindFacade(f => f.Credentials.Sid == userSid && f.HasGui);
         }
 
-        public void SendReport(string message, LogCollection logs)
-        {
-            Report("problem report received: " + message);
-        }
-
         public void RequestRestart()
         {
             Report("restart requested");
         }
 
+        /// <summary>Prints the line and keeps it in the service's log file.</summary>
         public void Report(string line)
         {
+            try
+            {
+                lock (_logged)
+                {
+                    File.AppendAllText(Path.Combine(SharedDataDirectory, IBardCore.CoreSettings.LogServiceFileName),
+                        string.Format("{0:yyyy-MM-dd HH:mm:ss} {1}{2}", DateTime.Now, line, Environment.NewLine));
+                }
+            }
+            catch (IOException)
+            {
+                // A log line that can't be written never stops the service.
+            }
             var activity = Activity;
             if (activity != null)
             {

@@ -99,6 +99,7 @@ namespace StandInService
                 account.OtherComputers[(string)computer.Attribute("sid")] = (string)computer.Attribute("name");
             }
             LoadFolder(account.Root, element);
+            Account.LoadSettings(account, element);
             foreach (XElement schedule in element.Elements("schedule"))
             {
                 account.Schedules.Add(LoadSchedule(account, schedule));

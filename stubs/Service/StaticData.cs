@@ -40,9 +40,10 @@ namespace StandInService
 
         public bool AutoDownloadNewVersion { get; set; }
 
+        /// <summary>A copy, as a client over remoting gets it.</summary>
         public AutoupdaterState AutoUpdaterState
         {
-            get { return _state; }
+            get { return new AutoupdaterState { DownloaderState = _state.DownloaderState, DownloadProgress = _state.DownloadProgress, NewestVersion = _state.NewestVersion }; }
         }
 
         public string MajorVersionPath

@@ -1,9 +1,11 @@
 using System.Windows.Input;
 using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.FunctionalSubsystems.CredentialsStore;
+using IBardCoreStructure.HighLevelLogic.GUI;
+using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
-using Ookii.Dialogs.Wpf;
+using iBardWpfClient.ViewModels.Windows;
 using Unity;
 
 namespace iBardWpfClient.ViewModels.Workspaces.Settings
@@ -97,10 +99,15 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
             }
         }
 
+        /// <summary>
+        /// The default backup folder is a remote folder, chosen in the remote folder dialog.
+        /// </summary>
         private void SelectBackupFolder()
         {
-            var dialog = new VistaFolderBrowserDialog { SelectedPath = DefaultBackupFolder };
-            if (dialog.ShowDialog() == true)
+            var dialog = VMContainer.Resolve<RemoteContentWindowVM>();
+            dialog.RemoteAction = RemoteContentAction.FolderSelectionOnly;
+            dialog.OpenDialog();
+            if (dialog.DialogResult == OkCancelDialogResult.Ok)
             {
                 DefaultBackupFolder = dialog.SelectedPath;
             }

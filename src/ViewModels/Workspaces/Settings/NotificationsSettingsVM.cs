@@ -250,9 +250,9 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
         {
             UnavailableActionPerformed = false;
 
-            // This goes through the setter, so a changed value starts a save with the values held
-            // at this moment.
-            NotifyPartner = _notificationsService.CanNotifyPartner;
+            // Only shown until the saved value is loaded: a save from here would overwrite the
+            // saved notifications with values not loaded yet.
+            Set(() => NotifyPartner, ref _notifyPartner, _notificationsService.CanNotifyPartner);
             HasPartner = _userService.HasPartner;
 
             // Each changed value assigned here starts its own save through the setters. _isLoaded

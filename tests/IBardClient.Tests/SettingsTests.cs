@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading;
+using IBardClient.Tests.Helpers;
+using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;
+using IBardCoreStructure.RemoteCommunication.Exceptions;
+using IBardCoreStructure.RemoteCommunication.Exceptions.CryptoExceptions;
+using IBardHighLevel.UserActionsFacadeHelpers;
+using iBardWpfClient.Infrastructure;
+using iBardWpfClient.Services;
+using iBardWpfClient.Services.Lifecycle;
+using iBardWpfClient.Services.Providers;
+using iBardWpfClient.ViewModels.Dialogs;
+using iBardWpfClient.ViewModels.Items;
+using iBardWpfClient.ViewModels.Lifecycle;
+using iBardWpfClient.ViewModels.Modals;
+using iBardWpfClient.ViewModels.Workspaces;
+using iBardWpfClient.ViewModels.Workspaces.Settings;
+using Language;
+using ServiceClientCommon;
+using Utils;
+using Utils.Helpers;
+using Xunit;
+
+namespace IBardClient.Tests
+{
+    /// <summary>
+    /// Settings, help and updates (jobs G1-G10, H1-H4). Unity can't build a WindowViewModel under
+    /// Mono (its WindowState property names a WPF type), so dialogs are made as MultipleVMs makes
+    /// them (new, then the Inject that Unity would call); a step that shows a message box needs
+    /// WPF and stops there.
+    /// </summary>
+    public class SettingsTests
+    {
+        private const string Demo = "demo@example.com";
+
+        /// <summary>A logged-in client with the services that InitService and AfterLoginService open.</summary>
+        private static AppSession Start()
+        {
+            var session = new AppSession();
+            session.Open<LinksService>();
+            session.Open<AutoUpdaterService>();
+            session.Open<DummyReportingService>();
+            ModelContainer.RegisterService<LoginService>();
+            ModelContainer.RegisterService<FeaturesService, FeaturesService>();
+            session.Open<DailyBackupNotificationsService>();
+            session.Open<SettingsService>();
+            session.Open<ReportingService>();
+            session.Open<CurtainControllersFactory>();
+            session.Open<UserService>();
+            return session;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var deadline = DateTime.Now.AddSeconds(10);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < deadline, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        private static T OpenAndLoad<T>() where T : iBardWpfClient.ViewModels.General.BaseViewModel, new()
+        {
+            var vm = VMContainer.Resolve<T>();
+            var loaded = new ManualResetEventSlim();
+            vm.AllDataLoaded += (sender, args) => loaded.Set();
+            vm.Open();
+            Assert.True(loaded.Wait(10000));
+            return vm;
+        }
+
+        /// <summary>Runs a step that ends in a message box, which needs WPF: under Mono it stops there.</summary>
+        private static void UpToMessageBox(Action step)
+        {
+            Exception ex = Record.Exception(step);
+            Assert.True(ex == null || (ex is FileNotFoundException && ex.Message.Contains("PresentationFramework")), ex == null ? null : ex.ToString());
+        }
+
+        private static string KeyFile(byte[] key)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "iBard-test-" + Guid.NewGuid() + ".key");
+            if (key != null) File.WriteAllBytes(path, key);
+            return path;
+        }
+
+        private static readonly byte[] Key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+
+        [Fact]
+        public void GeneralSettingsAreSavedAndReadBack()
+        {
+            bool autostart = RegistryIBardSettingsProxy.IsRunningAtStartup;
+            using (var session = Start())
+            {
+                try
+                {
+                    // After login the missing computer name is filled in (AfterLoginService).
+                    ModelContainer.Resolve<SettingsService>().ComputerName = "HOME";
+                    var vm = VMContainer.Resolve<GeneralSettingsVM>();
+                    vm.Open();
+                    WaitFor(() => vm.ComputerName == "HOME" && vm.AllowRemoteLogout);
+                    Assert.True(vm.AutoStartBackups);
+
+                    vm.AutoStartBackups = false;
+                    vm.IsDefaultGuiAccount = true;
+                    vm.IsDefaultAccount = false;
+                    vm.IsAutostartEnabled = true;
+                    vm.AllowRemoteLogout = false;
+                    vm.ComputerName = "LAPTOP";
+                    vm.TempFolder = Path.GetTempPath();
+                    vm.AutoDownloadRecentVersion = true;
+                    vm.SaveCommandVM.Command.Execute(null);
+                    WaitFor(() => !vm.SaveCommandVM.IsRunning);
+
+                    Assert.Equal("LAPTOP", session.Account.ComputerNames[WindowsPrincipalHelper.MachineSid]);
+                    Assert.False(session.Account.AllowRemoteLogout);
+                    Assert.False(session.Account.Settings.AutoRestartBackups);
+                    Assert.Equal(Demo, session.Administrator.ProfilesManager.GetDefaultUser(WindowsPrincipalHelper.UserSid).Login);
+                    Assert.Empty(session.Administrator.ProfilesManager.GetDefaultUsers());
+                    Assert.True(session.Administrator.AutoUpdaterService.AutoDownloadNewVersion);
+                    Assert.True(RegistryIBardSettingsProxy.IsRunningAtStartup);
+
+                    var again = VMContainer.Resolve<GeneralSettingsVM>();
+                    again.Open();
+                    WaitFor(() => again.ComputerName == "LAPTOP");
+                    Assert.True(again.IsDefaultGuiAccount && !again.IsDefaultAccount && again.IsAutostartEnabled && again.AutoDownloadRecentVersion);
+                    Assert.False(again.AutoStartBackups);
+                    Assert.Equal(Path.GetTempPath(), again.TempFolder);
+                }
+                finally
+                {
+                    RegistryIBardSettingsProxy.IsRunningAtStartup = autostart;
+                }
+            }
+        }
+
+        [Fact]
+        public void PasswordIsChangedOnlyWithTheRightOldPassword()
+        {
+            using (var session = Start())
+            {
+                var vm = VMContainer.Resolve<GeneralSettingsVM>();
+                vm.OldPassword = "wrong";
+                vm.NewPassword1 = vm.NewPassword2 = "secret123";
+                Assert.Equal("", vm["OldPassword"] + vm["NewPassword1"] + vm["NewPassword2"]);
+                Assert.True(vm.ChangePasswordCommand.CanExecuteProp);
+
+                UpToMessageBox(() => vm.ChangePasswordCommand.Execute(null));
+                Assert.Equal("demo", session.Account.Password);
+                var refused = Assert.Throws<ChangePasswordException>(() => ModelContainer.Resolve<SettingsService>().ChangePassword("wrong", "secret123"));
+                Assert.Equal(Resource.PSF_CurrentPasswordIncorrect, refused.Message);
+
+                vm.OldPassword = "demo";
+                UpToMessageBox(() => vm.ChangePasswordCommand.Execute(null));
+                Assert.Equal("secret123", session.Account.Password);
+                Assert.Equal("secret123", session.Administrator.Data.Profiles.Single(p => p.Login == Demo).Password);
+                Assert.Equal("", vm.NewPassword1);
+            }
+        }
+
+        [Fact]
+        public void NewPasswordIsCheckedBeforeItIsSent()
+        {
+            using (Start())
+            {
+                var vm = VMContainer.Resolve<GeneralSettingsVM>();
+                vm.NewPassword1 = "short1";
+                Assert.Equal(Resource.PSF_IncorrectPasswordFormat, vm["NewPassword1"]);
+                Assert.Equal(Resource.PSF_CurrentPasswordIncorrect, vm["OldPassword"]);
+                Assert.False(vm.ChangePasswordCommand.CanExecuteProp);
+
+                vm.OldPassword = "demo";
+                vm.NewPassword1 = "secret123";
+                vm.NewPassword2 = "secret124";
+                Assert.Equal(Resource.PSF_PasswordsDoNotMatch, vm["NewPassword2"]);
+                Assert.Equal("", vm["OldPassword"] + vm["NewPassword1"]);
+                Assert.False(vm.ChangePasswordCommand.CanExecuteProp);
+
+                vm.NewPassword2 = "secret123";
+                Assert.Equal("", vm["NewPassword2"]);
+                Assert.True(vm.ChangePasswordCommand.CanExecuteProp);
+            }
+        }
+
+        private static ProxySettingsVM ProxySettings(AppSession session)
+        {
+            // TabViewModel's Inject(MainWindowVM) is left out: MainWindowVM needs WPF.
+            var vm = new ProxySettingsVM();
+            vm.Inject(session.Administrator, ModelContainer.Resolve<LoginService>());
+            vm.Open();
+            return vm;
+        }
+
+        [Fact]
+        public void ProxySettingsAreSavedAndReadBack()
+        {
+            using (var session = Start())
+            {
+                var vm = ProxySettings(session);
+                Assert.False(vm.IsProxed);
+                vm.IsProxed = true;
+                vm.ProxyHost = "proxy.example.com";
+                vm.ProxyPort = "3128";
+                vm.IsAuthenticationRequired = true;
+                vm.UserAuth = "me";
+                vm.PasswordAuth = "pw";
+                Assert.True(vm.SaveSettingsCommand.CanExecuteProp);
+                vm.SaveSettingsCommand.Execute(null);
+
+                var saved = session.Administrator.ProxyProperties;
+                Assert.True(saved.IsProxed && saved.IsAuthenticationRequired);
+                Assert.Equal("proxy.example.com:3128 me pw", saved.ProxyHost + ":" + saved.ProxyPort + " " + saved.UserAuth + " " + saved.PasswordAuth);
+                var again = ProxySettings(session);
+                Assert.True(again.IsProxed);
+                Assert.Equal("3128", again.ProxyPort);
+            }
+        }
+
+        [Fact]
+        public void ProxyPortMustBeANumberUpTo65535AndAnEmptyAddressTurnsTheProxyOff()
+        {
+            using (var session = Start())
+            {
+                var vm = ProxySettings(session);
+                vm.IsProxed = true;
+                vm.ProxyPort = "proxy";
+                Assert.Equal(Resource.ProxyPortIsInvalid, vm["ProxyPort"]);
+                Assert.False(vm.OKCommand.CanExecuteProp || vm.SaveSettingsCommand.CanExecuteProp);
+                vm.ProxyPort = "65536";
+                Assert.False(vm.SaveSettingsCommand.CanExecuteProp);
+                vm.ProxyPort = "8080";
+                Assert.True(vm.SaveSettingsCommand.CanExecuteProp);
+
+                vm.ProxyHost = "";
+                vm.IsAuthenticationRequired = true;
+                vm.SaveSettingsCommand.Execute(null);
+                Assert.False(session.Administrator.ProxyProperties.IsProxed);
+                Assert.False(session.Administrator.ProxyProperties.IsAuthenticationRequired);
+            }
+        }
+
+        [Fact]
+        public void GeneratedKeyIsSavedToItsFileAndUsed()
+        {
+            using (var session = Start())
+            {
+                var settings = ModelContainer.Resolve<SettingsService>();
+                int changes = 0;
+                settings.SettingsChanged += (sender, args) => changes++;
+                var vm = new GenerateCypherKeyVM();
+                vm.Inject(settings);
+                vm.OpenDialog();
+                // What the key generator control does once the mouse has moved enough.
+                vm.GeneratedKey.Write(Key, 0, Key.Length);
+                vm.IsKeyReady = true;
+                string path = KeyFile(null);
+                vm.KeyPath = path;
+                vm.RememberKey = true;
+                vm.SaveKeyCommand.Execute(null);
+
+                Assert.Equal(Key, File.ReadAllBytes(path));
+                Assert.True(settings.IsCryptoKeySet && settings.IsCryptoKeyRemembered);
+                Assert.Equal(1, changes);
+                Assert.False(vm.IsOpened);
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void KeyWithoutAPathIsNeitherSavedNorLoaded()
+        {
+            using (var session = Start())
+            {
+                var settings = ModelContainer.Resolve<SettingsService>();
+                var generate = new GenerateCypherKeyVM();
+                generate.Inject(settings);
+                generate.OpenDialog();
+                generate.GeneratedKey.Write(Key, 0, Key.Length);
+                generate.IsKeyReady = true;
+                generate.KeyPath = "";
+                Assert.False(generate.IsReadyToSave);
+                generate.SaveKeyCommand.Execute(null);
+
+                var load = new LoadCypherKeyVM();
+                load.Inject(settings);
+                load.OpenDialog();
+                Assert.False(load.IsReadyToLoad);
+                load.LoadKeyCommand.Execute(null);
+
+                Assert.False(settings.IsCryptoKeySet);
+                Assert.False(generate.IsOpened || load.IsOpened);
+            }
+        }
+
+        [Fact]
+        public void KeyIsLoadedFromItsFile()
+        {
+            using (var session = Start())
+            {
+                var settings = ModelContainer.Resolve<SettingsService>();
+                var vm = new LoadCypherKeyVM();
+                vm.Inject(settings);
+                vm.OpenDialog();
+                string path = KeyFile(Key);
+                vm.KeyPath = path;
+                vm.RememberKey = false;
+                vm.LoadKeyCommand.Execute(null);
+
+                Assert.Equal(Key, session.Account.Key);
+                Assert.True(settings.IsCryptoKeySet);
+                Assert.False(settings.IsCryptoKeyRemembered);
+                Assert.False(vm.IsOpened);
+
+                // A file that holds no key is refused; LoadCypherKeyVM shows the message and stays open.
+                File.WriteAllText(path, "not a key");
+                Assert.Throws<CryptoFileException>(() => settings.LoadCryptoKey(path, true));
+                Assert.False(settings.IsCryptoKeyRemembered);
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ForgottenKeyIsNeitherSetNorRemembered()
+        {
+            using (Start())
+            {
+                var settings = ModelContainer.Resolve<SettingsService>();
+                string path = KeyFile(Key);
+                settings.LoadCryptoKey(path, true);
+                Assert.True(settings.IsCryptoKeySet && settings.IsCryptoKeyRemembered);
+                bool changed = false;
+                settings.SettingsChanged += (sender, args) => changed = true;
+
+                settings.ForgetCryptoKey();
+
+                Assert.False(settings.IsCryptoKeySet || settings.IsCryptoKeyRemembered);
+                Assert.True(changed);
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void DailyNotificationsAreLoadedAndSaved()
+        {
+            using (var session = Start())
+            {
+                var vm = OpenAndLoad<NotificationsSettingsVM>();
+                Assert.True(vm.IsDailyNotificationByEmail);
+                Assert.True(vm.HasPartner);
+                Assert.Equal("Anna Nowak partner@example.com", vm.PartnerNameAndSurname + " " + vm.PartnerEmail);
+
+                var saved = new ManualResetEventSlim();
+                vm.AllDataLoaded += (sender, args) => saved.Set();
+                vm.IsDailyNotificationByEmail = false;
+                Assert.True(saved.Wait(10000));
+                Assert.False(session.Account.DailyNotifications.IsDailyNotificationByEmail);
+                Assert.False(vm.IsDailyNotificationByEmail);
+            }
+        }
+
+        [Fact]
+        public void LockedNotificationOffersThePlanUpgradeAndIsNotSaved()
+        {
+            using (var session = Start())
+            {
+                var vm = OpenAndLoad<NotificationsSettingsVM>();
+                Assert.False(vm.UnavailableActionPerformed);
+
+                vm.IsDailyNotificationBySms = true;
+
+                Assert.True(vm.UnavailableActionPerformed);
+                Assert.False(vm.IsDailyNotificationBySms);
+                Assert.False(session.Account.DailyNotifications.IsDailyNotificationBySms);
+                Assert.NotNull(vm.ChangePlanCommand);
+            }
+        }
+
+        [Fact]
+        public void TransferLimitsAreSavedAndReadBack()
+        {
+            using (var session = Start())
+            {
+                var vm = VMContainer.Resolve<ConnectionSettingsVM>();
+                vm.Open();
+                Assert.False(vm.IsUploadLimited || vm.IsDownloadLimited);
+                vm.IsUploadLimited = true;
+                vm.UploadLimit = 100;
+                vm.DownloadLimit = 50;
+                vm.SaveCommand.Execute(null);
+
+                Assert.Equal(100, session.Account.Settings.UploadLimit);
+                Assert.Equal(0, session.Account.Settings.DownloadLimit);
+                var again = VMContainer.Resolve<ConnectionSettingsVM>();
+                again.Open();
+                Assert.True(again.IsUploadLimited && !again.IsDownloadLimited);
+                Assert.Equal(100, again.UploadLimit);
+            }
+        }
+
+        [Fact]
+        public void BackupSettingsAreSavedAndReadBack()
+        {
+            using (var session = Start())
+            {
+                var vm = VMContainer.Resolve<BackupSettingsVM>();
+                vm.Open();
+                Assert.Equal("/demo@example.com/Backup", vm.DefaultBackupFolder);
+                Assert.True(vm.IsVSSEnabled);
+                vm.DefaultBackupFolder = "/demo@example.com/Documents";
+                vm.IsVSSEnabled = false;
+                vm.ForceVSSDefault = true;
+                vm.SaveCommand.Execute(null);
+
+                Assert.Equal(LockedFilesAction.Skip, session.Account.Settings.ActionWhenFileLocked);
+                var again = VMContainer.Resolve<BackupSettingsVM>();
+                again.Open();
+                Assert.Equal("/demo@example.com/Documents", again.DefaultBackupFolder);
+                Assert.True(!again.IsVSSEnabled && again.ForceVSSDefault);
+            }
+        }
+
+        [Fact]
+        public void HelpTabLinksToTheHelpAddressAndTheFaq()
+        {
+            using (Start())
+            {
+                var vm = VMContainer.Resolve<HelpVM>();
+                vm.Open();
+                Assert.Equal("mailto:help@example.com", vm.HelpEmailLink);
+                Assert.Equal("https://www.example.com/faq", vm.FaqEmail);
+                vm.Close();
+            }
+        }
+
+        [Fact]
+        public void ProblemReportIsSentWithTheLogs()
+        {
+            using (var session = Start())
+            {
+                // The Help tab's ReportingLogFilesVM sends through ReportingService (its thanks
+                // box needs WPF).
+                var reporting = ModelContainer.Resolve<ReportingService>();
+                var ended = new ManualResetEventSlim();
+                OperationWorkerEventArgs result = null;
+                reporting.SendLogFilesEnded += (sender, args) => { result = args; ended.Set(); };
+                reporting.SendLogFiles("Backups stop at night");
+                Assert.True(ended.Wait(10000));
+                Assert.False(result.ExceptionThrown);
+                var report = session.Administrator.Reports.Last();
+                Assert.Equal("Backups stop at night", report.Message);
+                Assert.Contains("service/service.log", report.LogNames);
+            }
+        }
+
+        [Fact]
+        public void ErrorBoxSendsTheLogsBeforeLogin()
+        {
+            using (var session = Start())
+            {
+                var box = new MessageBoxVM();
+                box.Show(ModelContainer.Resolve<DummyReportingService>());
+                Assert.True(box.SendingLogsAvailable);
+                string message = box.Content;
+                box.SendLogsCommand.Execute(null);
+                WaitFor(() => box.LogsSended);
+
+                Assert.False(box.SendingLogsAvailable || box.IsSending);
+                var report = session.Administrator.Reports.Last();
+                Assert.Equal(message, report.Message);
+                Assert.Contains("service-0-general.log", report.LogNames);
+            }
+        }
+
+        [Fact]
+        public void LogsArePackedIntoAZip()
+        {
+            using (var session = Start())
+            {
+                var vm = new OpenLogsLocalizationsVM();
+                vm.Inject(ModelContainer.Resolve<LinksService>());
+                vm.PrepareLogs(ModelContainer.Resolve<ReportingService>());
+                string pack = Path.Combine(session.Administrator.SharedDataDirectory, vm.LogPackName);
+                using (ZipArchive zip = ZipFile.OpenRead(pack))
+                {
+                    Assert.Contains("service/service.log", zip.Entries.Select(entry => entry.FullName));
+                }
+                Assert.Equal("help@example.com", vm.EmailAdress);
+
+                // Before login the GUI packs them itself.
+                using (ZipArchive zip = ZipFile.OpenRead(ModelContainer.Resolve<DummyReportingService>().PrepareLogsPack()))
+                {
+                    Assert.Contains("service-0-general.log", zip.Entries.Select(entry => entry.FullName));
+                }
+            }
+        }
+
+        [Fact]
+        public void UpdateCheckFindsNoNewerVersionAndRestartEndsTheApplication()
+        {
+            using (var session = Start())
+            {
+                var updater = ModelContainer.Resolve<AutoUpdaterService>();
+                var download = new DownloadNewVersionVM();
+                download.Inject(VMContainer.Resolve<NewVersionPanelVM>());
+                download.Open();
+                var panel = download.NewVersionPanelVM;
+                WaitFor(() => panel.DownloaderState == DownloaderState.NoNewerVersionAvailable);
+                Assert.False(panel.IsNewerVersionAvailable);
+
+                // The prompt at the main window's opening shows only a downloaded version.
+                var prompt = new NewVersionVM();
+                prompt.Inject(updater);
+                prompt.OpenDialog();
+                Assert.False(prompt.IsOpened);
+
+                VMContainer.RegisterViewModel<AppVM, AppVM>();
+                bool restartRequested = false, exited = false;
+                updater.RestartRequest += (sender, args) => restartRequested = true;
+                VMContainer.Resolve<AppVM>().Closed += (sender, args) => exited = true;
+                var activity = new List<string>();
+                session.Administrator.Activity += activity.Add;
+                panel.RestartCommand.Execute(null);
+
+                Assert.True(restartRequested && exited);
+                Assert.Contains("restart requested", activity);
+                download.Close();
+            }
+        }
+    }
+}

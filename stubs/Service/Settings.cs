@@ -15,9 +15,12 @@ using Utils;
 
 namespace StandInService
 {
-    /// <summary>The account's plan as the seed data says it; what the data does not name is not offered.</summary>
-    [Serializable]
-    public class AccountPlan : IAccountDetails
+    /// <summary>
+    /// The account's plan as the seed data says it; what the data does not name is not offered.
+    /// The data objects that the client gets are held by reference: the client's process does not
+    /// load this assembly, so it could not read a copy of them.
+    /// </summary>
+    public class AccountPlan : ServiceObject, IAccountDetails
     {
         public bool BackupAvailable { get; set; }
         public bool EncryptionAvailable { get; set; }
@@ -37,8 +40,7 @@ namespace StandInService
         public bool? SharingExpirationDateAvailable { get; set; }
     }
 
-    [Serializable]
-    public class AccountProfile : IUserProfile, IPartnerProfile, ILogOnReturnInformation
+    public class AccountProfile : ServiceObject, IUserProfile, IPartnerProfile, ILogOnReturnInformation
     {
         public bool HasPartner { get { return Email != null; } }
         public string Email { get; set; }
@@ -47,8 +49,7 @@ namespace StandInService
     }
 
     /// <summary>The settings of this computer as the client gets them: a copy.</summary>
-    [Serializable]
-    public class RemoteUserSettings : IRemoteUserSettings
+    public class RemoteUserSettings : ServiceObject, IRemoteUserSettings
     {
         public string ComputerName { get; set; }
         public bool AllowRemoteLogout { get; set; }

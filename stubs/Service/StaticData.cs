@@ -5,8 +5,8 @@ using ServiceClientCommon;
 
 namespace StandInService
 {
-    [Serializable]
-    public class Urls : IURLs
+    /// <summary>Held by reference: the client's process does not load this assembly.</summary>
+    public class Urls : ServiceObject, IURLs
     {
         public string CreateAccountURL { get; set; }
         public string PasswordRecoveryURL { get; set; }

@@ -26,6 +26,8 @@ namespace iBardWpfClient.Views.Assemblers.Lifecycle {
                 ViewContainer
                     .AssemblyWindowAndVM<DownloadNewVersionDialog, DownloadNewVersionVM>();
                 ViewContainer
+                    .AssemblyWindowAndVM<OpenLogsLocalizationsDialog, OpenLogsLocalizationsVM>();
+                ViewContainer
                     .SimpleRegisterAndRunAssembler<TaskbarIconAssembler>();
                 ViewContainer
                     .AssemblyWindowAndVM<LoginWindow, LoginWindowVM>();

@@ -357,8 +357,12 @@ namespace IBardClient.Tests
                 vm.AllDataLoaded += (sender, args) => saved.Set();
                 vm.IsDailyNotificationByEmail = false;
                 Assert.True(saved.Wait(10000));
+                saved.Reset();
+                vm.NotifyPartner = true;
+                Assert.True(saved.Wait(10000));
                 Assert.False(session.Account.DailyNotifications.IsDailyNotificationByEmail);
-                Assert.False(vm.IsDailyNotificationByEmail);
+                Assert.True(session.Account.DailyNotifications.NotifyPartner);
+                Assert.True(!vm.IsDailyNotificationByEmail && vm.NotifyPartner);
             }
         }
 

@@ -6,14 +6,12 @@ using System.Linq;
 using System.Threading;
 using IBardClient.Tests.Helpers;
 using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;
-using IBardCoreStructure.RemoteCommunication.Exceptions;
-using IBardCoreStructure.RemoteCommunication.Exceptions.CryptoExceptions;
-using IBardHighLevel.UserActionsFacadeHelpers;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;
 using iBardWpfClient.Services.Providers;
 using iBardWpfClient.ViewModels.Dialogs;
+using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Lifecycle;
 using iBardWpfClient.ViewModels.Modals;
@@ -23,27 +21,28 @@ using Language;
 using ServiceClientCommon;
 using Utils;
 using Utils.Helpers;
+using Unity;
 using Xunit;
 
 namespace IBardClient.Tests
 {
-    /// <summary>
-    /// Settings, help and updates (jobs G1-G10, H1-H4). Unity can't build a WindowViewModel under
-    /// Mono (its WindowState property names a WPF type), so dialogs are made as MultipleVMs makes
-    /// them (new, then the Inject that Unity would call); a step that shows a message box needs
-    /// WPF and stops there.
-    /// </summary>
+    /// <summary>Settings, help and updates (jobs G1-G10, H1-H4).</summary>
     public class SettingsTests
     {
         private const string Demo = "demo@example.com";
 
-        /// <summary>A logged-in client with the services that InitService and AfterLoginService open.</summary>
-        private static AppSession Start()
+        /// <summary>
+        /// A logged-in client with the services and view models that InitService, InitVM,
+        /// AfterLoginService and AfterLoginAssembler register; the message boxes shown are kept.
+        /// </summary>
+        private static AppSession Start(List<MessageBoxVM> boxes = null)
         {
             var session = new AppSession();
             session.Open<LinksService>();
             session.Open<AutoUpdaterService>();
             session.Open<DummyReportingService>();
+            var deviceService = ModelContainer.RegisterService<IDeviceChangeNotificationService, DeviceChangeService>();
+            ModelContainer.RegisterInstance<IDeviceChangeReciverService>(deviceService);
             ModelContainer.RegisterService<LoginService>();
             ModelContainer.RegisterService<FeaturesService, FeaturesService>();
             session.Open<DailyBackupNotificationsService>();
@@ -51,6 +50,15 @@ namespace IBardClient.Tests
             session.Open<ReportingService>();
             session.Open<CurtainControllersFactory>();
             session.Open<UserService>();
+            VMContainer.RegisterViewModel<MessageBoxVM, MessageBoxVM>();
+            VMContainer.RegisterViewModel<AppVM, AppVM>();
+            VMContainer.RegisterViewModel<OpenLogsLocalizationsVM, OpenLogsLocalizationsVM>();
+            VMContainer.RegisterViewModel<GenerateCypherKeyVM, GenerateCypherKeyVM>();
+            VMContainer.RegisterViewModel<LoadCypherKeyVM, LoadCypherKeyVM>();
+            if (boxes != null)
+            {
+                VMContainer.Instance.Resolve<MultipleVMs<MessageBoxVM>>().VMCreated += (sender, args) => boxes.Add(args.ItemVm);
+            }
             return session;
         }
 
@@ -64,7 +72,7 @@ namespace IBardClient.Tests
             }
         }
 
-        private static T OpenAndLoad<T>() where T : iBardWpfClient.ViewModels.General.BaseViewModel, new()
+        private static T OpenAndLoad<T>() where T : BaseViewModel, new()
         {
             var vm = VMContainer.Resolve<T>();
             var loaded = new ManualResetEventSlim();
@@ -72,13 +80,6 @@ namespace IBardClient.Tests
             vm.Open();
             Assert.True(loaded.Wait(10000));
             return vm;
-        }
-
-        /// <summary>Runs a step that ends in a message box, which needs WPF: under Mono it stops there.</summary>
-        private static void UpToMessageBox(Action step)
-        {
-            Exception ex = Record.Exception(step);
-            Assert.True(ex == null || (ex is FileNotFoundException && ex.Message.Contains("PresentationFramework")), ex == null ? null : ex.ToString());
         }
 
         private static string KeyFile(byte[] key)
@@ -141,7 +142,8 @@ namespace IBardClient.Tests
         [Fact]
         public void PasswordIsChangedOnlyWithTheRightOldPassword()
         {
-            using (var session = Start())
+            var boxes = new List<MessageBoxVM>();
+            using (var session = Start(boxes))
             {
                 var vm = VMContainer.Resolve<GeneralSettingsVM>();
                 vm.OldPassword = "wrong";
@@ -149,15 +151,16 @@ namespace IBardClient.Tests
                 Assert.Equal("", vm["OldPassword"] + vm["NewPassword1"] + vm["NewPassword2"]);
                 Assert.True(vm.ChangePasswordCommand.CanExecuteProp);
 
-                UpToMessageBox(() => vm.ChangePasswordCommand.Execute(null));
+                vm.ChangePasswordCommand.Execute(null);
                 Assert.Equal("demo", session.Account.Password);
-                var refused = Assert.Throws<ChangePasswordException>(() => ModelContainer.Resolve<SettingsService>().ChangePassword("wrong", "secret123"));
-                Assert.Equal(Resource.PSF_CurrentPasswordIncorrect, refused.Message);
+                Assert.Equal(MessageType.Error, boxes.Single().MessageType);
+                Assert.Equal(Resource.PSF_CurrentPasswordIncorrect, boxes.Single().Content);
 
                 vm.OldPassword = "demo";
-                UpToMessageBox(() => vm.ChangePasswordCommand.Execute(null));
+                vm.ChangePasswordCommand.Execute(null);
                 Assert.Equal("secret123", session.Account.Password);
                 Assert.Equal("secret123", session.Administrator.Data.Profiles.Single(p => p.Login == Demo).Password);
+                Assert.Equal(Resource.PSF_PasswordChangedSuccessufully, boxes.Last().Content);
                 Assert.Equal("", vm.NewPassword1);
             }
         }
@@ -186,11 +189,10 @@ namespace IBardClient.Tests
             }
         }
 
-        private static ProxySettingsVM ProxySettings(AppSession session)
+        /// <summary>As the login window and the Settings workspace get it.</summary>
+        private static ProxySettingsVM ProxySettings()
         {
-            // TabViewModel's Inject(MainWindowVM) is left out: MainWindowVM needs WPF.
-            var vm = new ProxySettingsVM();
-            vm.Inject(session.Administrator, ModelContainer.Resolve<LoginService>());
+            var vm = VMContainer.Resolve<ProxySettingsVM>();
             vm.Open();
             return vm;
         }
@@ -200,7 +202,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var vm = ProxySettings(session);
+                var vm = ProxySettings();
                 Assert.False(vm.IsProxed);
                 vm.IsProxed = true;
                 vm.ProxyHost = "proxy.example.com";
@@ -214,7 +216,7 @@ namespace IBardClient.Tests
                 var saved = session.Administrator.ProxyProperties;
                 Assert.True(saved.IsProxed && saved.IsAuthenticationRequired);
                 Assert.Equal("proxy.example.com:3128 me pw", saved.ProxyHost + ":" + saved.ProxyPort + " " + saved.UserAuth + " " + saved.PasswordAuth);
-                var again = ProxySettings(session);
+                var again = ProxySettings();
                 Assert.True(again.IsProxed);
                 Assert.Equal("3128", again.ProxyPort);
             }
@@ -225,7 +227,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var vm = ProxySettings(session);
+                var vm = ProxySettings();
                 vm.IsProxed = true;
                 vm.ProxyPort = "proxy";
                 Assert.Equal(Resource.ProxyPortIsInvalid, vm["ProxyPort"]);
@@ -251,8 +253,7 @@ namespace IBardClient.Tests
                 var settings = ModelContainer.Resolve<SettingsService>();
                 int changes = 0;
                 settings.SettingsChanged += (sender, args) => changes++;
-                var vm = new GenerateCypherKeyVM();
-                vm.Inject(settings);
+                var vm = VMContainer.Resolve<GenerateCypherKeyVM>();
                 vm.OpenDialog();
                 // What the key generator control does once the mouse has moved enough.
                 vm.GeneratedKey.Write(Key, 0, Key.Length);
@@ -276,8 +277,7 @@ namespace IBardClient.Tests
             using (var session = Start())
             {
                 var settings = ModelContainer.Resolve<SettingsService>();
-                var generate = new GenerateCypherKeyVM();
-                generate.Inject(settings);
+                var generate = VMContainer.Resolve<GenerateCypherKeyVM>();
                 generate.OpenDialog();
                 generate.GeneratedKey.Write(Key, 0, Key.Length);
                 generate.IsKeyReady = true;
@@ -285,8 +285,7 @@ namespace IBardClient.Tests
                 Assert.False(generate.IsReadyToSave);
                 generate.SaveKeyCommand.Execute(null);
 
-                var load = new LoadCypherKeyVM();
-                load.Inject(settings);
+                var load = VMContainer.Resolve<LoadCypherKeyVM>();
                 load.OpenDialog();
                 Assert.False(load.IsReadyToLoad);
                 load.LoadKeyCommand.Execute(null);
@@ -299,11 +298,11 @@ namespace IBardClient.Tests
         [Fact]
         public void KeyIsLoadedFromItsFile()
         {
-            using (var session = Start())
+            var boxes = new List<MessageBoxVM>();
+            using (var session = Start(boxes))
             {
                 var settings = ModelContainer.Resolve<SettingsService>();
-                var vm = new LoadCypherKeyVM();
-                vm.Inject(settings);
+                var vm = VMContainer.Resolve<LoadCypherKeyVM>();
                 vm.OpenDialog();
                 string path = KeyFile(Key);
                 vm.KeyPath = path;
@@ -315,9 +314,13 @@ namespace IBardClient.Tests
                 Assert.False(settings.IsCryptoKeyRemembered);
                 Assert.False(vm.IsOpened);
 
-                // A file that holds no key is refused; LoadCypherKeyVM shows the message and stays open.
+                // A file that holds no key is refused with the service's message; the dialog stays open.
                 File.WriteAllText(path, "not a key");
-                Assert.Throws<CryptoFileException>(() => settings.LoadCryptoKey(path, true));
+                vm.OpenDialog();
+                vm.KeyPath = path;
+                vm.LoadKeyCommand.Execute(null);
+                Assert.Equal("Not a key file: " + path, boxes.Single().Content);
+                Assert.True(vm.IsOpened);
                 Assert.False(settings.IsCryptoKeyRemembered);
                 File.Delete(path);
             }
@@ -443,20 +446,22 @@ namespace IBardClient.Tests
         [Fact]
         public void ProblemReportIsSentWithTheLogs()
         {
-            using (var session = Start())
+            var boxes = new List<MessageBoxVM>();
+            using (var session = Start(boxes))
             {
-                // The Help tab's ReportingLogFilesVM sends through ReportingService (its thanks
-                // box needs WPF).
-                var reporting = ModelContainer.Resolve<ReportingService>();
-                var ended = new ManualResetEventSlim();
-                OperationWorkerEventArgs result = null;
-                reporting.SendLogFilesEnded += (sender, args) => { result = args; ended.Set(); };
-                reporting.SendLogFiles("Backups stop at night");
-                Assert.True(ended.Wait(10000));
-                Assert.False(result.ExceptionThrown);
+                var vm = VMContainer.Resolve<ReportingLogFilesVM>();
+                vm.Open();
+                vm.ReportMessage = "Backups stop at night";
+                Assert.True(vm.IsSendEnabled);
+                vm.SendReportCommand.Execute(null);
+                WaitFor(() => vm.ReportMessage == string.Empty);
+
+                Assert.False(vm.IsSending);
+                Assert.StartsWith(Resource.ThanksForReport1, boxes.Single().Content);
                 var report = session.Administrator.Reports.Last();
                 Assert.Equal("Backups stop at night", report.Message);
                 Assert.Contains("service/service.log", report.LogNames);
+                vm.Close();
             }
         }
 
@@ -465,7 +470,8 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var box = new MessageBoxVM();
+                // As MessageBoxHelper.ShowUnknownError shows it while nobody is logged in.
+                var box = VMContainer.Resolve<MessageBoxVM>();
                 box.Show(ModelContainer.Resolve<DummyReportingService>());
                 Assert.True(box.SendingLogsAvailable);
                 string message = box.Content;
@@ -484,8 +490,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var vm = new OpenLogsLocalizationsVM();
-                vm.Inject(ModelContainer.Resolve<LinksService>());
+                var vm = VMContainer.Resolve<OpenLogsLocalizationsVM>();
                 vm.PrepareLogs(ModelContainer.Resolve<ReportingService>());
                 string pack = Path.Combine(session.Administrator.SharedDataDirectory, vm.LogPackName);
                 using (ZipArchive zip = ZipFile.OpenRead(pack))
@@ -508,20 +513,17 @@ namespace IBardClient.Tests
             using (var session = Start())
             {
                 var updater = ModelContainer.Resolve<AutoUpdaterService>();
-                var download = new DownloadNewVersionVM();
-                download.Inject(VMContainer.Resolve<NewVersionPanelVM>());
+                var download = VMContainer.Resolve<DownloadNewVersionVM>();
                 download.Open();
                 var panel = download.NewVersionPanelVM;
                 WaitFor(() => panel.DownloaderState == DownloaderState.NoNewerVersionAvailable);
                 Assert.False(panel.IsNewerVersionAvailable);
 
                 // The prompt at the main window's opening shows only a downloaded version.
-                var prompt = new NewVersionVM();
-                prompt.Inject(updater);
+                var prompt = VMContainer.Resolve<NewVersionVM>();
                 prompt.OpenDialog();
                 Assert.False(prompt.IsOpened);
 
-                VMContainer.RegisterViewModel<AppVM, AppVM>();
                 bool restartRequested = false, exited = false;
                 updater.RestartRequest += (sender, args) => restartRequested = true;
                 VMContainer.Resolve<AppVM>().Closed += (sender, args) => exited = true;

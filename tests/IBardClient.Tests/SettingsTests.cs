@@ -420,6 +420,8 @@ namespace IBardClient.Tests
                 vm.DefaultBackupFolder = "/demo@example.com/Documents";
                 vm.IsVSSEnabled = false;
                 vm.ForceVSSDefault = true;
+                vm.SmbUser = "office";
+                vm.SmbPassword = "secret";
                 vm.SaveCommand.Execute(null);
 
                 Assert.Equal(LockedFilesAction.Skip, session.Account.Settings.ActionWhenFileLocked);
@@ -427,6 +429,7 @@ namespace IBardClient.Tests
                 again.Open();
                 Assert.Equal("/demo@example.com/Documents", again.DefaultBackupFolder);
                 Assert.True(!again.IsVSSEnabled && again.ForceVSSDefault);
+                Assert.Equal("office secret", again.SmbUser + " " + again.SmbPassword);
             }
         }
 

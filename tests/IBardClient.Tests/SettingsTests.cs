@@ -479,9 +479,10 @@ namespace IBardClient.Tests
                 Assert.True(box.SendingLogsAvailable);
                 string message = box.Content;
                 box.SendLogsCommand.Execute(null);
-                WaitFor(() => box.LogsSended);
+                WaitFor(() => !box.IsSending);
 
-                Assert.False(box.SendingLogsAvailable || box.IsSending);
+                Assert.True(box.LogsSended);
+                Assert.False(box.SendingLogsAvailable);
                 var report = session.Administrator.Reports.Last();
                 Assert.Equal(message, report.Message);
                 Assert.Contains("service-0-general.log", report.LogNames);

@@ -79,7 +79,7 @@ namespace StandInService
             {
                 root.ScheduleID = scheduleId;
             }
-            var database = task as DatabaseTask;
+            var database = task is IDatabaseBackupTask ? Account.FindDatabaseTask((IDatabaseBackupTask)task) : null;
             if (database != null)
             {
                 database.ScheduleId = scheduleId ?? 0;

@@ -151,6 +151,22 @@ namespace StandInService
     {
         /// <summary>How many full backups the server keeps.</summary>
         public uint MaxBackups { get; set; }
+
+        /// <summary>
+        /// The task as the client receives it: the maker's stored task, a copy; the client hands
+        /// its changes back through the backup configuration.
+        /// </summary>
+        public IDatabaseBackupTask ToStoredTask()
+        {
+            return new IBard.SQLServerDatabaseBackup.BackupConfiguration.DatabaseBackupTask(Server, DatabaseName, TargetRemotePath)
+            {
+                Compression = Compression,
+                Encrypted = Encrypted,
+                ScheduleId = ScheduleId,
+                MaxIncrementalBackupsAmount = MaxIncrementalBackupsAmount,
+                BackupInfoIdOnServer = BackupInfoIdOnServer
+            };
+        }
     }
 
     public partial class ServiceData
@@ -702,12 +718,12 @@ namespace StandInService
 
         public ICollection<IDatabaseBackupTask> GetAllTasks()
         {
-            lock (Account.DatabaseTasks) return Account.DatabaseTasks.Cast<IDatabaseBackupTask>().ToList();
+            lock (Account.DatabaseTasks) return Account.DatabaseTasks.Select(task => task.ToStoredTask()).ToList();
         }
 
         public ICollection<IDatabaseBackupTask> GetAllTasksFromServer(string server)
         {
-            lock (Account.DatabaseTasks) return Account.DatabaseTasks.Where(task => string.Equals(task.Server, server, StringComparison.OrdinalIgnoreCase)).Cast<IDatabaseBackupTask>().ToList();
+            lock (Account.DatabaseTasks) return Account.DatabaseTasks.Where(task => string.Equals(task.Server, server, StringComparison.OrdinalIgnoreCase)).Select(task => task.ToStoredTask()).ToList();
         }
 
         public ICollection<IDatabaseServerTask> GetAllServerTasks()

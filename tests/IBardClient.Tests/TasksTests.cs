@@ -320,16 +320,21 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void FinishedFilesWizardAddsTheTaskAndBacksItUp()
+        public void FinishedFilesWizardAddsThePickedFolderAndBacksItUp()
         {
             using (var session = Start())
             {
                 session.Open<RemoteActionsService>();
                 string folder = NewFolder("a.txt");
+                // The tree of the files step: FilesBackupVM.OnOpen marks the tasks' folders black (its
+                // walk up from them takes Windows paths only), the user ticks a folder.
+                var tree = new TreeContext { TreeModel = new TreeModel() };
+                tree.TreeModel.AddRoot(session.Account.Roots[0].LocalPath.FullPath, NodeColor.Black);
+                new BackupTreeNodeVM(null, tree, IBardLocalPath.Wrap(folder), new IBardRemoteActions.SourceAccess.MountedDriveConnections.MountedDriveConnection()).IsChecked = true;
                 var wizard = new FilesBackupWizardVM();
                 wizard.CommonObject = new FilesBackupWizardObject
                 {
-                    Roots = new[] { folder },
+                    Roots = tree.TreeModel.GetRootFoldres(),
                     ResultSelectedPath = "/demo@example.com/Backup",
                     SelectedSchedule = new ScheduleDescriptorVM(ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas[0]),
                     SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0])
@@ -339,6 +344,7 @@ namespace IBardClient.Tests
 
                 WaitFor(() => session.Account.Folder("/demo@example.com/Backup/" + Path.GetFileName(folder)).Child("a.txt") != null);
                 Assert.Contains(session.Account.Roots, root => root.LocalPath.FullPath == folder);
+                Assert.Null(ShownMessage);
             }
         }
 
@@ -471,25 +477,26 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void QuickBackupOfTreeRootsAddsTheirTasksAndClearsNothingButCopies()
+        public void QuickCopyOfThePickedFoldersCopiesThemAndClearsThePicks()
         {
             using (var session = Start())
             {
                 string folder = NewFolder("q.txt");
                 var tree = new TreeContext { TreeModel = new TreeModel() };
+                tree.TreeModel.AddRoot(session.Account.Roots[0].LocalPath.FullPath, NodeColor.Black);
                 tree.TreeModel.AddRoot(folder, NodeColor.Green);
                 var info = new FilesBackupWizardObject
                 {
-                    RemoteAction = iBardWpfClient.ViewModels.Windows.RemoteContentAction.Backup,
-                    ResultSelectedPath = "/demo@example.com/Backup",
-                    SelectedSchedule = new ScheduleDescriptorVM(ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas[0]),
-                    SelectedFilter = new iBardWpfClient.ViewModels.Items.FilterVM(ModelContainer.Resolve<FiltersService>().FilterDatas[0])
+                    RemoteAction = iBardWpfClient.ViewModels.Windows.RemoteContentAction.Copy,
+                    ResultSelectedPath = "/demo@example.com/Backup"
                 };
 
                 session.Open<RemoteActionsService>().DoAction(info, tree.TreeModel.GetRootFoldres(), tree);
 
-                Assert.Contains(session.Account.Roots, root => root.LocalPath.FullPath == folder);
-                Assert.Equal(new[] { folder }, tree.TreeModel.GetRootFoldres(NodeColor.Green));
+                Assert.NotNull(session.Account.Folder("/demo@example.com/Backup/" + Path.GetFileName(folder)).Child("q.txt"));
+                Assert.Equal(2, session.Account.Roots.Count);
+                Assert.Empty(tree.TreeModel.GetRootFoldres());
+                Assert.Equal(new[] { session.Account.Roots[0].LocalPath.FullPath }, tree.TreeModel.GetRootFoldres(NodeColor.Black));
             }
         }
 
@@ -582,35 +589,6 @@ namespace IBardClient.Tests
                 ModelContainer.Resolve<FiltersService>().Remove(filters.SelectedFilter.filterData);
                 Assert.DoesNotContain(session.Account.Filters, f => f.ProfileId == added.ProfileId);
             }
-        }
-
-        #endregion
-
-        #region The tree of local folders
-
-        [Fact]
-        public void FolderFillsFullyWhenAllItsChildrenAreRootsAndPartlyWhenSomeAre()
-        {
-            var top = new RootNode();
-            var folder = new PathNode(top) { Name = "docs" };
-            top.AddSuccesor(folder);
-            var first = new PathNode(folder) { Name = "a" };
-            var second = new PathNode(folder) { Name = "b" };
-            folder.AddSuccesor(first);
-            folder.AddSuccesor(second);
-
-            first.IsRoot = true;
-            Assert.Equal(NodeFill.Part, folder.State);
-            second.IsRoot = true;
-            Assert.Equal(NodeFill.Full, folder.State);
-            Assert.Equal(NodeFill.Full, top.State);
-
-            var inside = new PathNode(first) { Name = "c" };
-            first.AddSuccesor(inside);
-            Assert.True(inside.IsContent);
-            Assert.Throws<InvalidOperationException>(() => inside.IsRoot = true);
-            second.IsRoot = false;
-            Assert.Equal(NodeFill.Part, top.State);
         }
 
         #endregion

@@ -67,13 +67,14 @@ namespace iBardWpfClient.Models.Tree
         }
 
         /// <summary>
-        /// The full paths of all roots; a drive is given with its separator ("C:\").
+        /// The full paths of the roots that the user picked (green); a drive is given with its
+        /// separator ("C:\").
         /// </summary>
         public string[] GetRootFoldres()
         {
             lock (_rootNode)
             {
-                return GetRootNodes(null).Select(ToFolderPath).ToArray();
+                return GetRootNodes(NodeColor.Green).Select(ToFolderPath).ToArray();
             }
         }
 

@@ -316,6 +316,9 @@ namespace IBardClient.Tests
 
                 databases.PrevCommand.Execute(null);
                 Assert.True(wizard.IsZeroStepVisible);
+                wizard.AddDatabaseBackupCommand.Execute(null);
+                Assert.False(wizard.IsZeroStepVisible);
+                Assert.Same(databases, wizard.CurrentModel);
             }
         }
 

@@ -126,10 +126,13 @@ namespace iBardWpfClient.ViewModels.Wizards
                         _curtainController.PerformPotientallyUnavailableAction(IsDbBackupEnabled, ()=> 
                         {
                             UnavailableActionPerformed = false;
-                            // A second click for the same kind of wizard already shown does
-                            // nothing.
+                            // A second click for the same kind of wizard already shown only
+                            // hides the zero step.
                             if (CurrentModel is DBBackupControlWizardVM)
+                            {
+                                IsZeroStepVisible = false;
                                 return;
+                            }
                             var wizardAction = VMContainer.Resolve<DBBackupWizardActionVM>();
                             // A null result means validation refused to start; the zero step stays
                             // visible.
@@ -155,8 +158,8 @@ namespace iBardWpfClient.ViewModels.Wizards
                     {
                         _curtainController.PerformPotientallyUnavailableAction(IsNetworkBackupEnabled, () =>
                         {
-                            // Unlike the database command, the zero step is hidden even when the
-                            // same wizard is already current.
+                            // The zero step is hidden even when the same wizard is already
+                            // current.
                             IsZeroStepVisible = false;
                             UnavailableActionPerformed = false;
                             if (CurrentModel is NetworkBackupControlWizardVM)

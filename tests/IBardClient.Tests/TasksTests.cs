@@ -249,7 +249,6 @@ namespace IBardClient.Tests
             {
                 TaskSQLServerVM server = ServerRow(session, Rows());
                 var dialog = new ConfigureSQLServerVM();
-                dialog.Inject(ModelContainer.Resolve<SchedulesService>());
                 Dialog(dialog, vm =>
                 {
                     vm.UseSqlServerAuthentication = true;
@@ -265,6 +264,7 @@ namespace IBardClient.Tests
                 Assert.Equal(AuthenticationType.SqlServer, stored.AuthenticationType);
                 Assert.Equal("sa secret", credentials.User + " " + credentials.Password);
                 Assert.True(dialog.DialogResult);
+                Assert.Contains(server.CurrentUpdateSchedule, dialog.Schedules);
             }
         }
 

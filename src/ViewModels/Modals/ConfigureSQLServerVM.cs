@@ -3,10 +3,8 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.CommandWpf;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
-using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Items.Tasks;
-using Unity;
 
 namespace iBardWpfClient.ViewModels.Modals
 {
@@ -16,16 +14,9 @@ namespace iBardWpfClient.ViewModels.Modals
     /// </summary>
     internal class ConfigureSQLServerVM : WindowViewModel
     {
-        private SchedulesService _schedulesService;
         private TaskSQLServerVM _sqlServerVM;
         private ICommand _okCommand;
         private ICommand _cancelCommand;
-
-        [InjectionMethod]
-        public void Inject(SchedulesService schedulesService)
-        {
-            _schedulesService = schedulesService;
-        }
 
         public TaskSQLServerVM SQLServerVM
         {
@@ -37,10 +28,10 @@ namespace iBardWpfClient.ViewModels.Modals
             }
         }
 
-        public IList<IScheduleDescriptor> Schedules
-        {
-            get { return _schedulesService.SQLServersScheduleDatas; }
-        }
+        /// <summary>
+        /// The schedules that the task's row picks from, with the inherited one (id 0).
+        /// </summary>
+        public IList<IScheduleDescriptor> Schedules { get; set; }
 
         /// <summary>
         /// SQL Server logon with login and password; otherwise Windows logon.

@@ -205,6 +205,7 @@ namespace iBardWpfClient.ViewModels.Items.Tasks {
 		private void EditTask() {
 			var configureVM = VMContainer.Resolve<ConfigureSQLServerVM>();
 			configureVM.SQLServerVM = this;
+			configureVM.Schedules = _dbSchedules;
 			configureVM.Open();
 		}
 

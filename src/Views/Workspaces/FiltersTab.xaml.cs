@@ -32,5 +32,10 @@ namespace iBardWpfClient.Views.Workspaces
                 this._listScrollViewerAnimator.Down(this.ListScrollViewer.VerticalOffset - e.Delta / 2.0, true);
             }
         }
+
+        private void FilterRow_OnGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            ((ListViewItem)sender).IsSelected = true;
+        }
     }
 }

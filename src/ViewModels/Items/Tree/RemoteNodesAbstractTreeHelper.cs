@@ -7,6 +7,7 @@ using IBardCoreStructure.HighLevelLogic;
 using iBardWpfClient.Infrastructure;
 using ServiceClientCommon;
 using Themes.ViewModels.Tree;
+using WpfUtil.Helpers;
 
 namespace iBardWpfClient.ViewModels.Items.Tree
 {
@@ -141,10 +142,13 @@ namespace iBardWpfClient.ViewModels.Items.Tree
             }
         }
 
+        /// <summary>
+        /// On the GUI thread, whichever thread set the node: the handlers update bound views.
+        /// </summary>
         private void Raise(EventHandler handler)
         {
             if (handler != null)
-                handler(this, EventArgs.Empty);
+                GUICommons.Invoke(() => handler(this, EventArgs.Empty));
         }
     }
 }

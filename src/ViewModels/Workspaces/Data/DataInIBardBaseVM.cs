@@ -654,10 +654,6 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
             set
             {
                 NodesHelper.CurrentlyOpendNode = value;
-                // The change handler runs through GUICommons.Invoke because it raises bound
-                // property notifications.
-                GUICommons.Invoke(OpenedFolderOnChanged);
-
             }
         }
 
@@ -768,6 +764,8 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
         /// </summary>
         void NodesHelperCurrentlyOpendNodeChanged(object sender, EventArgs e)
         {
+            // Raised on the GUI thread for every folder opened: by OpenedFolder and by the breadcrumb.
+            OpenedFolderOnChanged();
             PerformBackgroundBusyOperation(()=>
             {
                 Items = new MultiSelectCollectionView<RemoteNodeInfo>(GetCurrentNodeContent());

@@ -67,7 +67,10 @@ namespace Utils.Threading
         }
     }
 
-    /// <summary>A fixed number of background threads that run queued work items in order.</summary>
+    /// <summary>
+    /// A fixed number of background threads that run queued work items in order. The threads are
+    /// STA: a work item may show a dialog (the remote files' Upload shows a file dialog).
+    /// </summary>
     public class SimpleThreadPool : IDisposable
     {
         private readonly Queue<Action> _queue = new Queue<Action>();
@@ -77,7 +80,9 @@ namespace Utils.Threading
         {
             for (int i = 0; i < threadCount; i++)
             {
-                new Thread(Work) { Name = "SimpleThreadPool " + i, IsBackground = true }.Start();
+                var thread = new Thread(Work) { Name = "SimpleThreadPool " + i, IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
             }
         }
 

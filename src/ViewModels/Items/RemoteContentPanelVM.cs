@@ -22,6 +22,7 @@ using iBardWpfClient.ViewModels.Items.Tree;
 using iBardWpfClient.ViewModels.Windows;
 using Ookii.Dialogs.Wpf;
 using WpfUtil.LongBindingCache;
+using WpfUtil.Helpers;
 
 namespace iBardWpfClient.ViewModels.Items
 {
@@ -441,9 +442,10 @@ namespace iBardWpfClient.ViewModels.Items
                                                               WpfGuiProvider.CurrentContext);
 
                 // The node is added only when it is not already listed, so a refresh that has
-                // already picked up the folder does not produce a duplicate.
+                // already picked up the folder does not produce a duplicate. The tree is bound to
+                // the collection, so it is changed on the GUI thread.
                 if (!selectedRemoteNode.SubNodes.Contains(newNode))
-                    selectedRemoteNode.SubNodes.Add(newNode);
+                    GUICommons.Invoke(() => selectedRemoteNode.SubNodes.Add(newNode));
 
                 // The input is cleared and hidden only on success; after an error the name stays
                 // for the user to correct.

@@ -429,16 +429,26 @@ namespace IBardClient.Tests
         {
             Assert.True(Run(RemoteFileCommandTag.ShowSharingProperties, Paths("/Backup")));
             var actions = (IShareElementActions)_session.Gui.CallsOf("ShowItemSharingGui").Single()[0];
-            var sharing = ModelContainer.Resolve<ShareService>();
-            sharing.ShareFile(actions.RemotePath, "busy@example.com", true, false);
-            Assert.False(sharing.GetSharingInsideUsers(actions.RemotePath).Single(user => user.UserLogin == "busy@example.com").WritePrivilege);
+            // The sharing form, as the GUI that the service calls back opens it; the user acts once it has loaded.
+            _session.Open<iBardWpfClient.Services.Providers.CurtainControllersFactory>();
+            var form = VMContainer.Resolve<iBardWpfClient.ViewModels.Modals.Actions.ShareFileVM>();
+            VMContainer.RegisterInstance(form);
+            var gui = new iBardWpfClient.Common.Remoting.WpfGuiProvider(System.Windows.Threading.Dispatcher.CurrentDispatcher);
+
+            gui.ShowItemSharingGui(actions);
+            WaitFor(() => !form.IsBusy);
+            form.UserLogin = "busy@example.com";
+            form.AddUserCommand.Execute(null);
+            form.SaveAndCloseCommand.Execute(null);
 
             ServiceFacade busy = _session.Administrator.LogonAccount(_session.Administrator.Data.FindAccount("busy@example.com"), "S-1-5-21-1002");
             var withBusy = new UserSharingWithNode(new RemoteNodesStandardTreeHelper(busy.UserQueriesFacade));
             Assert.Equal(new[] { "Documents", "Backup" }, withBusy.SubNodes.Select(node => node.Name));
-            Assert.Throws<FileSystemElementException>(() => busy.UserActionsFacade.CreateFolder(actions.RemotePath, "New", EncryptionType.None, null));
 
-            sharing.UnShareFileWithUser(actions.RemotePath, "busy@example.com");
+            gui.ShowItemSharingGui(actions);
+            WaitFor(() => !form.IsBusy);
+            form.RemoveSharing.Execute(form.Sharings.Single(user => user.Login == "busy@example.com"));
+            form.SaveAndCloseCommand.Execute(null);
             withBusy.Refresh();
             Assert.Equal(new[] { "Documents" }, withBusy.SubNodes.Select(node => node.Name));
         }

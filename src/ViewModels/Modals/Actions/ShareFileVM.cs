@@ -612,9 +612,9 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
                 }
             }
 
-            // Entries still listed with None or Change are sent again with their current write
+            // Entries still listed with None, Add or Change are sent with their current write
             // flag.
-            foreach (var shareUserEntryVM in Sharings.Where(a => a.ShareAction == ShareAction.None || a.ShareAction == ShareAction.Change))
+            foreach (var shareUserEntryVM in Sharings.Where(a => a.ShareAction == ShareAction.None || a.ShareAction == ShareAction.Add || a.ShareAction == ShareAction.Change))
             {
                 try
                 {

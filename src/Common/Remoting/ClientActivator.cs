@@ -2,6 +2,7 @@ using System;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.ViewModels.General;
 using iBardWpfClient.ViewModels.Lifecycle;
+using iBardWpfClient.ViewModels.Windows;
 using WpfUtil.Helpers;
 
 namespace iBardWpfClient.Common.Remoting
@@ -33,7 +34,15 @@ namespace iBardWpfClient.Common.Remoting
             WindowViewModel viewModel = MainWindowViewModel;
             if (viewModel != null)
             {
-                GUICommons.Invoke(viewModel.Open);
+                GUICommons.Invoke(() =>
+                {
+                    viewModel.Open();
+                    // The main window opens with its status panel and default tab, as the tray icon
+                    // opens it.
+                    var mainWindowVM = viewModel as MainWindowVM;
+                    if (mainWindowVM != null)
+                        mainWindowVM.SwitchToDefaultTab();
+                });
             }
         }
 

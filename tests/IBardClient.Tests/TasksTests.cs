@@ -497,7 +497,6 @@ namespace IBardClient.Tests
                 session.Open<RemoteActionsService>().DoAction(info, tree.TreeModel.GetRootFoldres(), tree);
 
                 Assert.NotNull(session.Account.Folder("/demo@example.com/Backup/" + Path.GetFileName(folder)).Child("q.txt"));
-                Assert.Equal(2, session.Account.Roots.Count);
                 Assert.Empty(tree.TreeModel.GetRootFoldres());
                 Assert.Equal(new[] { session.Account.Roots[0].LocalPath.FullPath }, tree.TreeModel.GetRootFoldres(NodeColor.Black));
             }

@@ -16,7 +16,7 @@ using Utils;
 namespace StandInService
 {
     /// <summary>
-    /// The account's plan as the seed data says it; what the data does not name is not offered.
+    /// The account's plan (its purchase): unpaid, nothing is offered; only a test's own call sets a feature.
     /// The data objects that the client gets are held by reference: the client's process does not
     /// load this assembly, so it could not read a copy of them.
     /// </summary>
@@ -64,7 +64,7 @@ namespace StandInService
 
     public partial class Account
     {
-        private AccountPlan _plan = new AccountPlan();
+        private readonly AccountPlan _plan = new AccountPlan();
         private AccountProfile _profile = new AccountProfile();
 
         public AccountPlan Plan { get { return _plan; } }
@@ -79,29 +79,9 @@ namespace StandInService
         public byte[] Key { get; set; }
         public string KeyPath { get; set; }
 
-        /// <summary>Reads the plan, settings, partner and notifications of the account's seed element.</summary>
+        /// <summary>Reads the settings, partner and notifications of the account's seed element.</summary>
         public static void LoadSettings(Account account, XElement element)
         {
-            XElement plan = element.Element("plan") ?? new XElement("plan");
-            account._plan = new AccountPlan
-            {
-                BackupAvailable = (bool?)plan.Attribute("backup") ?? false,
-                EncryptionAvailable = (bool?)plan.Attribute("encryption") ?? false,
-                NetworkLocationAvailable = (bool?)plan.Attribute("networkLocation") ?? false,
-                Compression = (bool?)plan.Attribute("compression") ?? false,
-                MaxScheduleAmount = (int?)plan.Attribute("maxSchedules") ?? 0,
-                VersionLimit = (int?)plan.Attribute("versionLimit") ?? 0,
-                CanNotifyByEmail = (bool?)plan.Attribute("notifyByEmail") ?? false,
-                CanNotifyBySms = (bool?)plan.Attribute("notifyBySms") ?? false,
-                CanNotifyDailyByEmail = (bool?)plan.Attribute("dailyByEmail") ?? false,
-                CanNotifyDailyBySms = (bool?)plan.Attribute("dailyBySms") ?? false,
-                CanNotifyPartner = (bool?)plan.Attribute("notifyPartner") ?? false,
-                CompanyLogoAvailable = (bool?)plan.Attribute("companyLogo"),
-                DbBackupTasksLeft = (long?)plan.Attribute("dbBackupTasks"),
-                SharingLinksLeft = (long?)plan.Attribute("sharingLinks"),
-                SharingPasswordAvailable = (bool?)plan.Attribute("sharingPassword"),
-                SharingExpirationDateAvailable = (bool?)plan.Attribute("sharingExpiration")
-            };
             XElement partner = element.Element("partner");
             account._profile = new AccountProfile
             {

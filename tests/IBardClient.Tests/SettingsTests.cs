@@ -351,6 +351,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
+                session.Account.Plan.CanNotifyDailyByEmail = session.Account.Plan.CanNotifyPartner = true;
                 var vm = OpenAndLoad<NotificationsSettingsVM>();
                 Assert.True(vm.IsDailyNotificationByEmail);
                 Assert.True(vm.HasPartner);

@@ -518,6 +518,9 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
+                // The plan's limit is read as the session's services are built at login.
+                session.Account.Plan.MaxScheduleAmount = 5;
+                ModelContainer.Resolve<SchedulesService>().Inject(session.Facade);
                 var schedules = (SchedulesTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(SchedulesTabVM));
                 schedules.Open();
                 Dialog(new ScheduleEditVM(), vm =>

@@ -292,9 +292,10 @@ namespace StandInService
             }
         }
 
+        /// <summary>One profile of the Windows user logs the GUI on: setting it clears the others, clearing it clears only that one.</summary>
         public void SetAutoLoginGUI(string login, string sid, bool autoLogin)
         {
-            foreach (SavedProfile profile in Profiles(p => p.Sid == sid))
+            foreach (SavedProfile profile in Profiles(p => p.Sid == sid && (autoLogin || Matches(p, login))))
             {
                 profile.AutoLoginGui = autoLogin && Matches(profile, login);
             }

@@ -84,7 +84,7 @@ namespace StandInService
             {
                 database.ScheduleId = scheduleId ?? 0;
             }
-            var server = task as DatabaseServerTask;
+            var server = task is IDatabaseServerTask ? Account.FindServerTask(((IDatabaseServerTask)task).Server) : null;
             if (server != null)
             {
                 server.ScheduleId = scheduleId ?? 0;

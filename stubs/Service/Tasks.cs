@@ -169,6 +169,22 @@ namespace StandInService
         }
     }
 
+    public partial class DatabaseServerTask
+    {
+        /// <summary>
+        /// The server's settings as the client receives them: the maker's stored task, a copy; the
+        /// client hands its changes back through the backup configuration.
+        /// </summary>
+        public IDatabaseServerTask ToStoredTask()
+        {
+            var copy = IBard.SQLServerDatabaseBackup.BackupConfiguration.ServerBackupTask.CreateNewBackupTask(Server, AuthenticationType, Login, Password,
+                TargetRemotePath, ScheduleId, AutoAddDBs, Compression, Encrypted != 0, MaxBackupsOnServer, CredentialsId, UpdateFilterId);
+            copy.UpdateScheduleId = UpdateScheduleId;
+            copy.MaxIncrementalBackupsAmount = MaxIncrementalBackupsAmount;
+            return copy;
+        }
+    }
+
     public partial class ServiceData
     {
         /// <summary>
@@ -728,12 +744,13 @@ namespace StandInService
 
         public ICollection<IDatabaseServerTask> GetAllServerTasks()
         {
-            lock (Account.ServerTasks) return Account.ServerTasks.Cast<IDatabaseServerTask>().ToList();
+            lock (Account.ServerTasks) return Account.ServerTasks.Select(task => task.ToStoredTask()).ToList();
         }
 
         public IDatabaseServerTask GetServerTask(string server)
         {
-            return Account.FindServerTask(server);
+            DatabaseServerTask task = Account.FindServerTask(server);
+            return task == null ? null : task.ToStoredTask();
         }
 
         public void AddServerBackup(IDatabaseServerTask serverTask)
@@ -749,11 +766,7 @@ namespace StandInService
 
         public void UpdateServerBackupTask(IDatabaseServerTask serverTask)
         {
-            DatabaseServerTask stored = Account.FindServerTask(serverTask.Server);
-            if (stored != serverTask)
-            {
-                Copy(serverTask, stored);
-            }
+            Copy(serverTask, Account.FindServerTask(serverTask.Server));
             Owner.Administrator.Report("database server task saved: " + serverTask.Server);
         }
 

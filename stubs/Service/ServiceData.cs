@@ -156,7 +156,7 @@ namespace StandInService
                     });
                 }
             }
-            LoadTasks(account, element);
+            LoadTasks(account, element, folder);
             return account;
         }
 

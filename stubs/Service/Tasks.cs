@@ -190,9 +190,10 @@ namespace StandInService
         /// <summary>
         /// The tasks' part of an account's seed data: the default and database schedules, SQL
         /// Servers with their databases, network location tasks with their credentials; every task
-        /// is known to the server under its own id.
+        /// is known to the server under its own id. The network locations are this machine's file
+        /// system: a task's source folder (from the data file's folder) is made where it is missing.
         /// </summary>
-        private static void LoadTasks(Account account, XElement element)
+        private static void LoadTasks(Account account, XElement element, string folder)
         {
             foreach (XElement schedule in element.Elements("schedule"))
             {
@@ -211,10 +212,12 @@ namespace StandInService
             {
                 long id = (long)task.Attribute("id");
                 Account.UseId(id);
+                string source = Path.Combine(folder, (string)task.Attribute("source"));
+                Directory.CreateDirectory(source);
                 account.Roots.Add(new SyncRoot
                 {
                     Id = id,
-                    LocalPath = IBardLocalPath.Wrap((string)task.Attribute("source")),
+                    LocalPath = IBardLocalPath.Wrap(source),
                     TargetRemotePath = IBardVisualRemotePath.Wrap((string)task.Attribute("remote")),
                     ScheduleID = (long?)task.Attribute("schedule"),
                     FilterID = (long?)task.Attribute("filter") ?? 0,

@@ -139,7 +139,7 @@ namespace IBardClient.Tests
             {
                 List<TaskNotificationsVM> rows = Rows();
 
-                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskSmbVM share", "TaskDbVM Sales" }, rows.Select(row => row.GetType().Name + " " + row.Name));
+                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskFileVM share", "TaskDbVM Sales" }, rows.Select(row => row.GetType().Name + " " + row.Name));
                 Assert.All(rows, row => Assert.Equal(DateTime.MinValue, row.MostRecentRunTime));
                 Assert.All(rows, row => Assert.True(row.NextRunTime > DateTime.Now));
             }
@@ -192,7 +192,7 @@ namespace IBardClient.Tests
 
                 tasks.RemoveTasks(new List<TaskBaseVM> { rows[0], rows[2] });
 
-                Assert.Equal(new[] { @"\\fileserver\share" }, session.Account.Roots.Select(root => root.LocalPath.FullPath));
+                Assert.Equal(new[] { "share" }, session.Account.Roots.Select(root => root.LocalPath.GetFileName()));
                 Assert.Empty(session.Account.DatabaseTasks);
                 Assert.Equal(new[] { 1, 0 }, counts);
             }
@@ -229,7 +229,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                var share = (TaskSmbVM)Rows()[1];
+                var share = (TaskFileVM)Rows()[1];
                 SyncRoot root = session.Account.Roots[1];
 
                 session.Facade.TaskManagementFacade.UpdateTaskCredentials(root, new OrdinaryCredentials("backup", "new"));

@@ -9,8 +9,6 @@ namespace IBard.SQLServerDatabaseBackup.Exceptions
     {
         public ServerConectionFailedException(string message) : base(message) { }
 
-        public ServerConectionFailedException(string message, Exception inner) : base(message, inner) { }
-
         protected ServerConectionFailedException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
@@ -19,7 +17,5 @@ namespace IBard.SQLServerDatabaseBackup.Exceptions
     public class SMOLibraryNotInstalledException : Exception
     {
         public SMOLibraryNotInstalledException(string message) : base(message) { }
-
-        protected SMOLibraryNotInstalledException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }

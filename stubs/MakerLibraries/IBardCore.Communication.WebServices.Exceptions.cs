@@ -7,18 +7,11 @@ namespace IBardCore.Communication.WebServices.Exceptions
     [Serializable]
     public class EJBException : Exception
     {
-        public EJBException(string message) : base(message) { }
-
-        public EJBException(string message, Exception inner) : base(message, inner) { }
-
-        protected EJBException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
     public class WebServiceLogOnFailedException : Exception
     {
-        public WebServiceLogOnFailedException(string message) : base(message) { }
-
         public WebServiceLogOnFailedException(string message, Exception inner) : base(message, inner) { }
 
         protected WebServiceLogOnFailedException(SerializationInfo info, StreamingContext context) : base(info, context) { }

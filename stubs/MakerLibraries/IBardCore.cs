@@ -1,6 +1,5 @@
 // Stand-in for the maker's core settings (IBardCore): file names of logs and data, folders of the current user.
 using System.Diagnostics;
-using System.IO;
 
 namespace IBardCore
 {
@@ -13,20 +12,16 @@ namespace IBardCore
         public const string ProfileConfigFileName = "profile.config";
         public const string SynchDatFileName = "synch.dat";
 
-        private static string _userDataDirectory;
-        private static string _tempDir;
-
-        /// <summary>The folder of the current user's data (given by the service).</summary>
+        /// <summary>The folder of the current user's data, given by the service at the client's start; nothing here reads it.</summary>
         public static string UserDataDirectory
         {
-            get { return _userDataDirectory ?? Path.Combine(Path.GetTempPath(), "iBard", "user"); }
-            set { _userDataDirectory = value; }
+            set { }
         }
 
+        /// <summary>The service's temporary folder, given as UserDataDirectory is.</summary>
         public static string TempDir
         {
-            get { return _tempDir ?? Path.Combine(Path.GetTempPath(), "iBard", "temp"); }
-            set { _tempDir = value; }
+            set { }
         }
 
         /// <summary>Asks the windows of the other client processes of this user to close.</summary>

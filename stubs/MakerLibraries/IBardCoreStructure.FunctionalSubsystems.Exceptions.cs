@@ -10,8 +10,6 @@ namespace IBardCoreStructure.FunctionalSubsystems.Exceptions
     {
         public FileSystemElementNotFoundException(string message) : base(message) { }
 
-        public FileSystemElementNotFoundException(string message, Exception inner) : base(message, inner) { }
-
         protected FileSystemElementNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }

@@ -31,8 +31,6 @@ namespace IBardCoreStructure.HighLevelLogic.Exceptions
     {
         public FileSystemElementException(string message) : base(message) { }
 
-        public FileSystemElementException(string message, Exception inner) : base(message, inner) { }
-
         protected FileSystemElementException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 

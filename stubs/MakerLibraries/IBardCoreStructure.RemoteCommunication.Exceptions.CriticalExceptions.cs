@@ -8,29 +8,17 @@ namespace IBardCoreStructure.RemoteCommunication.Exceptions.CriticalExceptions
     [Serializable]
     public class AccountExpiredException : Exception
     {
-        public AccountExpiredException(string message) : base(message) { }
-
-        public AccountExpiredException(string message, Exception inner) : base(message, inner) { }
-
-        protected AccountExpiredException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
     public class AccountTemporaryBlockedException : Exception
     {
-        public AccountTemporaryBlockedException(string message) : base(message) { }
-
-        public AccountTemporaryBlockedException(string message, Exception inner) : base(message, inner) { }
-
-        protected AccountTemporaryBlockedException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
     public class ClientExpiredDetailedException : Exception
     {
         public ClientExpiredDetailedException(string message) : base(message) { }
-
-        public ClientExpiredDetailedException(string message, Exception inner) : base(message, inner) { }
 
         protected ClientExpiredDetailedException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
@@ -39,8 +27,6 @@ namespace IBardCoreStructure.RemoteCommunication.Exceptions.CriticalExceptions
     public class InvalidCredentialsException : Exception
     {
         public InvalidCredentialsException(string message) : base(message) { }
-
-        public InvalidCredentialsException(string message, Exception inner) : base(message, inner) { }
 
         protected InvalidCredentialsException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }

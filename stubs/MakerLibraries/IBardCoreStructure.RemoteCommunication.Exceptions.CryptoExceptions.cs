@@ -9,8 +9,6 @@ namespace IBardCoreStructure.RemoteCommunication.Exceptions.CryptoExceptions
     {
         public CryptoFileException(string message) : base(message) { }
 
-        public CryptoFileException(string message, Exception inner) : base(message, inner) { }
-
         protected CryptoFileException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }

@@ -9,38 +9,21 @@ namespace IBardCoreStructure.RemoteCommunication.Exceptions
     {
         public ChangePasswordException(string message) : base(message) { }
 
-        public ChangePasswordException(string message, Exception inner) : base(message, inner) { }
-
         protected ChangePasswordException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
     public class ConnectionLostException : Exception
     {
-        public ConnectionLostException(string message) : base(message) { }
-
-        public ConnectionLostException(string message, Exception inner) : base(message, inner) { }
-
-        protected ConnectionLostException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
     public class LinkURLsNotFoundException : Exception
     {
-        public LinkURLsNotFoundException(string message) : base(message) { }
-
-        public LinkURLsNotFoundException(string message, Exception inner) : base(message, inner) { }
-
-        protected LinkURLsNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
     public class RemoteException : Exception
     {
-        public RemoteException(string message) : base(message) { }
-
-        public RemoteException(string message, Exception inner) : base(message, inner) { }
-
-        protected RemoteException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }

@@ -125,15 +125,6 @@ namespace StandInService
             AddLog(task.Id);
         }
 
-        public DateTime? LastRun(long taskId)
-        {
-            List<BackupLog> logs;
-            lock (Logs)
-            {
-                return Logs.TryGetValue(taskId, out logs) && logs.Count > 0 ? logs.Max(log => log.BackupCreationTime) : (DateTime?)null;
-            }
-        }
-
         private void AddLog(long taskId)
         {
             lock (Logs)

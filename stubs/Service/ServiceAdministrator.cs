@@ -186,15 +186,6 @@ namespace StandInService
             }
         }
 
-        public void Logoff(ServiceFacade facade)
-        {
-            lock (_logged)
-            {
-                _logged.Remove(facade);
-            }
-            Report("logged off: " + facade.Account.Login);
-        }
-
         public IServiceFacade FindLoggedUser(string userHash)
         {
             return FindFacade(f => f.Account.ProfileHash == userHash || f.Credentials.Sid == userHash);

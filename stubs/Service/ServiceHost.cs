@@ -94,11 +94,6 @@ namespace StandInService
             }
         }
 
-        public int WaitingTasks
-        {
-            get { return _waiting.Count; }
-        }
-
         private void Run(APITask task)
         {
             try

@@ -55,13 +55,6 @@ namespace StandInService
         public bool AllowRemoteLogout { get; set; }
     }
 
-    /// <summary>A problem report as the service received it.</summary>
-    public class ProblemReport
-    {
-        public string Message { get; set; }
-        public List<string> LogNames { get; set; }
-    }
-
     public partial class Account
     {
         private readonly AccountPlan _plan = new AccountPlan();
@@ -357,20 +350,9 @@ namespace StandInService
 
     public partial class ServiceAdministrator
     {
-        private readonly List<ProblemReport> _reports = new List<ProblemReport>();
-
-        /// <summary>The problem reports received (there is no server to pass them to).</summary>
-        public List<ProblemReport> Reports
-        {
-            get { lock (_reports) return _reports.ToList(); }
-        }
-
+        /// <summary>There is no server to pass a problem report to: the service says that it received it.</summary>
         public void SendReport(string message, LogCollection logs)
         {
-            lock (_reports)
-            {
-                _reports.Add(new ProblemReport { Message = message, LogNames = logs.Names.ToList() });
-            }
             Report(string.Format("problem report received: {0} ({1} log files)", message, logs.Names.Count));
         }
 

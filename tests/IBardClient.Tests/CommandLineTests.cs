@@ -7,6 +7,7 @@ using IBardClient.Tests.Helpers;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Data;
 using IBardCoreStructure.HighLevelLogic;
 using iBardWpfClient.CommandLine;
+using iBardWpfClient.ViewModels.Items.Tree;
 using ServiceClientCommon.API;
 using Xunit;
 
@@ -67,11 +68,22 @@ namespace IBardClient.Tests
                 output = Run("-d", "-s", "SRV1", "-u", "sa", "-p", "x", "--dbname", "A", "--dbname", "B", "-s", "SRV2", "--dbname", "C");
             }
             RunQueuedTasks();
+            // The user's GUI comes up later: the queued tasks are handed to its database wizard.
+            var gui = new FakeGui();
+            _service.DemoFacade.RegisterProvider(gui.Provider);
+            try
+            {
+                RunQueuedTasks();
+            }
+            finally
+            {
+                _service.DemoFacade.UnRegisterProvider(gui.Provider);
+            }
 
             Assert.Contains("Database task added succesfully", output);
-            Assert.Contains(_service.Activity, line => line.EndsWith("server SRV1, databases A, B"));
-            Assert.Contains(_service.Activity, line => line.EndsWith("server SRV2, databases C"));
-            Assert.True(_service.Host.WaitingTasks >= 2);
+            var shown = gui.CallsOf("ShowDatabaseBackupWizardWindow").Select(call => (DBBackupData)call[0]).ToList();
+            Assert.Equal(new[] { "A", "B" }, shown.Single(data => data.ServerName == "SRV1").Database);
+            Assert.Equal(new[] { "C" }, shown.Single(data => data.ServerName == "SRV2").Database);
         }
 
         [Fact]
@@ -107,8 +119,9 @@ namespace IBardClient.Tests
             RunQueuedTasks();
 
             Assert.Contains("Task added succesfully", output);
-            Assert.NotNull(_service.Demo.LastRun(31));
-            Assert.NotNull(_service.Demo.LastRun(41));
+            // The user sees the schedule's file and database backups in the remote folder of their tasks.
+            var root = new UserRootNode(new RemoteNodesStandardTreeHelper(_service.DemoFacade.UserQueriesFacade));
+            Assert.Equal(new[] { "service-data.xml", "Sales.bak" }, root.SubNodes.Single(node => node.Name == "Backup").SubNodes.Select(node => node.Name));
         }
 
         [Fact]

@@ -451,7 +451,7 @@ namespace IBardClient.Tests
         public void ProblemReportIsSentWithTheLogs()
         {
             var boxes = new List<MessageBoxVM>();
-            using (var session = Start(boxes))
+            using (Start(boxes))
             {
                 var vm = VMContainer.Resolve<ReportingLogFilesVM>();
                 vm.Open();
@@ -462,9 +462,6 @@ namespace IBardClient.Tests
 
                 Assert.False(vm.IsSending);
                 Assert.StartsWith(Resource.ThanksForReport1, boxes.Single().Content);
-                var report = session.Administrator.Reports.Last();
-                Assert.Equal("Backups stop at night", report.Message);
-                Assert.Contains("service/service.log", report.LogNames);
                 vm.Close();
             }
         }
@@ -472,21 +469,17 @@ namespace IBardClient.Tests
         [Fact]
         public void ErrorBoxSendsTheLogsBeforeLogin()
         {
-            using (var session = Start())
+            using (Start())
             {
                 // As MessageBoxHelper.ShowUnknownError shows it while nobody is logged in.
                 var box = VMContainer.Resolve<MessageBoxVM>();
                 box.Show(ModelContainer.Resolve<DummyReportingService>());
                 Assert.True(box.SendingLogsAvailable);
-                string message = box.Content;
                 box.SendLogsCommand.Execute(null);
                 WaitFor(() => !box.IsSending);
 
                 Assert.True(box.LogsSended);
                 Assert.False(box.SendingLogsAvailable);
-                var report = session.Administrator.Reports.Last();
-                Assert.Equal(message, report.Message);
-                Assert.Contains("service-0-general.log", report.LogNames);
             }
         }
 

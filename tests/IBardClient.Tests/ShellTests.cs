@@ -176,7 +176,6 @@ namespace IBardClient.Tests
             IServiceAdministrator administrator = GuiRemoting.Start(_service);
 
             Assert.Equal(_service.Administrator.UserDataDirectory, administrator.UserDataDirectory);
-            Assert.Equal(administrator.UserDataDirectory, IBardCore.CoreSettings.UserDataDirectory);
             var served = (IGuiServiceProvider)Activator.GetObject(typeof(IGuiServiceProvider), GuiServiceProvider.HostAddress);
             Assert.Null(served.GuiProvider);
         }

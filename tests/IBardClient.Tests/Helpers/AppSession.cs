@@ -53,9 +53,10 @@ namespace IBardClient.Tests.Helpers
             return ModelContainer.RegisterAndOpenService<T, T>();
         }
 
+        /// <summary>The GUI leaves the service as the client's logout does.</summary>
         public void Dispose()
         {
-            Administrator.Logoff(Facade);
+            Facade.UnRegisterProvider(Gui.Provider);
         }
     }
 }

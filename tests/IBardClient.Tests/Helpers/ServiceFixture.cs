@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
@@ -17,12 +16,9 @@ namespace IBardClient.Tests.Helpers
     /// </summary>
     public class ServiceFixture : IDisposable
     {
-        private readonly List<string> _activity = new List<string>();
-
         public ServiceFixture()
         {
             Host = new ServiceHost(ServiceData.Load(DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
-            Host.Administrator.Activity += line => { lock (_activity) _activity.Add(line); };
             Host.Start();
         }
 
@@ -46,11 +42,6 @@ namespace IBardClient.Tests.Helpers
         public ServiceFacade DemoFacade
         {
             get { return (ServiceFacade)Administrator.FindLoggedUser(Demo.ProfileHash); }
-        }
-
-        public List<string> Activity
-        {
-            get { lock (_activity) return _activity.ToList(); }
         }
 
         /// <summary>The command line unregisters every channel of its process when it ends: serve again.</summary>

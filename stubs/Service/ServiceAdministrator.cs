@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using IBardCore.Communication.WebServices.Exceptions;
 using IBardCoreStructure.FunctionalSubsystems.Reporting;
 using IBardCoreStructure.Proxy;
 using IBardCoreStructure.RemoteCommunication;
@@ -79,7 +80,13 @@ namespace StandInService
             Directory.CreateDirectory(TempDirectory);
             ProfilesManager = new ProfilesManager(data);
             StaticDataProvider = new StaticDataProvider(data.Urls);
-            AutoUpdaterService = new AutoUpdaterService();
+            AutoUpdaterService = new AutoUpdaterService(this);
+        }
+
+        /// <summary>The version of the client installed beside the service (the assembly whose tasks the service runs).</summary>
+        public static Version ClientVersion
+        {
+            get { return typeof(iBardWpfClient.Services.AppService).Assembly.GetName().Version; }
         }
 
         /// <summary>Raised when a user logs on or off: the line the service prints.</summary>
@@ -139,12 +146,17 @@ namespace StandInService
         }
 
         /// <summary>
-        /// A typed password is checked against the account; a saved profile logs on with the password
-        /// kept for it. Where the account's sessions are used up, a computer named by sidToLogout is
-        /// logged out to make room.
+        /// A client older than the seed data admits is refused. A typed password is checked against
+        /// the account; a saved profile logs on with the password kept for it. Where the account's
+        /// sessions are used up, a computer named by sidToLogout is logged out to make room.
         /// </summary>
         public ServiceFacade Logon(IAuthCredentials credentials, string sidToLogout, bool saveCredentials)
         {
+            if (_data.OldestAdmittedVersion != null && ClientVersion < _data.OldestAdmittedVersion)
+            {
+                string expired = string.Format("The client {0} is no longer admitted; the oldest admitted is {1}.", ClientVersion, _data.OldestAdmittedVersion);
+                throw new WebServiceLogOnFailedException(expired, new ClientExpiredDetailedException(expired));
+            }
             Account account = _data.FindAccount(credentials.Login);
             var plain = credentials as PlainAuthCredentials;
             string password = plain != null ? new string(plain.Password) : ((ProfilesManager)ProfilesManager).Password(credentials.Login, credentials.Sid);

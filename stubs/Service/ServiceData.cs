@@ -78,6 +78,7 @@ namespace StandInService
                 data.Accounts.Add(LoadAccount(element, folder, data.Root));
             }
             LoadFiles(data, service);
+            LoadUpdate(data, service, folder);
             foreach (XElement element in service.Elements("profile"))
             {
                 data.Profiles.Add(new SavedProfile

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using IBardClient.Tests.Helpers;
 using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;
 using iBardWpfClient.Infrastructure;
@@ -35,9 +36,9 @@ namespace IBardClient.Tests
         /// A logged-in client with the services and view models that InitService, InitVM,
         /// AfterLoginService and AfterLoginAssembler register; the message boxes shown are kept.
         /// </summary>
-        private static AppSession Start(List<MessageBoxVM> boxes = null)
+        private static AppSession Start(List<MessageBoxVM> boxes = null, StandInService.ServiceData data = null)
         {
-            var session = new AppSession();
+            var session = new AppSession(data: data);
             session.Open<LinksService>();
             session.Open<AutoUpdaterService>();
             session.Open<DummyReportingService>();
@@ -532,6 +533,31 @@ namespace IBardClient.Tests
                 Assert.True(restartRequested && exited);
                 Assert.Contains("restart requested", activity);
                 download.Close();
+            }
+        }
+
+        [Fact]
+        public void NewerVersionIsDownloadedIntoTheServicesFolderAndOfferedForInstall()
+        {
+            string installer = Path.Combine(Path.GetTempPath(), "iBard-setup-" + Guid.NewGuid().ToString("N") + ".exe");
+            File.WriteAllText(installer, "setup");
+            var update = new XElement("update", new XAttribute("version", "99.1"), new XAttribute("installer", installer));
+            using (var session = Start(data: ServiceFixture.DataWith(update)))
+            {
+                var updater = ModelContainer.Resolve<AutoUpdaterService>();
+                var download = VMContainer.Resolve<DownloadNewVersionVM>();
+                download.Open();
+                WaitFor(() => download.NewVersionPanelVM.DownloaderState == DownloaderState.NewVersionDownloaded);
+
+                Assert.Equal(new Version(99, 1), updater.NewestVersion);
+                Assert.Equal(session.Administrator.SharedDataDirectory, Path.GetDirectoryName(updater.MajorVersionPath));
+                Assert.Equal("setup", File.ReadAllText(updater.MajorVersionPath));
+                // The prompt at the main window's opening offers to install it.
+                var prompt = VMContainer.Resolve<NewVersionVM>();
+                prompt.OpenDialog();
+                Assert.True(prompt.IsOpened);
+                download.Close();
+                File.Delete(installer);
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
 using System.Windows.Threading;
+using System.Xml.Linq;
 using IBardClient.Tests.Helpers;
 using IBardCommon;
 using IBardCoreStructure.HighLevelLogic.GUI;
@@ -68,9 +69,9 @@ namespace IBardClient.Tests
     /// </summary>
     public class ShellClient
     {
-        public ShellClient(bool fakeGui = false)
+        public ShellClient(bool fakeGui = false, ServiceData data = null)
         {
-            Service = new ServiceAdministrator(ServiceData.Load(ServiceFixture.DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
+            Service = new ServiceAdministrator(data ?? ServiceData.Load(ServiceFixture.DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
             Controller = new ContainerController();
             ModelContainer.Init(Controller);
             VMContainer.Init(Controller);
@@ -219,6 +220,23 @@ namespace IBardClient.Tests
 
             WaitFor(() => !string.IsNullOrEmpty(client.LoginWindow.ErrorMessage));
             Assert.Equal(Language.Resource.NotCorrectLoginData, client.LoginWindow.ErrorMessage);
+            Assert.Equal(LoginState.Unlogged, client.LoginService.LoginState);
+            Assert.True(client.LoginWindow.EnableTyping);
+        }
+
+        [Fact]
+        public void ExpiredClientIsRefusedAndOffersTheNewVersion()
+        {
+            var client = new ShellClient(data: ServiceFixture.DataWith(new XElement("update", new XAttribute("oldestAdmitted", "99.0"))));
+            // As InitService and InitVM register the updater and its windows.
+            ModelContainer.RegisterAndOpenService<iBardWpfClient.Services.AutoUpdaterService>();
+            VMContainer.RegisterViewModel<NewVersionPanelVM, NewVersionPanelVM>();
+            VMContainer.RegisterViewModel<DownloadNewVersionVM, DownloadNewVersionVM>();
+            client.LoginWindow.Open();
+
+            client.TypeAndLogIn("demo@example.com", "demo");
+
+            WaitFor(() => VMContainer.Resolve<DownloadNewVersionVM>().IsOpened);
             Assert.Equal(LoginState.Unlogged, client.LoginService.LoginState);
             Assert.True(client.LoginWindow.EnableTyping);
         }

@@ -18,9 +18,9 @@ namespace IBardClient.Tests.Helpers
     /// </summary>
     public class AppSession : IDisposable
     {
-        public AppSession(string login = "demo@example.com", string password = "demo")
+        public AppSession(string login = "demo@example.com", string password = "demo", ServiceData data = null)
         {
-            Administrator = new ServiceAdministrator(ServiceData.Load(ServiceFixture.DataFile),
+            Administrator = new ServiceAdministrator(data ?? ServiceData.Load(ServiceFixture.DataFile),
                 Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
             Controller = new ContainerController();
             ModelContainer.Init(Controller);

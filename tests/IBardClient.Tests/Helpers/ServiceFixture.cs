@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
+using System.Xml.Linq;
 using IBardCommon;
 using StandInService;
 using Xunit;
@@ -25,6 +26,23 @@ namespace IBardClient.Tests.Helpers
         public static string DataFile
         {
             get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "service-data.xml"); }
+        }
+
+        /// <summary>The seed data with an element added, read as the service reads its data file.</summary>
+        public static ServiceData DataWith(XElement element)
+        {
+            XDocument seed = XDocument.Load(DataFile);
+            seed.Root.Add(element);
+            string file = Path.Combine(Path.GetDirectoryName(DataFile), "service-data-" + Guid.NewGuid().ToString("N") + ".xml");
+            seed.Save(file);
+            try
+            {
+                return ServiceData.Load(file);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         public ServiceHost Host { get; private set; }

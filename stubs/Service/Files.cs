@@ -570,9 +570,10 @@ namespace StandInService
             IGuiProvider gui = Owner.GuiDispatcher.GetGui(context);
             var question = new OverwriteQuestion(effect == AddItemEffect.Overwrite || gui == null ? null : (Func<string, FilesSequenceUserQueryResult>)gui.ShowFilesOverwriteQueryGui);
             if (copyEnqueued != null) copyEnqueued();
+            int begun = ((TransferSession)Owner.UploadSession).Begin();
             foreach (IBardLocalPath local in localPaths)
             {
-                Upload(folder, local.FullPath, question);
+                Upload(folder, local.FullPath, question, begun);
             }
         }
 
@@ -657,9 +658,8 @@ namespace StandInService
             FileVersion found = Version(file, version);
             string folder = Gui(context).GetPathToRestoreTo(element);
             if (folder == null) return;
-            var question = new OverwriteQuestion(Gui(context).ShowDownloadOverwriteGui);
-            Gui(context).ShowNewQuickDownloadGui(Owner.DownloadSession);
-            WriteLocal(Path.Combine(folder, file.Name), found, question);
+            var files = new List<KeyValuePair<string, FileVersion>> { new KeyValuePair<string, FileVersion>(Path.Combine(folder, file.Name), found) };
+            WriteLocal(files, new OverwriteQuestion(Gui(context).ShowDownloadOverwriteGui), Gui(context));
         }
 
         public void DeletePreviousVerion(IBardVisualRemotePath element, IRemoteFileVersionData version, GuiProviderContext context)
@@ -839,7 +839,7 @@ namespace StandInService
             Report("folder created: " + parent.FullPath + "/" + name);
         }
 
-        private void Upload(RemoteFolder folder, string local, OverwriteQuestion question)
+        private void Upload(RemoteFolder folder, string local, OverwriteQuestion question, int begun)
         {
             string name = Path.GetFileName(local.TrimEnd(Path.DirectorySeparatorChar));
             RemoteElement existing = folder.Child(name);
@@ -853,7 +853,7 @@ namespace StandInService
                 }
                 foreach (string entry in Directory.GetFileSystemEntries(local))
                 {
-                    Upload(target, entry, question);
+                    Upload(target, entry, question, begun);
                 }
                 return;
             }
@@ -861,42 +861,64 @@ namespace StandInService
                 return;
             byte[] content = File.ReadAllBytes(local);
             DateTime modified = File.GetLastWriteTime(local);
-            if (((TransferSession)Owner.UploadSession).Transfer(content.Length, () => folder.StoreFile(name, content, modified)))
+            var session = (TransferSession)Owner.UploadSession;
+            session.Count(1, content.Length);
+            if (session.Transfer(begun, content.Length, () => folder.StoreFile(name, content, modified)))
                 Report("uploaded " + local + " to " + folder.FullPath + "/" + name);
         }
 
         private void Download(RemoteElement element, string local, GuiProviderContext context)
         {
             IGuiProvider gui = Owner.GuiDispatcher.GetGui(context);
-            if (gui != null) gui.ShowNewQuickDownloadGui(Owner.DownloadSession);
-            WriteLocal(element, local, new OverwriteQuestion(gui == null ? null : (Func<string, FilesSequenceUserQueryResult>)gui.ShowDownloadOverwriteGui));
+            var files = new List<KeyValuePair<string, FileVersion>>();
+            Collect(element, local, files);
+            WriteLocal(files, new OverwriteQuestion(gui == null ? null : (Func<string, FilesSequenceUserQueryResult>)gui.ShowDownloadOverwriteGui), gui);
         }
 
-        private void WriteLocal(RemoteElement element, string local, OverwriteQuestion question)
+        /// <summary>The files that writing the element at the local path writes, by their local paths; the folders are made on the way.</summary>
+        private void Collect(RemoteElement element, string local, List<KeyValuePair<string, FileVersion>> files)
         {
             var folder = element as RemoteFolder;
             if (folder == null)
             {
-                WriteLocal(local, ((RemoteFile)element).Current, question);
+                files.Add(new KeyValuePair<string, FileVersion>(local, ((RemoteFile)element).Current));
                 return;
             }
             Directory.CreateDirectory(local);
             foreach (RemoteElement child in folder.ChildrenNow().Where(child => child.AccessOf(Account) != ElementAccess.None))
             {
-                WriteLocal(child, Path.Combine(local, child.Name), question);
+                Collect(child, Path.Combine(local, child.Name), files);
             }
         }
 
-        private void WriteLocal(string local, FileVersion version, OverwriteQuestion question)
+        /// <summary>
+        /// The files are counted in the download session before the GUI follows it (the GUI closes
+        /// its view of a quick download once the session is idle); each is then written where the
+        /// user allows it.
+        /// </summary>
+        private void WriteLocal(List<KeyValuePair<string, FileVersion>> files, OverwriteQuestion question, IGuiProvider gui)
         {
-            if (File.Exists(local) && !question.Allows(local)) return;
-            bool done = ((TransferSession)Owner.DownloadSession).Transfer(version.Content.Length, () =>
+            var session = (TransferSession)Owner.DownloadSession;
+            int begun = session.Begin();
+            session.Count(files.Count, files.Sum(file => (long)file.Value.Content.Length));
+            if (gui != null) gui.ShowNewQuickDownloadGui(Owner.DownloadSession);
+            foreach (KeyValuePair<string, FileVersion> file in files)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(local));
-                File.WriteAllBytes(local, version.Content);
-                File.SetLastWriteTime(local, version.Modified);
-            });
-            if (done) Report("downloaded to " + local);
+                string local = file.Key;
+                FileVersion version = file.Value;
+                if (File.Exists(local) && !question.Allows(local))
+                {
+                    session.Count(-1, -version.Content.Length);
+                    continue;
+                }
+                bool done = session.Transfer(begun, version.Content.Length, () =>
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(local));
+                    File.WriteAllBytes(local, version.Content);
+                    File.SetLastWriteTime(local, version.Modified);
+                });
+                if (done) Report("downloaded to " + local);
+            }
         }
 
         /// <summary>The version that the client's copy stands for (stored at the same moment, of the same size).</summary>

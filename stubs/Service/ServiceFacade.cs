@@ -33,7 +33,7 @@ namespace StandInService
             CryptingProperties = new CryptingProperties(this);
             PackageCompressionFeature = new PackageCompressionFeature(this);
             GuiDispatcher = new GuiDispatcher(this);
-            UploadSession = new TransferSession(this);
+            UploadSession = new TransferSession(this) { Upload = true };
             DownloadSession = new TransferSession(this);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the background service: the upload and download sessions of a user, counting the transfers they run.
+// Stand-in for the background service: the upload and download sessions of a user, moving the bytes of their transfers at the account's limits and counting them.
 using System;
 using System.Threading;
 using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
@@ -7,13 +7,18 @@ namespace StandInService
 {
     public partial class TransferSession
     {
+        /// <summary>The bytes of a second under a limit move in this many parts.</summary>
+        private const int PartsPerSecond = 10;
         private readonly object _lock = new object();
         private long _totalData;
         private long _transferredData;
         private int _totalFiles;
         private int _transferredFiles;
         private volatile bool _paused;
-        private volatile bool _stopped;
+        private int _stops;
+
+        /// <summary>The upload session moves at the upload limit, the download session at the download limit.</summary>
+        public bool Upload { get; set; }
 
         public TransferSessionStatistics CurrentStatistics
         {
@@ -34,56 +39,78 @@ namespace StandInService
 
         public void Pause()
         {
-            _paused = true;
+            lock (_lock) _paused = true;
         }
 
         public void Resume()
         {
-            _paused = false;
+            lock (_lock) _paused = false;
         }
 
-        /// <summary>Drops what is still queued; the next transfer starts a new round.</summary>
+        /// <summary>Ends every upload and download under way: what they still have to move is dropped.</summary>
         public void Stop()
         {
-            _stopped = true;
-            _paused = false;
+            lock (_lock)
+            {
+                _stops++;
+                _paused = false;
+            }
+        }
+
+        /// <summary>The mark of an upload or download that starts now: a Stop ends every one begun before it.</summary>
+        public int Begin()
+        {
+            lock (_lock) return _stops;
+        }
+
+        /// <summary>Counts files in the session's figures before they move (negative figures take counted ones out).</summary>
+        public void Count(int files, long size)
+        {
+            lock (_lock)
+            {
+                _totalFiles += files;
+                _totalData += size;
+            }
         }
 
         /// <summary>
-        /// Runs one transfer of the session: it waits while the session is paused and is skipped
-        /// once the session is stopped. True when the work was done.
+        /// Moves one counted file of the upload or download begun with the mark: its bytes move at
+        /// the limit of the connection settings (kB/s; none: at once) while the session is not
+        /// paused, and the work stores the file once all have moved. A stopped transfer leaves the
+        /// session's figures. True when the file was stored.
         /// </summary>
-        public bool Transfer(long size, Action work)
+        public bool Transfer(int begun, long size, Action work)
         {
-            lock (_lock)
+            long moved = 0;
+            bool held;
+            do
             {
-                if (Idle)
+                int limit = Upload ? Account.Settings.UploadLimit : Account.Settings.DownloadLimit;
+                long part = limit > 0 ? Math.Min(size - moved, limit * 1024L / PartsPerSecond) : size - moved;
+                if (limit > 0 || _paused)
                 {
-                    _stopped = false;
+                    Thread.Sleep(1000 / PartsPerSecond);
                 }
-                _totalData += size;
-                _totalFiles++;
-            }
-            while (_paused && !_stopped)
-            {
-                Thread.Sleep(50);
-            }
-            if (_stopped)
-            {
-                // A skipped transfer leaves the session's figures.
                 lock (_lock)
                 {
-                    _totalData -= size;
-                    _totalFiles--;
+                    if (begun != _stops)
+                    {
+                        _totalFiles--;
+                        _totalData -= size;
+                        _transferredData -= moved;
+                        return false;
+                    }
+                    held = _paused;
+                    if (!held)
+                    {
+                        moved += part;
+                        _transferredData += part;
+                    }
                 }
-                return false;
             }
+            while (held || moved < size);
             work();
-            lock (_lock)
-            {
-                _transferredData += size;
-                _transferredFiles++;
-            }
+            lock (_lock) _transferredFiles++;
             return true;
         }
     }

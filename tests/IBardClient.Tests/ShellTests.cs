@@ -1,14 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using IBardClient.Tests.Helpers;
 using IBardCommon;
+using IBardCommon.Paths;
+using IBardCoreStructure.FunctionalSubsystems.TransferTasksManagement;
 using IBardCoreStructure.HighLevelLogic.GUI;
 using IBardCoreStructure.RemoteCommunication;
+using iBardWpfClient.Common.Commands;
 using iBardWpfClient.Common.Remoting;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Infrastructure.Helpers;
@@ -385,24 +390,56 @@ namespace IBardClient.Tests
 
         #region Status and transfers (F1, F2, J8)
 
+        /// <summary>A GUI that follows a quick download as WpfGuiProvider does: StatusService.ConnectToSession opens the follow at once.</summary>
+        private class FollowingGui : FakeGui
+        {
+            public TransferSessionService Followed { get; private set; }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                if (call.MethodName == "ShowNewQuickDownloadGui")
+                {
+                    Followed = new TransferSessionService { UnderlyingSesssion = (ITransferSession)call.Args[0] };
+                    Followed.CloseWhenIdle(true);
+                    Followed.Open();
+                }
+                return base.Invoke(message);
+            }
+        }
+
+        /// <summary>The user downloads the Documents folder into a new local folder with the client's download command, which runs on a thread of the commands' pool.</summary>
+        private static Thread DownloadDocuments(AppSession session, FakeGui gui)
+        {
+            gui.Answers["GetPathToRestoreTo"] = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "iBard-transfers-" + Guid.NewGuid().ToString("N"))).FullName;
+            ServiceFacade facade = session.Facade;
+            var commands = new RemoteFileCommands(facade.TaskManagementFacade, facade.SynchronizationDatabase, facade.UserActionsFacade, facade.UserQueriesFacade, gui.Provider, parameter => null);
+            var download = new Thread(() => commands[RemoteFileCommandTag.Download].Execute(new List<IBardVisualRemotePath> { IBardVisualRemotePath.Wrap("/demo@example.com/Documents") }, false));
+            download.Start();
+            return download;
+        }
+
+        /// <summary>The status of the session's downloads, as StatusService and StatusVM join it.</summary>
+        private static TransferSessionStatusVM DownloadStatus(AppSession session)
+        {
+            var status = new TransferSessionStatusVM { UnderlyingSessionService = new TransferSessionService { UnderlyingSesssion = session.Facade.DownloadSession } };
+            status.Open();
+            return status;
+        }
+
         [Fact]
         public void TransferFiguresComeFromTheServiceSession()
         {
             using (var session = new AppSession())
             {
-                // As StatusService and StatusVM join the upload session.
-                var sessionService = new TransferSessionService { UnderlyingSesssion = session.Facade.UploadSession };
-                var status = new TransferSessionStatusVM { UnderlyingSessionService = sessionService };
-                status.Open();
+                TransferSessionStatusVM status = DownloadStatus(session);
                 Assert.False(status.IsInProgress);
-                var upload = (TransferSession)session.Facade.UploadSession;
 
-                upload.Transfer(300, () => { });
-                upload.Transfer(100, () => { });
-                sessionService.FetchSessionParams(null);
+                DownloadDocuments(session, session.Gui).Join();
+                status.UnderlyingSessionService.FetchSessionParams(null);
 
-                Assert.Equal(400, status.TotalDataAmount);
-                Assert.Equal(2, status.TransferredFilesCount);
+                Assert.Equal(15, status.TotalDataAmount);
+                Assert.Equal(1, status.TransferredFilesCount);
                 Assert.Equal(100.0, status.PercentageDataTransferred);
                 Assert.False(status.IsInProgress);
             }
@@ -413,39 +450,34 @@ namespace IBardClient.Tests
         {
             using (var session = new AppSession())
             {
-                var upload = (TransferSession)session.Facade.UploadSession;
-                var sessionService = new TransferSessionService { UnderlyingSesssion = upload };
-                var status = new TransferSessionStatusVM { UnderlyingSessionService = sessionService };
-                status.Open();
+                // Two files that take ten seconds each at a download limit of 1 kB/s.
+                session.Account.Root.GetOrCreateFolder("Documents").StoreFile("a.bin", new byte[10240], DateTime.Now);
+                session.Account.Root.GetOrCreateFolder("Documents").StoreFile("b.bin", new byte[10240], DateTime.Now);
+                session.Facade.ProfileConfiguration.DownloadLimit = 1;
+                TransferSessionStatusVM status = DownloadStatus(session);
+                status.PauseOrResumeCommand.Execute(null);
+                WaitFor(() => !status.IsDoingLongOperation);
+
+                Thread download = DownloadDocuments(session, session.Gui);
+                WaitFor(() => session.Gui.CallsOf("ShowNewQuickDownloadGui").Any());
+                Thread.Sleep(300);
+                status.UnderlyingSessionService.FetchSessionParams(null);
+                Assert.True(status.IsInProgress && status.IsPaused);
+                Assert.Equal(0, status.TransferredDataAmount);
 
                 status.PauseOrResumeCommand.Execute(null);
-                Assert.True(status.IsPaused);
-                WaitFor(() => upload.IsPaused);
-                bool stored = false;
-                var first = new Thread(() => upload.Transfer(10, () => stored = true));
-                first.Start();
-                WaitFor(() => !upload.Idle);
-                sessionService.FetchSessionParams(null);
-                Assert.True(status.IsInProgress);
-                Assert.False(stored);
-
-                status.PauseOrResumeCommand.Execute(null);
-                first.Join();
-                Assert.False(status.IsPaused);
-                Assert.True(stored);
-
-                status.PauseOrResumeCommand.Execute(null);
-                WaitFor(() => upload.IsPaused);
-                bool skipped = false;
-                var second = new Thread(() => skipped = !upload.Transfer(10, () => { }));
-                second.Start();
-                WaitFor(() => !upload.Idle);
+                WaitFor(() =>
+                {
+                    status.UnderlyingSessionService.FetchSessionParams(null);
+                    return status.TransferredDataAmount > 15;
+                });
                 status.StopCommand.Execute(null);
-                second.Join();
-                sessionService.FetchSessionParams(null);
-                Assert.True(skipped);
-                Assert.False(status.IsPaused);
-                Assert.False(status.IsInProgress);
+                download.Join();
+                status.UnderlyingSessionService.FetchSessionParams(null);
+
+                Assert.False(status.IsInProgress || status.IsPaused);
+                string local = Path.Combine((string)session.Gui.Answers["GetPathToRestoreTo"], "Documents");
+                Assert.Equal(new[] { "notes.txt" }, Directory.GetFiles(local).Select(Path.GetFileName));
             }
         }
 
@@ -454,25 +486,14 @@ namespace IBardClient.Tests
         {
             using (var session = new AppSession())
             {
-                var download = new TransferSession(session.Facade);
-                download.Pause();
-                var transfer = new Thread(() => download.Transfer(10, () => { }));
-                transfer.Start();
-                WaitFor(() => !download.Idle);
-                // As StatusService.ConnectToSession follows a session that the service hands to the GUI.
-                var followed = new TransferSessionService { UnderlyingSesssion = download };
-                followed.CloseWhenIdle(true);
-                bool closed = false;
-                followed.SessionClosed += (sender, args) => closed = true;
-                followed.Open();
-                Assert.False(closed);
+                var gui = new FollowingGui();
+                session.Facade.RegisterProvider(gui.Provider);
 
-                download.Resume();
-                transfer.Join();
-                followed.FetchSessionParams(null);
+                DownloadDocuments(session, gui).Join();
+                Assert.False(gui.Followed.Closed);
+                gui.Followed.FetchSessionParams(null);
 
-                Assert.True(closed);
-                Assert.True(followed.Closed);
+                Assert.True(gui.Followed.Closed);
             }
         }
 

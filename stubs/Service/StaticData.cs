@@ -64,11 +64,12 @@ namespace StandInService
     /// </summary>
     public class AutoUpdaterService : ServiceObject, IAutoUpdaterService
     {
-        private const int Chunks = 10;
+        private const int Parts = 10;
         private readonly AutoupdaterState _state = new AutoupdaterState();
         private readonly ServiceAdministrator _administrator;
         private volatile bool _autoDownload;
         private volatile string _downloaded;
+        private bool _downloading;
 
         public AutoUpdaterService(ServiceAdministrator administrator)
         {
@@ -107,7 +108,7 @@ namespace StandInService
             Version offered = _administrator.Data.OfferedVersion;
             lock (_state)
             {
-                if (_state.DownloaderState == DownloaderState.Waiting || _state.DownloaderState == DownloaderState.NewVersionDownloaded)
+                if (_downloading || _state.DownloaderState == DownloaderState.NewVersionDownloaded)
                 {
                     return;
                 }
@@ -118,6 +119,7 @@ namespace StandInService
                 }
                 _state.NewestVersion = offered;
                 _state.DownloaderState = DownloaderState.NewerVersionAvailable;
+                _downloading = true;
             }
             new Thread(Download) { IsBackground = true }.Start();
         }
@@ -132,11 +134,11 @@ namespace StandInService
                 byte[] content = File.ReadAllBytes(installer);
                 using (FileStream copy = File.Create(target))
                 {
-                    for (int part = 0; part < Chunks; part++)
+                    for (int part = 0; part < Parts; part++)
                     {
-                        SetState(DownloaderState.Waiting, part * 100 / Chunks);
-                        int from = content.Length * part / Chunks;
-                        copy.Write(content, from, content.Length * (part + 1) / Chunks - from);
+                        SetState(DownloaderState.Waiting, part * 100 / Parts);
+                        int from = content.Length * part / Parts;
+                        copy.Write(content, from, content.Length * (part + 1) / Parts - from);
                         Thread.Sleep(100);
                     }
                 }
@@ -151,12 +153,14 @@ namespace StandInService
             }
         }
 
+        /// <summary>The download is over once it leaves the waiting state.</summary>
         private void SetState(DownloaderState state, int progress)
         {
             lock (_state)
             {
                 _state.DownloaderState = state;
                 _state.DownloadProgress = progress;
+                _downloading = state == DownloaderState.Waiting;
             }
         }
     }

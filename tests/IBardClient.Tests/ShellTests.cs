@@ -408,7 +408,7 @@ namespace IBardClient.Tests
             }
         }
 
-        /// <summary>The user downloads the Documents folder into a new local folder with the client's download command, which runs on a thread of the commands' pool.</summary>
+        /// <summary>The user downloads the Documents folder into a new local folder with the client's download command, on a thread of its own as the commands' pool runs it.</summary>
         private static Thread DownloadDocuments(AppSession session, FakeGui gui)
         {
             gui.Answers["GetPathToRestoreTo"] = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "iBard-transfers-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -460,6 +460,7 @@ namespace IBardClient.Tests
 
                 Thread download = DownloadDocuments(session, session.Gui);
                 WaitFor(() => session.Gui.CallsOf("ShowNewQuickDownloadGui").Any());
+                // Paused, nothing moves however long the download waits.
                 Thread.Sleep(300);
                 status.UnderlyingSessionService.FetchSessionParams(null);
                 Assert.True(status.IsInProgress && status.IsPaused);

@@ -169,14 +169,31 @@ namespace StandInService
         }
     }
 
+    public partial class DatabaseServerTask
+    {
+        /// <summary>
+        /// The server's settings as the client receives them: the maker's stored task, a copy; the
+        /// client hands its changes back through the backup configuration.
+        /// </summary>
+        public IDatabaseServerTask ToStoredTask()
+        {
+            var copy = IBard.SQLServerDatabaseBackup.BackupConfiguration.ServerBackupTask.CreateNewBackupTask(Server, AuthenticationType, Login, Password,
+                TargetRemotePath, ScheduleId, AutoAddDBs, Compression, Encrypted != 0, MaxBackupsOnServer, CredentialsId, UpdateFilterId);
+            copy.UpdateScheduleId = UpdateScheduleId;
+            copy.MaxIncrementalBackupsAmount = MaxIncrementalBackupsAmount;
+            return copy;
+        }
+    }
+
     public partial class ServiceData
     {
         /// <summary>
         /// The tasks' part of an account's seed data: the default and database schedules, SQL
         /// Servers with their databases, network location tasks with their credentials; every task
-        /// is known to the server under its own id.
+        /// is known to the server under its own id. The network locations are this machine's file
+        /// system: a task's source folder (from the data file's folder) is made where it is missing.
         /// </summary>
-        private static void LoadTasks(Account account, XElement element)
+        private static void LoadTasks(Account account, XElement element, string folder)
         {
             foreach (XElement schedule in element.Elements("schedule"))
             {
@@ -195,10 +212,12 @@ namespace StandInService
             {
                 long id = (long)task.Attribute("id");
                 Account.UseId(id);
+                string source = Path.Combine(folder, (string)task.Attribute("source"));
+                Directory.CreateDirectory(source);
                 account.Roots.Add(new SyncRoot
                 {
                     Id = id,
-                    LocalPath = IBardLocalPath.Wrap((string)task.Attribute("source")),
+                    LocalPath = IBardLocalPath.Wrap(source),
                     TargetRemotePath = IBardVisualRemotePath.Wrap((string)task.Attribute("remote")),
                     ScheduleID = (long?)task.Attribute("schedule"),
                     FilterID = (long?)task.Attribute("filter") ?? 0,
@@ -728,12 +747,13 @@ namespace StandInService
 
         public ICollection<IDatabaseServerTask> GetAllServerTasks()
         {
-            lock (Account.ServerTasks) return Account.ServerTasks.Cast<IDatabaseServerTask>().ToList();
+            lock (Account.ServerTasks) return Account.ServerTasks.Select(task => task.ToStoredTask()).ToList();
         }
 
         public IDatabaseServerTask GetServerTask(string server)
         {
-            return Account.FindServerTask(server);
+            DatabaseServerTask task = Account.FindServerTask(server);
+            return task == null ? null : task.ToStoredTask();
         }
 
         public void AddServerBackup(IDatabaseServerTask serverTask)
@@ -749,11 +769,7 @@ namespace StandInService
 
         public void UpdateServerBackupTask(IDatabaseServerTask serverTask)
         {
-            DatabaseServerTask stored = Account.FindServerTask(serverTask.Server);
-            if (stored != serverTask)
-            {
-                Copy(serverTask, stored);
-            }
+            Copy(serverTask, Account.FindServerTask(serverTask.Server));
             Owner.Administrator.Report("database server task saved: " + serverTask.Server);
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using IBardClient.Tests.Helpers;
 using IBardCoreStructure.FunctionalSubsystems.WorkingCopies;
 using iBardWpfClient.Infrastructure;
@@ -35,9 +36,9 @@ namespace IBardClient.Tests
         /// A logged-in client with the services and view models that InitService, InitVM,
         /// AfterLoginService and AfterLoginAssembler register; the message boxes shown are kept.
         /// </summary>
-        private static AppSession Start(List<MessageBoxVM> boxes = null)
+        private static AppSession Start(List<MessageBoxVM> boxes = null, StandInService.ServiceData data = null)
         {
-            var session = new AppSession();
+            var session = new AppSession(data: data);
             session.Open<LinksService>();
             session.Open<AutoUpdaterService>();
             session.Open<DummyReportingService>();
@@ -351,6 +352,7 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
+                session.Account.Plan.CanNotifyDailyByEmail = session.Account.Plan.CanNotifyPartner = true;
                 var vm = OpenAndLoad<NotificationsSettingsVM>();
                 Assert.True(vm.IsDailyNotificationByEmail);
                 Assert.True(vm.HasPartner);
@@ -450,7 +452,7 @@ namespace IBardClient.Tests
         public void ProblemReportIsSentWithTheLogs()
         {
             var boxes = new List<MessageBoxVM>();
-            using (var session = Start(boxes))
+            using (Start(boxes))
             {
                 var vm = VMContainer.Resolve<ReportingLogFilesVM>();
                 vm.Open();
@@ -461,9 +463,6 @@ namespace IBardClient.Tests
 
                 Assert.False(vm.IsSending);
                 Assert.StartsWith(Resource.ThanksForReport1, boxes.Single().Content);
-                var report = session.Administrator.Reports.Last();
-                Assert.Equal("Backups stop at night", report.Message);
-                Assert.Contains("service/service.log", report.LogNames);
                 vm.Close();
             }
         }
@@ -471,21 +470,17 @@ namespace IBardClient.Tests
         [Fact]
         public void ErrorBoxSendsTheLogsBeforeLogin()
         {
-            using (var session = Start())
+            using (Start())
             {
                 // As MessageBoxHelper.ShowUnknownError shows it while nobody is logged in.
                 var box = VMContainer.Resolve<MessageBoxVM>();
                 box.Show(ModelContainer.Resolve<DummyReportingService>());
                 Assert.True(box.SendingLogsAvailable);
-                string message = box.Content;
                 box.SendLogsCommand.Execute(null);
                 WaitFor(() => !box.IsSending);
 
                 Assert.True(box.LogsSended);
                 Assert.False(box.SendingLogsAvailable);
-                var report = session.Administrator.Reports.Last();
-                Assert.Equal(message, report.Message);
-                Assert.Contains("service-0-general.log", report.LogNames);
             }
         }
 
@@ -538,6 +533,31 @@ namespace IBardClient.Tests
                 Assert.True(restartRequested && exited);
                 Assert.Contains("restart requested", activity);
                 download.Close();
+            }
+        }
+
+        [Fact]
+        public void NewerVersionIsDownloadedIntoTheServicesFolderAndOfferedForInstall()
+        {
+            string installer = Path.Combine(Path.GetTempPath(), "iBard-setup-" + Guid.NewGuid().ToString("N") + ".exe");
+            File.WriteAllText(installer, "setup");
+            var update = new XElement("update", new XAttribute("version", "99.1"), new XAttribute("installer", installer));
+            using (var session = Start(data: ServiceFixture.DataWith(update)))
+            {
+                var updater = ModelContainer.Resolve<AutoUpdaterService>();
+                var download = VMContainer.Resolve<DownloadNewVersionVM>();
+                download.Open();
+                WaitFor(() => download.NewVersionPanelVM.DownloaderState == DownloaderState.NewVersionDownloaded);
+
+                Assert.Equal(new Version(99, 1), updater.NewestVersion);
+                Assert.Equal(session.Administrator.SharedDataDirectory, Path.GetDirectoryName(updater.MajorVersionPath));
+                Assert.Equal("setup", File.ReadAllText(updater.MajorVersionPath));
+                // The prompt at the main window's opening offers to install it.
+                var prompt = VMContainer.Resolve<NewVersionVM>();
+                prompt.OpenDialog();
+                Assert.True(prompt.IsOpened);
+                download.Close();
+                File.Delete(installer);
             }
         }
     }

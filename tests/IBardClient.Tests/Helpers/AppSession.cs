@@ -18,9 +18,9 @@ namespace IBardClient.Tests.Helpers
     /// </summary>
     public class AppSession : IDisposable
     {
-        public AppSession(string login = "demo@example.com", string password = "demo")
+        public AppSession(string login = "demo@example.com", string password = "demo", ServiceData data = null)
         {
-            Administrator = new ServiceAdministrator(ServiceData.Load(ServiceFixture.DataFile),
+            Administrator = new ServiceAdministrator(data ?? ServiceData.Load(ServiceFixture.DataFile),
                 Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
             Controller = new ContainerController();
             ModelContainer.Init(Controller);
@@ -53,9 +53,10 @@ namespace IBardClient.Tests.Helpers
             return ModelContainer.RegisterAndOpenService<T, T>();
         }
 
+        /// <summary>The GUI leaves the service as the client's logout does.</summary>
         public void Dispose()
         {
-            Administrator.Logoff(Facade);
+            Facade.UnRegisterProvider(Gui.Provider);
         }
     }
 }

@@ -1,8 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
+using System.Xml.Linq;
 using IBardCommon;
 using StandInService;
 using Xunit;
@@ -17,18 +17,32 @@ namespace IBardClient.Tests.Helpers
     /// </summary>
     public class ServiceFixture : IDisposable
     {
-        private readonly List<string> _activity = new List<string>();
-
         public ServiceFixture()
         {
             Host = new ServiceHost(ServiceData.Load(DataFile), Path.Combine(Path.GetTempPath(), "iBard-service-tests"));
-            Host.Administrator.Activity += line => { lock (_activity) _activity.Add(line); };
             Host.Start();
         }
 
         public static string DataFile
         {
             get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "service-data.xml"); }
+        }
+
+        /// <summary>The seed data with an element added, read as the service reads its data file.</summary>
+        public static ServiceData DataWith(XElement element)
+        {
+            XDocument seed = XDocument.Load(DataFile);
+            seed.Root.Add(element);
+            string file = Path.Combine(Path.GetDirectoryName(DataFile), "service-data-" + Guid.NewGuid().ToString("N") + ".xml");
+            seed.Save(file);
+            try
+            {
+                return ServiceData.Load(file);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         public ServiceHost Host { get; private set; }
@@ -46,11 +60,6 @@ namespace IBardClient.Tests.Helpers
         public ServiceFacade DemoFacade
         {
             get { return (ServiceFacade)Administrator.FindLoggedUser(Demo.ProfileHash); }
-        }
-
-        public List<string> Activity
-        {
-            get { lock (_activity) return _activity.ToList(); }
         }
 
         /// <summary>The command line unregisters every channel of its process when it ends: serve again.</summary>

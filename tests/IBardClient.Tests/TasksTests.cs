@@ -63,9 +63,9 @@ namespace IBardClient.Tests
             session.Open<DatabaseBackupNotificationsService>();
             session.Open<DialogPromptsProvider>();
             VMContainer.RegisterInstance(new iBardWpfClient.ViewModels.Windows.MainWindowVM());
-            Shown.Clear();
+            lock (Shown) Shown.Clear();
             var boxes = new iBardWpfClient.ViewModels.General.MultipleVMs<MessageBoxVM>();
-            boxes.VMCreated += (sender, args) => Shown.Add(args.ItemVm);
+            boxes.VMCreated += (sender, args) => { lock (Shown) Shown.Add(args.ItemVm); };
             VMContainer.RegisterInstance(boxes);
             // A registered type is not built up again, so each new box is taken as it is.
             VMContainer.RegisterInstance(new MessageBoxVM());
@@ -337,7 +337,7 @@ namespace IBardClient.Tests
 
                 wizard.OKCommand.Execute(null);
 
-                WaitFor(() => session.Account.Folder("/demo@example.com/Backup/" + Path.GetFileName(folder)).Child("a.txt") != null);
+                WaitFor(() => session.Account.Root.Find("Backup/" + Path.GetFileName(folder) + "/a.txt") != null);
                 Assert.Contains(session.Account.Roots, root => root.LocalPath.FullPath == folder);
             }
         }
@@ -388,8 +388,8 @@ namespace IBardClient.Tests
                 wizard.OKCommand.Execute(null);
 
                 Assert.Equal(string.Format(Language.Resource.SMB_NotFoundPath, @"\\nas\photos"), ShownMessage);
-                WaitFor(() => session.Account.Roots.Any(root => root.LocalPath.FullPath == @"\\nas\photos"));
-                SyncRoot added = session.Account.Roots.Single(root => root.LocalPath.FullPath == @"\\nas\photos");
+                WaitFor(() => session.Account.RootsNow().Any(root => root.LocalPath.FullPath == @"\\nas\photos"));
+                SyncRoot added = session.Account.RootsNow().Single(root => root.LocalPath.FullPath == @"\\nas\photos");
                 Assert.Equal("office", ((OrdinaryCredentials)session.Facade.CredentialsStore.TryFindCredentials(added.CredentialsId.Value)).User);
             }
         }
@@ -411,8 +411,9 @@ namespace IBardClient.Tests
                 requests.Add(new DBBackupData { ServerName = "SQL1", UserLoginAuthorization = false, RemotePath = "/demo@example.com/Backup", Database = { "Stock" } });
                 requests.ViewModelsCreated();
 
-                WaitFor(() => session.Account.DatabaseTasks.Any(task => task.DatabaseName == "Stock"));
-                DatabaseTask added = session.Account.DatabaseTasks.Single(task => task.DatabaseName == "Stock");
+                WaitFor(() => { lock (session.Account.DatabaseTasks) return session.Account.DatabaseTasks.Any(task => task.DatabaseName == "Stock"); });
+                DatabaseTask added;
+                lock (session.Account.DatabaseTasks) added = session.Account.DatabaseTasks.Single(task => task.DatabaseName == "Stock");
                 Assert.Equal(session.Account.DatabaseScheduleId, added.ScheduleId);
                 Assert.Equal("/demo@example.com/Backup", added.TargetRemotePath.FullPath);
             }
@@ -438,7 +439,9 @@ namespace IBardClient.Tests
                 Assert.Equal(string.Empty, steps.ConnectionVM["Login"]);
                 wizard.SelectedIndex = 1;
 
-                WaitFor(() => ShownMessage != null);
+                // The step fetches the databases on its first open and on each open: both fetches
+                // are refused, and both boxes are awaited so that none comes up in the next test.
+                WaitFor(() => { lock (Shown) return Shown.Count(box => box.Content != null) == 2; });
                 Assert.Equal(Language.Resource.SQL_DBConnectionExceptionMessage, ShownMessage);
                 Assert.Empty(steps.DatabasesVm.AvailableDB);
             }

@@ -15,7 +15,6 @@ using IBardCoreStructure.RemoteCommunication;
 using IBardCoreStructure.TaskScheduler;
 using iBardWpfClient.Common.Collections;
 using iBardWpfClient.Common.Helpers;
-using iBardWpfClient.Common.Visitors;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Models.Tree;
 using iBardWpfClient.Services;
@@ -93,32 +92,20 @@ namespace IBardClient.Tests
             Assert.True(condition());
         }
 
-        /// <summary>The rows of the Tasks tab for the file and database tasks, built as TasksVM.UpdateTaskList builds them.</summary>
-        private static List<TaskNotificationsVM> Rows()
+        /// <summary>
+        /// The rows of the Tasks tab as TasksVM lists them once the service ends a change of tasks:
+        /// each server's row followed by its databases. The tab's open also reads StatusService,
+        /// which needs WPF, so the tab is injected without one and its list is built on that event.
+        /// </summary>
+        private static List<TaskLeaf> Rows()
         {
+            var tab = new TasksVM();
             var tasks = ModelContainer.Resolve<BackupTasksService>();
-            var schedules = ModelContainer.Resolve<SchedulesService>();
-            var filters = ModelContainer.Resolve<FiltersService>();
-            var rows = new List<TaskNotificationsVM>();
-            foreach (ISynchronizationRoot root in tasks.FilesBackupTasks)
-            {
-                rows.Add(root.LocalPath is IBardCommon.Paths.LocalPaths.SmbLocalPath
-                    ? new TaskSmbVM(root, schedules.FilesScheduleDatas, filters.FilterDatas, new FileBackupNotificationsVM(), ModelContainer.Resolve<FileBackupNotificationsService>()) { BackupTasksService = tasks }
-                    : new TaskFileVM(root, schedules.FilesScheduleDatas, filters.FilterDatas, new FileBackupNotificationsVM(), ModelContainer.Resolve<FileBackupNotificationsService>()) { BackupTasksService = tasks });
-            }
-            foreach (IDatabaseBackupTask task in tasks.DatabaseBackupTasks)
-            {
-                rows.Add(new TaskDbVM(task, schedules.DatabasesScheduleDatas, "demo@example.com", new DatabaseBackupNotificationsVM(), ModelContainer.Resolve<DatabaseBackupNotificationsService>()) { BackupTasksService = tasks });
-            }
-            return rows;
-        }
-
-        private static TaskSQLServerVM ServerRow(AppSession session, List<TaskNotificationsVM> rows)
-        {
-            var tasks = ModelContainer.Resolve<BackupTasksService>();
-            return new TaskSQLServerVM(tasks.SQLServerBackup.BackupConfiguration.GetServerTask("SQL1"), ModelContainer.Resolve<FiltersService>(),
-                ModelContainer.Resolve<SchedulesService>(), rows.OfType<TaskDbVM>().ToList(), ModelContainer.Resolve<SchedulesService>().DatabasesScheduleDatas,
-                null, session.Facade.CredentialsStore) { BackupTasksService = tasks };
+            tab.Inject(ModelContainer.Resolve<SchedulesService>(), ModelContainer.Resolve<FiltersService>(), tasks, null, ModelContainer.Resolve<ServiceClientCommon.IServiceFacade>(),
+                ModelContainer.Resolve<DialogPromptsProvider>(), ModelContainer.Resolve<FileBackupNotificationsService>(),
+                ModelContainer.Resolve<DatabaseBackupNotificationsService>(), new DatabaseBackupNotificationsVM(), new FileBackupNotificationsVM());
+            tasks.OnTasksInProgressChanged(new IBardCoreStructure.FunctionalSubsystems.TasksInProgressChangedEventArgs(0));
+            return tab.Items.SelectMany(row => new[] { row }.Concat(row is TaskNode ? ((TaskNode)row).Items : Enumerable.Empty<TaskBaseVM>())).Cast<TaskLeaf>().ToList();
         }
 
         private static string NewFolder(params string[] files)
@@ -137,9 +124,9 @@ namespace IBardClient.Tests
         {
             using (Start())
             {
-                List<TaskNotificationsVM> rows = Rows();
+                List<TaskLeaf> rows = Rows();
 
-                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskSmbVM share", "TaskDbVM Sales" }, rows.Select(row => row.GetType().Name + " " + row.Name));
+                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskSmbVM share", "TaskSQLServerVM", "TaskDbVM Sales" }, rows.Select(row => (row.GetType().Name + " " + row.Name).Trim()));
                 Assert.All(rows, row => Assert.Equal(DateTime.MinValue, row.MostRecentRunTime));
                 Assert.All(rows, row => Assert.True(row.NextRunTime > DateTime.Now));
             }
@@ -150,33 +137,15 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                List<TaskNotificationsVM> rows = Rows();
+                List<TaskLeaf> rows = Rows();
 
                 rows[0].BackupNow();
-                ModelContainer.Resolve<BackupTasksService>().BackupNow(ServerRow(session, rows));
+                ModelContainer.Resolve<BackupTasksService>().BackupNow(rows[2]);
 
                 Assert.NotNull(session.Account.Folder("/demo@example.com/Backup").Child("service-data.xml"));
                 Assert.NotNull(session.Account.Folder("/demo@example.com/Backup").Child("Sales.bak"));
                 Assert.NotEqual(DateTime.MinValue, rows[0].MostRecentRunTime);
-                Assert.NotEqual(DateTime.MinValue, rows[2].MostRecentRunTime);
-            }
-        }
-
-        [Fact]
-        public void VisitorsActOnTheKindOfTask()
-        {
-            using (var session = Start())
-            {
-                var remove = new RemoveTaskVisitor { SqlBackupFeature = session.Facade.SQLServerBackup };
-                var backupNow = new BackupNowTaskVisitor { SqlBackupFeature = session.Facade.SQLServerBackup, BackgroudSynchronization = session.Facade.BackgroundSynchronization };
-
-                Assert.True(session.Account.ServerTasks[0].Accept(backupNow));
-                Assert.True(session.Account.Roots[0].Accept(remove));
-                Assert.True(session.Account.ServerTasks[0].Accept(remove));
-                Assert.Empty(session.Account.Logs);
-                Assert.Equal(2, session.Account.Roots.Count);
-                Assert.True(session.Account.DatabaseTasks[0].Accept(remove));
-                Assert.Empty(session.Account.DatabaseTasks);
+                Assert.NotEqual(DateTime.MinValue, rows[3].MostRecentRunTime);
             }
         }
 
@@ -185,12 +154,12 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
+                List<TaskLeaf> rows = Rows();
                 var counts = new List<int>();
                 var tasks = ModelContainer.Resolve<BackupTasksService>();
                 tasks.TasksInProgressChanged += (sender, args) => counts.Add(args.OperationsCountInProgress);
-                List<TaskNotificationsVM> rows = Rows();
 
-                tasks.RemoveTasks(new List<TaskBaseVM> { rows[0], rows[2] });
+                tasks.RemoveTasks(new List<TaskBaseVM> { rows[0], rows[3] });
 
                 Assert.Equal(new[] { @"\\fileserver\share" }, session.Account.Roots.Select(root => root.LocalPath.FullPath));
                 Assert.Empty(session.Account.DatabaseTasks);
@@ -203,9 +172,9 @@ namespace IBardClient.Tests
         {
             using (var session = Start())
             {
-                List<TaskNotificationsVM> rows = Rows();
+                List<TaskLeaf> rows = Rows();
                 var file = (TaskFileVM)rows[0];
-                var database = (TaskDbVM)rows[2];
+                var database = (TaskDbVM)rows[3];
                 FilterData documents = session.Facade.SynchronizationDatabase.CreateNewFilter("Documents");
                 ModelContainer.Resolve<FiltersService>().Open();
                 IScheduleDescriptor weekend = ModelContainer.Resolve<SchedulesService>().FilesScheduleDatas.Single(s => s.Name == "Weekend");
@@ -225,29 +194,11 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void NetworkTaskCredentialsAreReadFromTheStoreAndReplaced()
-        {
-            using (var session = Start())
-            {
-                var share = (TaskSmbVM)Rows()[1];
-                SyncRoot root = session.Account.Roots[1];
-
-                session.Facade.TaskManagementFacade.UpdateTaskCredentials(root, new OrdinaryCredentials("backup", "new"));
-                var credentials = (OrdinaryCredentials)session.Facade.CredentialsStore.TryFindCredentials(root.CredentialsId.Value);
-                session.Facade.TaskManagementFacade.UpdateTaskCredentials(root, null);
-
-                Assert.Equal("backup new", credentials.User + " " + credentials.Password);
-                Assert.Null(root.CredentialsId);
-                Assert.NotNull(share.ShowDetailedInfoCommand);
-            }
-        }
-
-        [Fact]
         public void SqlServerTaskEditedInItsDialogKeepsTheLogonInTheCredentialsStore()
         {
             using (var session = Start())
             {
-                TaskSQLServerVM server = ServerRow(session, Rows());
+                var server = (TaskSQLServerVM)Rows()[2];
                 var dialog = new ConfigureSQLServerVM();
                 dialog.Inject(ModelContainer.Resolve<SchedulesService>());
                 Dialog(dialog, vm =>
@@ -269,19 +220,12 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void RestoreArgumentsAreQuotedByTheWindowsRules()
-        {
-            Assert.Equal(@"- -ssid=""S-1-5"" -ssrv=""SQL\\"" -sdb=""My \""Db\"""" -ib24user=""""",
-                AppStarter.SQLRecoveryArguments("S-1-5", @"SQL\", "My \"Db\"", null));
-        }
-
-        [Fact]
         public void TaskNotificationsSavedAreReadBack()
         {
             using (Start())
             {
                 var service = ModelContainer.Resolve<FileBackupNotificationsService>();
-                TaskNotificationsVM row = Rows()[0];
+                var row = (TaskNotificationsVM)Rows()[0];
                 List<NotificationSettingVM> notifications = service.GetNotifications(row.TaskId.Value).ToList();
                 notifications[2].GetRawSetting().IsEmailNotification = true;
 

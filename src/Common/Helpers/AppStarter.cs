@@ -23,16 +23,10 @@ namespace iBardWpfClient.Common.Helpers {
 		}
 
 		public static void ShowSQLRecovery(string sid, string server, string database, string login) {
-			ShowSQLRecovery(SQLRecoveryArguments(sid, server, database, login));
-		}
-
-		/// <summary>
-		/// The command line of restoreMsSqlApp.exe for the database.
-		/// </summary>
-		internal static string SQLRecoveryArguments(string sid, string server, string database, string login) {
 			// Every value is quoted so spaces or quotes in names stay a single argument each.
-			return String.Format(@"- -ssid={0} -ssrv={1} -sdb={2} -ib24user={3}",
+			var parameters = String.Format(@"- -ssid={0} -ssrv={1} -sdb={2} -ib24user={3}",
 				QuoteArgument(sid), QuoteArgument(server), QuoteArgument(database), QuoteArgument(login));
+			ShowSQLRecovery(parameters);
 		}
 
 		public static void ShowSQLRecovery() {

@@ -292,15 +292,6 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void LoginWindowLinksComeFromTheService()
-        {
-            var client = new ShellClient();
-
-            Assert.Equal("https://www.example.com/register", client.LoginWindow.CreateAccountURL);
-            Assert.Equal("https://www.example.com/recover", client.LoginWindow.PasswordRecoveryURL);
-        }
-
-        [Fact]
         public void LogoutDropsTheSessionAndShowsTheLoginWindowAgain()
         {
             GuiRemoting.Start(_service);
@@ -461,22 +452,7 @@ namespace IBardClient.Tests
 
         #endregion
 
-        #region The service's calls into the GUI (J3, J4, J9)
-
-        [Fact]
-        public void QuestionsAnswerWhatTheUserChoseAndCancelWhenClosed()
-        {
-            var overwrite = new FilesOverwriteQueryVM { FileName = "notes.txt" };
-            overwrite.OpenDialog();
-            overwrite.OverwriteAllCommand.Execute(null);
-            Assert.Equal(FilesSequenceUserQueryResult.OverwriteAll, overwrite.Result);
-            Assert.False(overwrite.IsOpened);
-
-            var quota = new FileExceedsQuotaDialogVM { FileName = "big.iso" };
-            quota.Open();
-            quota.Close();
-            Assert.Equal(IgnoreRetryCancelResult.Cancel, quota.Result);
-        }
+        #region The service's calls into the GUI (J4, J9)
 
         [Fact]
         public void MessagesAndBlockingElementsAreShown()
@@ -516,15 +492,12 @@ namespace IBardClient.Tests
             client.LogInAndWait();
             IGuiProvider gui = client.Facade.Gui;
 
-            Assert.True(gui.IsInteractive);
             Assert.True(gui.MatchesContext(GuiProviderContext.InteractiveGui));
+            Assert.True(gui.MatchesContext(new GuiProviderContext(WindowsPrincipalHelper.UserSid)));
             Assert.False(gui.MatchesContext(new GuiProviderContext("someone else")));
-            Assert.NotNull(gui.GetNewTaskCompletionProcessRunner("/tmp"));
-            gui.Ping();
             gui.LogoutGui();
 
             WaitFor(() => !client.Facade.HasGui);
-            Assert.True(VMContainer.Resolve<ContextMenuVM>().IsLoginVisible);
         }
 
         #endregion

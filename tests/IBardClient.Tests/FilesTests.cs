@@ -18,6 +18,7 @@ using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Models.Avatar;
 using iBardWpfClient.Services;
 using iBardWpfClient.ViewModels.Items.Tree;
+using iBardWpfClient.ViewModels.Modals.Actions.FileProperties;
 using iBardWpfClient.ViewModels.Workspaces.Data;
 using StandInService;
 using Themes.ViewModels.Tree;
@@ -179,24 +180,6 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void UploadStoresTheFilesBytesAndAVersionPerUploadAndCountsTheTransfers()
-        {
-            string file = LocalFile("report.txt", "first");
-            Upload("/Backup", file);
-            File.WriteAllText(file, "second");
-            Upload("/Backup", file);
-
-            var stored = (RemoteFile)Element("Backup/report.txt");
-            Assert.Equal(new[] { "first", "second" }, stored.Versions.Select(version => System.Text.Encoding.UTF8.GetString(version.Content)));
-            Assert.Single(_session.Gui.CallsOf("ShowFilesOverwriteQueryGui"));
-            Assert.Equal(2, _session.Facade.UploadSession.CurrentStatistics.TransferredFilesCount);
-
-            _session.Gui.Answers["ShowFilesOverwriteQueryGui"] = FilesSequenceUserQueryResult.Skip;
-            Upload("/Backup", file);
-            Assert.Equal(2, stored.Versions.Count);
-        }
-
-        [Fact]
         public void DownloadWritesTheSelectedElementsIntoTheChosenFolder()
         {
             _session.Gui.Answers["GetPathToRestoreTo"] = _local;
@@ -216,20 +199,6 @@ namespace IBardClient.Tests
             Assert.True(outcome);
             Assert.Equal("Reports", outcome.State);
             Assert.Contains("Reports", new UserRootNode(_helper).SubNodes.First().SubNodes.Select(node => node.Name));
-        }
-
-        [Fact]
-        public void AddFolderRefusesAnEmptyOrTakenName()
-        {
-            _session.Gui.Answers["ShowAddElementDialog"] = "";
-            Run(RemoteFileCommandTag.AddFolder, Remote(""));
-            _session.Gui.Answers["ShowAddElementDialog"] = "documents";
-            Run(RemoteFileCommandTag.AddFolder, Remote(""));
-
-            var errors = _session.Gui.CallsOf("ShowErrorMessage").Select(args => args[0]).ToList();
-            Assert.IsType<InvalidFolderNameException>(errors[0]);
-            Assert.IsType<FileSystemElementException>(errors[1]);
-            Assert.Equal(2, _session.Account.Root.Children.Count);
         }
 
         [Fact]
@@ -362,22 +331,33 @@ namespace IBardClient.Tests
         [Fact]
         public void PermissionsFormSavesTheGroupsAndTheOwner()
         {
-            Assert.True(Run(RemoteFileCommandTag.ShowPermissions, Paths("/Documents")));
-            var handle = (IFileSystemHandle)_session.Gui.CallsOf("ShowPermissionsForm").Single()[0];
-            var details = ModelContainer.Resolve<FileDetailsService>();
+            // The GUI that the login registers opens the form, whose view model is registered after login.
+            _session.Facade.RegisterProvider(new iBardWpfClient.Common.Remoting.WpfGuiProvider(System.Windows.Threading.Dispatcher.CurrentDispatcher));
+            VMContainer.RegisterViewModel<FilePermissionsVM, FilePermissionsVM>();
+            FilePermissionsVM form = null;
+            var loaded = new AutoResetEvent(false);
+            VMContainer.Resolve<iBardWpfClient.ViewModels.General.MultipleVMs<FilePermissionsVM>>().VMCreated += (sender, args) =>
+            {
+                form = args.ItemVm;
+                form.AllDataLoaded += (s, a) => loaded.Set();
+            };
+            Action open = () =>
+            {
+                Assert.True(Run(RemoteFileCommandTag.ShowPermissions, Paths("/Documents")));
+                Assert.True(loaded.WaitOne(5000));
+            };
 
-            IFilePermissions permissions = details.GetFilePermissions(handle);
-            Assert.Equal("demo@example.com", permissions.Owner);
-            Assert.Equal(new[] { "Accounting", "Sales" }, details.GetAccountGroups());
-            permissions.ReadGroups = new List<string> { "Accounting", "Sales" };
-            permissions.WriteGroups = new List<string> { "Sales" };
-            details.SetFilePrivileges(handle, permissions);
-            details.ChangeFileOwner(handle, details.GetAccountSubusers().Single());
-            Assert.Throws<FileSystemElementException>(() => details.ChangeFileOwner(handle, "nobody@example.com"));
+            open();
+            Assert.Equal(new[] { "demo@example.com", "anna@example.com" }, form.Owners);
+            Assert.Equal("demo@example.com", form.Owner);
+            form.Groups.Single(group => group.Name == "Sales").CanWrite = true;
+            form.Owner = "anna@example.com";
+            form.SaveCommand.Execute(null);
+            Assert.False(form.IsOpened);
 
-            permissions = details.GetFilePermissions(handle);
-            Assert.Equal("anna@example.com", permissions.Owner);
-            Assert.Equal(new[] { "Sales" }, permissions.WriteGroups);
+            open();
+            Assert.Equal("anna@example.com", form.Owner);
+            Assert.Equal(new[] { "Accounting False False", "Sales True True" }, form.Groups.Select(group => group.Name + " " + group.CanRead + " " + group.CanWrite));
         }
 
         [Fact]

@@ -14,7 +14,6 @@ using IBardCoreStructure.FunctionalSubsystems.LocalDBManagement;
 using IBardCoreStructure.RemoteCommunication;
 using IBardCoreStructure.TaskScheduler;
 using iBardWpfClient.Common.Collections;
-using iBardWpfClient.Common.Helpers;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Models.Tree;
 using iBardWpfClient.Services;

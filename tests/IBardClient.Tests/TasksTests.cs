@@ -377,6 +377,9 @@ namespace IBardClient.Tests
                 wizard.NextCommand.Execute(null);
                 Assert.Equal(0, wizard.SelectedIndex);
 
+                // The server is picked once the step has listed the servers: the listing picks the
+                // first listed server in place of one it does not list.
+                WaitFor(() => steps.ConnectionVM.ServerListFetched);
                 steps.ConnectionVM.AuthenticationType = AuthenticationType.Windows;
                 steps.ConnectionVM.SelectedServer = "NOSUCH";
                 Assert.Equal(string.Empty, steps.ConnectionVM["Login"]);

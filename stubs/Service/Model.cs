@@ -104,7 +104,7 @@ namespace StandInService
                 return;
             }
             RemoteFolder target = Folder(root.TargetRemotePath.FullPath);
-            string local = root.LocalPath.FullPath;
+            string local = ServiceData.OnThisMachine(root.LocalPath);
             if (File.Exists(local))
             {
                 target.StoreFile(Path.GetFileName(local), File.ReadAllBytes(local), File.GetLastWriteTime(local));

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using IBardCommon.Paths;
+using IBardCommon.Paths.LocalPaths;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.TaskScheduler;
 using IBardCoreStructure.TaskScheduler.Enums;
@@ -52,6 +53,20 @@ namespace StandInService
             return Accounts.FirstOrDefault(account => string.Equals(account.Login, login, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>The folder of this machine that holds the network locations: "network" beside the data file.</summary>
+        public static string NetworkFolder { get; private set; }
+
+        /// <summary>
+        /// The network locations are this machine's file system: \\server\share\dir is the folder
+        /// server/share/dir of the network folder; any other path is itself.
+        /// </summary>
+        public static string OnThisMachine(IBardLocalPath path)
+        {
+            return path is SmbLocalPath
+                ? Path.Combine(new[] { NetworkFolder }.Concat(path.FullPath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries)).ToArray())
+                : path.FullPath;
+        }
+
         /// <summary>
         /// Relative local paths are taken from the data file's folder; the SID "*" is the Windows user
         /// that runs the service.
@@ -61,6 +76,7 @@ namespace StandInService
             var data = new ServiceData();
             XElement service = XDocument.Load(file).Root;
             string folder = Path.GetDirectoryName(Path.GetFullPath(file));
+            NetworkFolder = Path.Combine(folder, "network");
             XElement links = service.Element("links");
             data.Urls = new Urls
             {
@@ -157,7 +173,7 @@ namespace StandInService
                     });
                 }
             }
-            LoadTasks(account, element, folder);
+            LoadTasks(account, element);
             return account;
         }
 

@@ -105,7 +105,7 @@ namespace StandInService
         public void Synchronize(SyncRoot root)
         {
             RemoteFolder remote = Folder(root.TargetRemotePath.FullPath);
-            string local = root.LocalPath.FullPath;
+            string local = ServiceData.OnThisMachine(root.LocalPath);
             if (Directory.Exists(local))
             {
                 Synchronize(remote, local);
@@ -190,10 +190,9 @@ namespace StandInService
         /// <summary>
         /// The tasks' part of an account's seed data: the default and database schedules, SQL
         /// Servers with their databases, network location tasks with their credentials; every task
-        /// is known to the server under its own id. The network locations are this machine's file
-        /// system: a task's source folder (from the data file's folder) is made where it is missing.
+        /// is known to the server under its own id. A network task's folder is made where it is missing.
         /// </summary>
-        private static void LoadTasks(Account account, XElement element, string folder)
+        private static void LoadTasks(Account account, XElement element)
         {
             foreach (XElement schedule in element.Elements("schedule"))
             {
@@ -212,12 +211,12 @@ namespace StandInService
             {
                 long id = (long)task.Attribute("id");
                 Account.UseId(id);
-                string source = Path.Combine(folder, (string)task.Attribute("source"));
-                Directory.CreateDirectory(source);
+                IBardLocalPath source = IBardLocalPath.Wrap((string)task.Attribute("source"));
+                Directory.CreateDirectory(ServiceData.OnThisMachine(source));
                 account.Roots.Add(new SyncRoot
                 {
                     Id = id,
-                    LocalPath = IBardLocalPath.Wrap(source),
+                    LocalPath = source,
                     TargetRemotePath = IBardVisualRemotePath.Wrap((string)task.Attribute("remote")),
                     ScheduleID = (long?)task.Attribute("schedule"),
                     FilterID = (long?)task.Attribute("filter") ?? 0,
@@ -830,29 +829,34 @@ namespace StandInService
         }
     }
 
-    /// <summary>A connection to a local or network (UNC) location through this machine's file system.</summary>
+    /// <summary>A connection to a local or network (UNC) location through this machine's file system (ServiceData.OnThisMachine).</summary>
     public class SourceConnection : ServiceObject, ISourceConnection
     {
         private readonly MountedDriveConnection _connection = new MountedDriveConnection();
 
+        private static IBardLocalPath OnThisMachine(IBardLocalPath path)
+        {
+            return IBardLocalPath.Wrap(ServiceData.OnThisMachine(path));
+        }
+
         public LocalElementStatus GetStatus(IBardLocalPath path)
         {
-            return _connection.GetStatus(path);
+            return _connection.GetStatus(OnThisMachine(path));
         }
 
         public IFSInfo GetInfo(IBardLocalPath path)
         {
-            return _connection.GetInfo(path);
+            return _connection.GetInfo(OnThisMachine(path));
         }
 
         public IList<IBardLocalPath> GetFiles(IBardLocalPath folder)
         {
-            return _connection.GetFiles(folder);
+            return _connection.GetFiles(OnThisMachine(folder));
         }
 
         public DateTime GetLastWriteTime(IBardLocalPath path)
         {
-            return _connection.GetLastWriteTime(path);
+            return _connection.GetLastWriteTime(OnThisMachine(path));
         }
 
         public void Dispose()

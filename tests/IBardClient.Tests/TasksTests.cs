@@ -125,7 +125,7 @@ namespace IBardClient.Tests
             {
                 List<TaskLeaf> rows = Rows();
 
-                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskFileVM share", "TaskSQLServerVM", "TaskDbVM Sales" }, rows.Select(row => (row.GetType().Name + " " + row.Name).Trim()));
+                Assert.Equal(new[] { "TaskFileVM service-data.xml", "TaskSmbVM share", "TaskSQLServerVM", "TaskDbVM Sales" }, rows.Select(row => (row.GetType().Name + " " + row.Name).Trim()));
                 Assert.All(rows, row => Assert.Equal(DateTime.MinValue, row.MostRecentRunTime));
                 Assert.All(rows, row => Assert.True(row.NextRunTime > DateTime.Now));
             }

@@ -123,8 +123,7 @@ namespace IBardClient.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(20);
-            Assert.True(condition());
+            AppSession.WaitFor(condition, 2000);
         }
 
         [Fact]

@@ -65,12 +65,7 @@ namespace IBardClient.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            var deadline = DateTime.Now.AddSeconds(10);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < deadline, "timed out");
-                Thread.Sleep(20);
-            }
+            AppSession.WaitFor(condition);
         }
 
         private static T OpenAndLoad<T>() where T : BaseViewModel, new()

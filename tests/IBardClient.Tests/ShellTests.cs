@@ -141,7 +141,7 @@ namespace IBardClient.Tests
         {
             LoginWindow.Open();
             TypeAndLogIn(login, password);
-            ShellTests.WaitFor(() => LoginService.LoginState == LoginState.Logged);
+            AppSession.WaitFor(() => LoginService.LoginState == LoginState.Logged);
         }
     }
 
@@ -153,15 +153,6 @@ namespace IBardClient.Tests
         public ShellTests(ServiceFixture service)
         {
             _service = service;
-        }
-
-        internal static void WaitFor(Func<bool> condition)
-        {
-            for (int waited = 0; !condition(); waited += 20)
-            {
-                Assert.True(waited < 10000, "timed out");
-                Thread.Sleep(20);
-            }
         }
 
         private class UserMessage : IUserMessage
@@ -195,7 +186,7 @@ namespace IBardClient.Tests
 
             client.LoginWindow.Open();
 
-            WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
+            AppSession.WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
             Assert.False(client.LoginWindow.IsOpened);
             Assert.Equal("demo@example.com", client.LoginService.LoggedUser);
             Assert.Equal(WindowsPrincipalHelper.Name, client.Facade.Gui.GetGuiUserName());
@@ -223,7 +214,7 @@ namespace IBardClient.Tests
 
             client.TypeAndLogIn("demo@example.com", "wrong");
 
-            WaitFor(() => !string.IsNullOrEmpty(client.LoginWindow.ErrorMessage));
+            AppSession.WaitFor(() => !string.IsNullOrEmpty(client.LoginWindow.ErrorMessage));
             Assert.Equal(Language.Resource.NotCorrectLoginData, client.LoginWindow.ErrorMessage);
             Assert.Equal(LoginState.Unlogged, client.LoginService.LoginState);
             Assert.True(client.LoginWindow.EnableTyping);
@@ -241,7 +232,7 @@ namespace IBardClient.Tests
 
             client.TypeAndLogIn("demo@example.com", "demo");
 
-            WaitFor(() => VMContainer.Resolve<DownloadNewVersionVM>().IsOpened);
+            AppSession.WaitFor(() => VMContainer.Resolve<DownloadNewVersionVM>().IsOpened);
             Assert.Equal(LoginState.Unlogged, client.LoginService.LoginState);
             Assert.True(client.LoginWindow.EnableTyping);
         }
@@ -273,7 +264,7 @@ namespace IBardClient.Tests
             client.LoginWindow.SelectedProfile = client.LoginWindow.Profiles.Single();
             client.LoginWindow.LogIn();
 
-            WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
+            AppSession.WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
             Assert.Equal("demo@example.com", client.LoginService.LoggedUser);
         }
 
@@ -305,11 +296,11 @@ namespace IBardClient.Tests
 
             client.TypeAndLogIn("busy@example.com", "busy");
 
-            WaitFor(() => remoteLogout.Computers != null && remoteLogout.Computers.Count > 0);
+            AppSession.WaitFor(() => remoteLogout.Computers != null && remoteLogout.Computers.Count > 0);
             ComputerDataVM laptop = remoteLogout.Computers.Single();
             Assert.Equal("LAPTOP", laptop.Name);
             laptop.LogoutCommand.Execute(null);
-            WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
+            AppSession.WaitFor(() => client.LoginService.LoginState == LoginState.Logged);
             Assert.Empty(client.Service.Data.FindAccount("busy@example.com").OtherComputers);
         }
 
@@ -338,7 +329,7 @@ namespace IBardClient.Tests
             Assert.False(ModelContainer.Instance.Contains<IServiceFacade>());
             Assert.True(client.LoginWindow.IsOpened);
             Assert.True(menu.IsLoginVisible);
-            WaitFor(() => !facade.HasGui);
+            AppSession.WaitFor(() => !facade.HasGui);
             Assert.Equal(LoginState.NotLogged, client.LoginService.LoginState);
         }
 
@@ -354,7 +345,7 @@ namespace IBardClient.Tests
 
             VMContainer.Resolve<ContextMenuVM>().ExitCommand.Execute(null);
 
-            WaitFor(() => closed);
+            AppSession.WaitFor(() => closed);
         }
 
         [Fact]
@@ -447,10 +438,10 @@ namespace IBardClient.Tests
                 session.Facade.ProfileConfiguration.DownloadLimit = 1;
                 TransferSessionStatusVM status = DownloadStatus(session);
                 status.PauseOrResumeCommand.Execute(null);
-                WaitFor(() => !status.IsDoingLongOperation);
+                AppSession.WaitFor(() => !status.IsDoingLongOperation);
 
                 Thread download = DownloadDocuments(session, session.Gui);
-                WaitFor(() => session.Gui.CallsOf("ShowNewQuickDownloadGui").Any());
+                AppSession.WaitFor(() => session.Gui.CallsOf("ShowNewQuickDownloadGui").Any());
                 // Paused, nothing moves however long the download waits.
                 Thread.Sleep(300);
                 status.UnderlyingSessionService.FetchSessionParams(null);
@@ -458,7 +449,7 @@ namespace IBardClient.Tests
                 Assert.Equal(0, status.TransferredDataAmount);
 
                 status.PauseOrResumeCommand.Execute(null);
-                WaitFor(() =>
+                AppSession.WaitFor(() =>
                 {
                     status.UnderlyingSessionService.FetchSessionParams(null);
                     return status.TransferredDataAmount > 15;
@@ -507,7 +498,7 @@ namespace IBardClient.Tests
 
             Assert.True(blocking.IsOpened);
             Assert.Equal("/demo@example.com/Documents/notes.txt", blocking.BlockingElements.Single());
-            WaitFor(() => message.IsOpened);
+            AppSession.WaitFor(() => message.IsOpened);
             Assert.True(message.UserMessage.HasMessage);
         }
 
@@ -536,7 +527,7 @@ namespace IBardClient.Tests
             Assert.False(gui.MatchesContext(new GuiProviderContext("someone else")));
             gui.LogoutGui();
 
-            WaitFor(() => !client.Facade.HasGui);
+            AppSession.WaitFor(() => !client.Facade.HasGui);
         }
 
         #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using IBardClient.Tests.Helpers;
 using IBardCommon.Paths;
 using IBardCoreStructure.DataElements;
@@ -86,9 +85,7 @@ namespace IBardClient.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(25);
-            Assert.True(condition());
+            AppSession.WaitFor(condition, 5000);
         }
 
         /// <summary>

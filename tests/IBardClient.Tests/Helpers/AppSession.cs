@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using iBardWpfClient.Infrastructure;
 using iBardWpfClient.Services.General;
 using IBardCoreStructure.HighLevelLogic.GUI;
@@ -8,6 +9,7 @@ using IBardCoreStructure.TaskScheduler;
 using ServiceClientCommon;
 using StandInService;
 using Utils.Helpers;
+using Xunit;
 
 namespace IBardClient.Tests.Helpers
 {
@@ -51,6 +53,16 @@ namespace IBardClient.Tests.Helpers
         public T Open<T>() where T : IServiceBase, new()
         {
             return ModelContainer.RegisterAndOpenService<T, T>();
+        }
+
+        /// <summary>Waits until the condition holds; the test fails once the time given has passed.</summary>
+        public static void WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            for (int waited = 0; !condition(); waited += 20)
+            {
+                Assert.True(waited < milliseconds, "timed out");
+                Thread.Sleep(20);
+            }
         }
 
         /// <summary>The GUI leaves the service as the client's logout does.</summary>

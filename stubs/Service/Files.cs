@@ -841,6 +841,9 @@ namespace StandInService
 
         private void Upload(RemoteFolder folder, string local, OverwriteQuestion question, int begun)
         {
+            var session = (TransferSession)Owner.UploadSession;
+            if (session.Stopped(begun))
+                return;
             string name = Path.GetFileName(local.TrimEnd(Path.DirectorySeparatorChar));
             RemoteElement existing = folder.Child(name);
             if (Directory.Exists(local))
@@ -861,7 +864,6 @@ namespace StandInService
                 return;
             byte[] content = File.ReadAllBytes(local);
             DateTime modified = File.GetLastWriteTime(local);
-            var session = (TransferSession)Owner.UploadSession;
             session.Count(1, content.Length);
             if (session.Transfer(begun, content.Length, () => folder.StoreFile(name, content, modified)))
                 Report("uploaded " + local + " to " + folder.FullPath + "/" + name);
@@ -906,7 +908,7 @@ namespace StandInService
             {
                 string local = file.Key;
                 FileVersion version = file.Value;
-                if (File.Exists(local) && !question.Allows(local))
+                if (session.Stopped(begun) || File.Exists(local) && !question.Allows(local))
                 {
                     session.Count(-1, -version.Content.Length);
                     continue;

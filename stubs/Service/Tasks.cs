@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using IBardCommon.Paths;
+using IBardCommon.Paths.LocalPaths;
 using IBardCommon.RemoteActions;
 using IBardCoreStructure.DataElements;
 using IBardCoreStructure.FunctionalSubsystems;
@@ -849,9 +850,11 @@ namespace StandInService
             return _connection.GetInfo(OnThisMachine(path));
         }
 
+        /// <summary>The files under the path that was asked for (a network folder's files keep their network paths).</summary>
         public IList<IBardLocalPath> GetFiles(IBardLocalPath folder)
         {
-            return _connection.GetFiles(OnThisMachine(folder));
+            IList<IBardLocalPath> files = _connection.GetFiles(OnThisMachine(folder));
+            return folder is SmbLocalPath ? files.Select(file => IBardLocalPath.Wrap(folder.FullPath + @"\" + file.GetFileName())).ToList() : files;
         }
 
         public DateTime GetLastWriteTime(IBardLocalPath path)

@@ -63,6 +63,12 @@ namespace StandInService
             lock (_lock) return _stops;
         }
 
+        /// <summary>True once a Stop has ended the upload or download begun with the mark.</summary>
+        public bool Stopped(int begun)
+        {
+            lock (_lock) return begun != _stops;
+        }
+
         /// <summary>Counts files in the session's figures before they move (negative figures take counted ones out).</summary>
         public void Count(int files, long size)
         {

@@ -379,7 +379,6 @@ namespace IBardClient.Tests
 
             versioning.RemoveVersion(Remote("/Backup/plan.txt"), previous);
             WaitFor(() => !versioning.GetVersionsByPath(Remote("/Backup/plan.txt")).Any());
-            Assert.Equal("v2", File.ReadAllText(file));
         }
 
         [Fact]

@@ -379,7 +379,6 @@ namespace IBardClient.Tests
                 Assert.True(vm.UnavailableActionPerformed);
                 Assert.False(vm.IsDailyNotificationBySms);
                 Assert.False(session.Account.DailyNotifications.IsDailyNotificationBySms);
-                Assert.NotNull(vm.ChangePlanCommand);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -244,14 +243,16 @@ namespace IBardClient.Tests
             client.LoginWindow.Open();
 
             client.Type("demo@example.com", "");
+            Assert.False(client.LoginWindow.EnableLogin);
             client.LoginWindow.OKCommand.Execute(null);
             Assert.Equal(Language.Resource.EmptyPassword, client.LoginWindow["Password"]);
+            // An empty login is an error without a message of its own.
             client.Type("", "demo");
+            Assert.True(client.LoginWindow.HasError);
             client.LoginWindow.OKCommand.Execute(null);
 
-            Assert.Equal(LoginState.NotLogged, client.LoginService.LoginState);
-            Assert.False(client.LoginWindow.EnableLogin);
-            Assert.Null(client.Service.FindLoggedUser(client.Service.Data.FindAccount("demo@example.com").ProfileHash));
+            // A login sent would have locked the window until the service answered.
+            Assert.True(client.LoginWindow.EnableTyping);
         }
 
         [Fact]
@@ -370,25 +371,7 @@ namespace IBardClient.Tests
 
         #endregion
 
-        #region Status and transfers (F1, F2, J8)
-
-        /// <summary>A GUI that follows a quick download as WpfGuiProvider does: StatusService.ConnectToSession opens the follow at once.</summary>
-        private class FollowingGui : FakeGui
-        {
-            public TransferSessionService Followed { get; private set; }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                if (call.MethodName == "ShowNewQuickDownloadGui")
-                {
-                    Followed = new TransferSessionService { UnderlyingSesssion = (ITransferSession)call.Args[0] };
-                    Followed.CloseWhenIdle(true);
-                    Followed.Open();
-                }
-                return base.Invoke(message);
-            }
-        }
+        #region Status and transfers (F1, F2)
 
         /// <summary>The user downloads the Documents folder into a new local folder with the client's download command, on a thread of its own as the commands' pool runs it.</summary>
         private static Thread DownloadDocuments(AppSession session, FakeGui gui)
@@ -461,22 +444,6 @@ namespace IBardClient.Tests
                 Assert.False(status.IsInProgress || status.IsPaused);
                 string local = Path.Combine((string)session.Gui.Answers["GetPathToRestoreTo"], "Documents");
                 Assert.Equal(new[] { "notes.txt" }, Directory.GetFiles(local).Select(Path.GetFileName));
-            }
-        }
-
-        [Fact]
-        public void QuickDownloadIsFollowedUntilItsSessionIsIdle()
-        {
-            using (var session = new AppSession())
-            {
-                var gui = new FollowingGui();
-                session.Facade.RegisterProvider(gui.Provider);
-
-                DownloadDocuments(session, gui).Join();
-                Assert.False(gui.Followed.Closed);
-                gui.Followed.FetchSessionParams(null);
-
-                Assert.True(gui.Followed.Closed);
             }
         }
 

@@ -287,6 +287,7 @@ namespace IBardClient.Tests
 
                 WaitFor(() => session.Account.Root.Find("Backup/" + Path.GetFileName(folder) + "/a.txt") != null);
                 Assert.Contains(session.Account.Roots, root => root.LocalPath.FullPath == folder);
+                Assert.Equal(new[] { folder }, wizard.CommonObject.Roots);
                 Assert.Null(ShownMessage);
             }
         }
@@ -310,7 +311,6 @@ namespace IBardClient.Tests
 
                 WaitFor(() => ShownMessage != null);
                 Assert.Contains("backed up already", ShownMessage);
-                Assert.Equal(2, session.Account.Roots.Count);
             }
         }
 

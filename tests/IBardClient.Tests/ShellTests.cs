@@ -470,6 +470,24 @@ namespace IBardClient.Tests
         }
 
         [Fact]
+        public void ClosingTheLastOpenedWindowClosesTheLastOneShown()
+        {
+            var client = new ShellClient();
+            VMContainer.RegisterViewModel<OverwriteBlockingElementsInfoVM, OverwriteBlockingElementsInfoVM>();
+            var shown = new List<OverwriteBlockingElementsInfoVM>();
+            var windows = VMContainer.Resolve<MultipleVMs<OverwriteBlockingElementsInfoVM>>();
+            windows.VMCreated += (sender, args) => shown.Add(args.ItemVm);
+            client.Gui.ShowOverwriteBlockingElements(new[] { IBardCommon.Paths.IBardVisualRemotePath.Wrap("/demo@example.com/Documents/notes.txt") });
+            client.Gui.ShowOverwriteBlockingElements(new[] { IBardCommon.Paths.IBardVisualRemotePath.Wrap("/demo@example.com/Documents") });
+
+            windows.CloseLastOpenedVM();
+
+            Assert.True(shown[0].IsOpened);
+            Assert.False(shown[1].IsOpened);
+            Assert.Equal(1, windows.Count);
+        }
+
+        [Fact]
         public void RepeatedBackgroundErrorIsCountedAndNotShownAgain()
         {
             var client = new ShellClient();

@@ -38,13 +38,15 @@ namespace iBardWpfClient.ViewModels.General
         }
 
         /// <summary>
-        /// Closes last opened ViewModel. WARNING: It can close two times and open new ViewModel that will be closed as well.
+        /// Closes last opened ViewModel. WARNING: Two calls at once can close the same ViewModel two times.
         /// System avoids it with synchronous operations flow - if it won't help try to use lock.
         /// </summary>
         public void CloseLastOpenedVM()
         {
-            // Acts on a freshly constructed instance, not on any item held in the tracked list.
-            ItemVMType vmInContext = new ItemVMType();
+            // The last tracked item is the last one created and not yet closed; with none, nothing closes.
+            if (_viewModels.Count == 0)
+                return;
+            ItemVMType vmInContext = _viewModels[_viewModels.Count - 1];
             vmInContext.Close();
         }
 

@@ -9,6 +9,7 @@ using iBardWpfClient.Services;
 using iBardWpfClient.Services.Lifecycle;
 using iBardWpfClient.ViewModels.Dialogs;
 using iBardWpfClient.ViewModels.General;
+using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Helpers.Collections;
 using iBardWpfClient.ViewModels.Items;
 using iBardWpfClient.ViewModels.Items.Menu;
@@ -153,10 +154,12 @@ namespace iBardWpfClient.ViewModels.Windows
 
 			ClearSelectedItems();
 
-			// Both are assigned only when SwitchToDefaultTab's worker completes; closing before
-			// that point throws a NullReferenceException here.
-			_statusVM.Close();
-			_userProfileVM.Close();
+			// Both are assigned only when SwitchToDefaultTab's worker completes; closed before
+			// that point, there is none to close yet.
+			if (_statusVM != null)
+				_statusVM.Close();
+			if (_userProfileVM != null)
+				_userProfileVM.Close();
 		}
 
 		public void SwitchToDefaultTab()
@@ -183,6 +186,12 @@ namespace iBardWpfClient.ViewModels.Windows
 
             backgroundWorker.RunWorkerCompleted += (sender, args) =>
             {
+				// A failed resolve or open is shown and the view models held so far are kept.
+				if (args.Error != null)
+				{
+					MessageBoxHelper.ShowAndLogError(args.Error);
+					return;
+				}
 				StatusVM = statusVM;
 				UserProfileVM = userProfileVM;
 			};

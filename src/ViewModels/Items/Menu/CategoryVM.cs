@@ -103,9 +103,9 @@ namespace iBardWpfClient.ViewModels.Items.Menu
                 int currentItem = _selectedItem != null ? MenuItems.IndexOf(_selectedItem) : 0;
                 _selectedItem = value;
 
-                // A null value throws here. Items that open no workspace do not stay selected: the
-                // index is reset later on the dispatcher, after this binding update finishes.
-                if (!_selectedItem.OpenWorkspace)
+                // Items that open no workspace do not stay selected: the index is reset later on
+                // the dispatcher, after this binding update finishes. Null clears the selection.
+                if (_selectedItem != null && !_selectedItem.OpenWorkspace)
                 {
                     ThreadPool.QueueUserWorkItem(param =>
                     {
@@ -171,7 +171,7 @@ namespace iBardWpfClient.ViewModels.Items.Menu
 
         private void ExecuteSelectedItemCommand()
         {
-            if (SelectedItem.Command != null)
+            if (SelectedItem != null && SelectedItem.Command != null)
             {
                 SelectedItem.Command.Execute(null);
             }
@@ -179,8 +179,7 @@ namespace iBardWpfClient.ViewModels.Items.Menu
 
         private void SelectFirstSubcategory()
         {
-            // If no item is enabled, SelectedItem is set to null, which throws in the SelectedItem
-            // setter.
+            // If no item is enabled, SelectedItem is set to null and no command runs.
             IEnumerable<MenuSubitemVM> enabledItems = MenuItems.Where(item => item.IsEnabled);
             MenuSubitemVM firstEnabledItem = enabledItems.FirstOrDefault();
             SelectedItem = firstEnabledItem;

@@ -62,21 +62,25 @@ namespace iBardWpfClient.ViewModels.Windows
         /// </summary>
         private void SetView(Dispatcher dispatcher)
         {
-            subItem.IsOpened = false;
+            // A command built from types alone has no menu entry to mark.
+            if (subItem != null)
+                subItem.IsOpened = false;
 
             var preOpenModel = BaseViewModel.InstantiateAndBuildVMByType(_preOpenType, false);
             if (preOpenModel != null)
             {
                 // The entry stays disabled until the preload model raises AllDataLoaded. Its
                 // handler then re-enables the entry and marks it opened.
-                subItem.IsEnabled = false;
+                if (subItem != null)
+                    subItem.IsEnabled = false;
                 preOpenModel.Open();
-                preOpenModel.AllDataLoaded +=
-                    (sender, args) =>
-                    {
-                        subItem.IsOpened = true;
-                        subItem.IsEnabled = true;
-                    };
+                if (subItem != null)
+                    preOpenModel.AllDataLoaded +=
+                        (sender, args) =>
+                        {
+                            subItem.IsOpened = true;
+                            subItem.IsEnabled = true;
+                        };
             }
 
             if (_workspaceModel != null)
@@ -84,7 +88,8 @@ namespace iBardWpfClient.ViewModels.Windows
                 // Invoke blocks this thread until the switch completes, so IsOpened is set only
                 // after the workspace is shown.
                 dispatcher.Invoke(() => _mainVM.SwitchWorkspace(_workspaceModel));
-                subItem.IsOpened = true;
+                if (subItem != null)
+                    subItem.IsOpened = true;
             }
         }
 

@@ -88,10 +88,13 @@ namespace iBardWpfClient.Views.Assemblers.General {
         }
 
         private void Add<WindowType>(Dictionary<WindowViewModel, Object> vmToWindowDictionary, List<IHolder> holdersList, WindowViewModel viewModel, InternalHolder<WindowType> holder) where WindowType : Window, new() {
-            // Connecting the same view model again keeps the earlier holder in the list while the
-            // dictionary points to the new one. Both holders stay subscribed.
+            // Connecting the same view model again replaces the earlier holder, which is dropped
+            // from the list and disposed, so only the new one stays subscribed.
             holdersList.Add(holder);
             if (vmToWindowDictionary.ContainsKey(viewModel)) {
+                IHolder earlierHolder = (IHolder)vmToWindowDictionary[viewModel];
+                holdersList.Remove(earlierHolder);
+                earlierHolder.Dispose();
                 vmToWindowDictionary.Remove(viewModel);
             }
             vmToWindowDictionary.Add(viewModel, holder);
@@ -146,7 +149,8 @@ namespace iBardWpfClient.Views.Assemblers.General {
             }
             GUICommons.Invoke(() => {
                 foreach (IHolder holder in HolderList) {
-                    VmToWindowDictionary.Remove(holder.ViewModel);
+                    _vmToWindowDictionary0.Remove(holder.ViewModel);
+                    _vmToWindowDictionary1.Remove(holder.ViewModel);
                     holder.Dispose();
                 }
             });

@@ -117,6 +117,7 @@ namespace iBardWpfClient.Views.Items.Parts
                         if (width + this.PathButtons[i].DesiredSize.Width < constraint.Width - padding)
                         {
                             this.PathButtons[i].Visibility = System.Windows.Visibility.Visible;
+                            width += this.PathButtons[i].DesiredSize.Width;
                         }
                         else
                         {

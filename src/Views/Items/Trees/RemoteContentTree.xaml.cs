@@ -18,6 +18,11 @@ namespace iBardWpfClient.Views.Items.Trees
         /// </summary>
         bool _isLoaded;
 
+        /// <summary>
+        /// The render handler of the latest selection path; a new path replaces it.
+        /// </summary>
+        System.EventHandler _treeRendered;
+
         public RemoteContentTree()
         {
             InitializeComponent();
@@ -36,7 +41,8 @@ namespace iBardWpfClient.Views.Items.Trees
                 Tree.RootNode.IsExpanded = true;
             }
             List<ITreeNode> nodes = new List<ITreeNode>();
-            if (selectedNode != null)
+            // The first load sets up below, once.
+            if (selectedNode != null && _isLoaded)
             {
                 SetupSelectionMechanism(selectedNode, nodes);
             }
@@ -62,7 +68,8 @@ namespace iBardWpfClient.Views.Items.Trees
                 startNode = startNode.Parent;
             }
 
-            Tree.TreeRendered +=
+            Tree.TreeRendered -= _treeRendered;
+            _treeRendered =
                 delegate
                 {
                     BackgroundWorker worker = new BackgroundWorker();
@@ -94,6 +101,7 @@ namespace iBardWpfClient.Views.Items.Trees
 
                     worker.RunWorkerAsync();
                 };
+            Tree.TreeRendered += _treeRendered;
         }
 
         private void remoteContentTree1_SelectedItemChanged(object sender, RoutedTreeItemEventArgs<ITreeNode> e)

@@ -52,14 +52,15 @@ namespace iBardWpfClient.Views.Taskbar.Icon
                     Monitor.Wait(_animationLock);
                 }
 
+                // Set before the thread starts, so a stop or start that comes right after waits for
+                // it. The flag is read and cleared across threads without the lock, so a stop may
+                // take effect one interval late.
+                this.IsAnimationInProgress = true;
+
                 this._animatingThread = new Thread(delegate()
                 {
                     try
                     {
-                        // This flag is read and cleared across threads without the lock, so a stop
-                        // may take effect one interval late.
-                        this.IsAnimationInProgress = true;
-
                         this.Step = 0;
 
                         long elapsedMilliseconds = 0;

@@ -35,18 +35,19 @@ namespace iBardWpfClient.ViewModels.Helpers
             // Exception types carrying a MessageTypedAttribute may be shown as a warning or
             // information instead of an error.
             var attribute = MessageTypedAttribute.GetAttributeValue(ex.GetType());
+            string exceptionMessage = ex.Message;
 
             // only for known exceptions
             if (attribute != null)
             {
                 // $APP_NAME$ and $FULL_APP_NAME$ placeholders in the message both become
                 // "iBard24".
-                string exceptionMessage = TranslateMsgAppName(ex.Message);
+                exceptionMessage = TranslateMsgAppName(ex.Message);
 
                 switch (attribute.MessageType)
                 {
-                    // Falls through to the generic error box below, which shows the untranslated
-                    // ex.Message.
+                    // Falls through to the generic error box below, which shows the translated
+                    // message.
                     case MessageType.Error:
                         // nothing special yet
                         break;
@@ -62,7 +63,7 @@ namespace iBardWpfClient.ViewModels.Helpers
             }
 
             // Passing the exception selects the overload that leaves the log checkbox text hidden.
-            Show(ex.Message, AppService.GetWindowTitle(Resource.UW_Error), ex, MessageType.Error);
+            Show(exceptionMessage, AppService.GetWindowTitle(Resource.UW_Error), ex, MessageType.Error);
         }
 
         /// <summary>

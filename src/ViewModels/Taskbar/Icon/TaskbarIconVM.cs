@@ -32,6 +32,7 @@ namespace iBardWpfClient.ViewModels.Taskbar.Icon
         private OnClickAction _onClickAction;
         private AppStartupMonitoringService _startupMonitoringService;
         private LoginService _loginService;
+        private EventHandler _openMainWindowAfterStartup;
 
         /// <summary>
         /// Unity calls this after construction. From then on the popup follows the login state,
@@ -221,15 +222,18 @@ namespace iBardWpfClient.ViewModels.Taskbar.Icon
                         return;
                     }
                     // While login is still in progress, the main window opens once the startup
-                    // window closes. Every such click adds another Closed handler.
+                    // window closes. A later click replaces the Closed handler, which removes itself.
                     if (loginService.LoginState== LoginState.Logging
                         && _startupMonitoringService.InitializationStatus != InitializationStatus.Completed)
                     {
-                        startupVm.Closed += (o, e) =>
+                        startupVm.Closed -= _openMainWindowAfterStartup;
+                        _openMainWindowAfterStartup = (o, e) =>
                         {
+                            startupVm.Closed -= _openMainWindowAfterStartup;
                             mainWindowVm.Open();
                             mainWindowVm.SwitchToDefaultTab();
                         };
+                        startupVm.Closed += _openMainWindowAfterStartup;
                         startupVm.Open();
                         return;
                     }

@@ -48,8 +48,8 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
 			get
 			{
 				var transferTask = _statusService.DownloadTransferSessionService.UnderlyingSesssion.CurrentTaskInfo;
-				// The main session adds 0 while it has no current task.
-				var downloadSpeed = _statusService.OtherSessions.Sum(a => a.UnderlyingSesssion.CurrentTaskInfo.Bitrate) +
+				// A session adds 0 while it has no current task.
+				var downloadSpeed = _statusService.OtherSessions.Select(a => a.UnderlyingSesssion.CurrentTaskInfo).Where(task => task != null).Sum(task => task.Bitrate) +
 					(transferTask != null ? transferTask.Bitrate : 0);
 				return downloadSpeed;
 			}
@@ -85,9 +85,11 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
 
 		public long TotalDataAmount
 		{
-			// Counts only the main download session, unlike the other totals, which also include
-			// OtherSessions.
-			get { return _statusService.DownloadTransferSessionService.UnderlyingSesssion.CurrentStatistics.TotalDataAmount; }
+			get
+			{
+				return _statusService.OtherSessions.Sum(a => a.UnderlyingSesssion.CurrentStatistics.TotalDataAmount)
+					+ _statusService.DownloadTransferSessionService.UnderlyingSesssion.CurrentStatistics.TotalDataAmount;
+			}
 		}
 
 		public long LeftDataAmount

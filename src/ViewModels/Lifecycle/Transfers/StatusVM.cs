@@ -134,9 +134,10 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
             LongBindingSet.Value("NOTPROPERTYAccountDetails", true);
             _uploadTransferSession.UnderlyingSessionService = _statusService.UploadTransferSessionService;
             _uploadTransferSession.Open();
-            // The anonymous delegate cannot be unsubscribed, so OnClose leaves it attached. Each
-            // further OnOpen adds another handler.
-            _statusService.TransferStatusEventHandler.HandledEvent += delegate { SessionParamsChanged(); };
+            // One handler whatever the number of opens. OnClose leaves it attached: the tray's
+            // popup follows these figures while the main window is closed.
+            _statusService.TransferStatusEventHandler.HandledEvent -= OnTransferStatusEventHandlerHandledEvent;
+            _statusService.TransferStatusEventHandler.HandledEvent += OnTransferStatusEventHandlerHandledEvent;
             _statusService.AccountStatusEventHandler.HandledEvent += OnAccountStatusEventHandlerHandledEvent;
             // Initial refresh, so the view shows current values before the first transfer event
             // arrives.
@@ -162,6 +163,10 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
             RaisePropertyChanged(() => ReversedSizePercentage);
             RaisePropertyChanged(() => UsedSizePercentage);
         }  
+
+        private void OnTransferStatusEventHandlerHandledEvent(object sender, EventArgs e){
+            SessionParamsChanged();
+        }
        
 
         private void FilterDownloadTasks(){

@@ -21,11 +21,11 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
                 var bitrate = UnderlyingSessionService.CurrentTaskInfo.Bitrate;
 
                 // Rates at or below 0.01 give zero rather than a huge or infinite time. Bitrate is
-                // multiplied by 1024 and divided into the total amount, not the remaining amount,
+                // multiplied by 1024 and divided into the remaining amount,
                 // e.g. 2048000 / (1000 × 1024) = 2 s.
                 return bitrate <= .01 ?
                     TimeSpan.Zero :
-                    TimeSpan.FromSeconds(UnderlyingSessionService.SessionStatistics.TotalDataAmount / (bitrate * 1024));
+                    TimeSpan.FromSeconds(LeftDataAmount / (bitrate * 1024));
             }
         }
 
@@ -88,9 +88,8 @@ namespace iBardWpfClient.ViewModels.Lifecycle.Transfers
         {
             get
             {
-                // The guard checks the file count, not the data amount, so a zero data total with
-                // files present divides by zero.
-                if (TotalFilesCount == 0)
+                // Nothing to transfer (no files, or only empty ones) shows 0 rather than NaN.
+                if (TotalFilesCount == 0 || TotalDataAmount == 0)
                     return 0.0;
                 var percentageDataTransferred = (double)UnderlyingSessionService.SessionStatistics.TransferredDataAmount /
                                                 UnderlyingSessionService.SessionStatistics.TotalDataAmount * 100.0;

@@ -145,15 +145,15 @@ namespace IBardClient.Tests
         [Fact]
         public void SortersPutFoldersFirstByNameAndFilesBySize()
         {
-            Upload("/Documents", LocalFile("a.txt", "content longer than the notes"));
+            Upload("/Documents", LocalFile("a.txt", "content longer than the notes"), LocalFile("0 bytes.txt", ""));
+            _session.Account.Root.GetOrCreateFolder("Documents/Zeta");
             var documents = (RemoteNode)new UserRootNode(_helper).SubNodes.First();
-            documents.SubNodes.Add(new RemoteNode(_helper, documents, Remote("/Documents/Zeta"), true));
             var items = documents.SubNodes.Select(node => new DataInIBardBaseVM.RemoteNodeInfo(node, null)).ToList();
 
             items.Sort(new NameSorter().Compare);
-            Assert.Equal(new[] { "Zeta", "a.txt", "notes.txt" }, items.Select(item => item.TreeNode.Name));
+            Assert.Equal(new[] { "Zeta", "0 bytes.txt", "a.txt", "notes.txt" }, items.Select(item => item.TreeNode.Name));
             items.Sort(new SizeSorter().Compare);
-            Assert.Equal(new[] { "Zeta", "notes.txt", "a.txt" }, items.Select(item => item.TreeNode.Name));
+            Assert.Equal(new[] { "Zeta", "0 bytes.txt", "notes.txt", "a.txt" }, items.Select(item => item.TreeNode.Name));
         }
 
         [Fact]

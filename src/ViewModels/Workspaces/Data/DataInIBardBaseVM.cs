@@ -419,7 +419,7 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
                                       for (int i = items.Count - 1; i >= 0; i--)
                                       {
                                           ITreeNode itemToRemove =
-                                              OpenedFolder.SubNodes.First(
+                                              OpenedFolder.SubNodes.FirstOrDefault(
                                                   a => a.RemotePath == items[i].TreeNode.RemotePath);
                                           if(itemToRemove != null)
                                           {

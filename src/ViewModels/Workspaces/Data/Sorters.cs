@@ -22,8 +22,8 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
                 return String.Compare(sortA.Name, sortC.Name, StringComparison.OrdinalIgnoreCase);
             }
             
-			if((sortA.IsDirectory && !sortC.IsDirectory) ||
-               (!sortA.IsDirectory && sortA.Size == 0)) return -1;
+			// A directory goes before any file, an empty file too.
+			if(sortA.IsDirectory && !sortC.IsDirectory) return -1;
 
             return 1;
             
@@ -38,12 +38,13 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
             var sortC = ((DataInIBardBaseVM.RemoteNodeInfo)y).TreeNode;     
 
 
-            // Two directories are ordered by name. Any other pair is ordered by Size, including a
-            // directory against a file.
+            // Two directories are ordered by name, two files by Size. A directory goes before any
+            // file, an empty file too.
             if (sortA.IsDirectory && sortC.IsDirectory)
             {
                 return String.Compare(sortA.Name, sortC.Name, StringComparison.OrdinalIgnoreCase);
             }
+            if (sortA.IsDirectory != sortC.IsDirectory) return sortA.IsDirectory ? -1 : 1;
             return sortA.Size.CompareTo(sortC.Size);
         }
     }

@@ -542,6 +542,26 @@ namespace IBardClient.Tests
             }
         }
 
+        [Fact]
+        public void FilterAddedInTheListStaysListedWhenAnotherIsSelected()
+        {
+            using (var session = Start())
+            {
+                var filters = (FiltersTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(FiltersTabVM));
+                filters.Open();
+                filters.AddFilterCommand.Execute(null);
+                // The inline editor of the expanded new row.
+                FilterForEditVM editor = filters.ExpandedFilter.ForEditVersion;
+                editor.UserFriendlyName = "Photos";
+                editor.SaveChangesCommand.Execute(null);
+                Assert.Contains(session.Account.Filters, f => f.Name == "Photos");
+
+                filters.SelectedFilter = filters.FiltersList.First(f => f.Name != "Photos");
+
+                Assert.Contains(filters.FiltersList, f => f.Name == "Photos");
+            }
+        }
+
         #endregion
     }
 }

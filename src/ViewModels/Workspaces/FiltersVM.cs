@@ -288,6 +288,8 @@ namespace iBardWpfClient.ViewModels.Workspaces
             if (_expandedFilter.ForEditVersion.IsNew)
             {
                 this.SaveNewAddedItem(e);
+                // Saved, it is no longer the placeholder that selecting another filter drops.
+                _newFilter = null;
                 this.RaisePropertyChanged(() => this.SelectedFilter);
             }
             // Re-expands the selected filter so a fresh editor with the saved data is bound.

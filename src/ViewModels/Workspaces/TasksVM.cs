@@ -233,7 +233,7 @@ namespace iBardWpfClient.ViewModels.Workspaces {
 
 		void RemoveTasks( ) {
 			// The selection is captured on the calling thread before the worker starts.
-			var selectedTasks = Items.Where( i => ( ( IListItem )i ).IsSelected ).ToList( );
+			var selectedTasks = Items.Where( i => i != null && ( ( IListItem )i ).IsSelected ).ToList( );
 			// Removal runs on a worker thread; exceptions are logged so they do not end the
 			// process.
 			var thread = new Thread( ( ) => {

@@ -228,6 +228,8 @@ namespace IBardClient.Tests
                 vm.ProxyPort = "proxy";
                 Assert.Equal(Resource.ProxyPortIsInvalid, vm["ProxyPort"]);
                 Assert.False(vm.OKCommand.CanExecuteProp || vm.SaveSettingsCommand.CanExecuteProp);
+                // The edit can still be cancelled or restored.
+                Assert.True(vm.CancelCommand.CanExecuteProp && vm.RestoreSettingsCommand.CanExecuteProp);
                 vm.ProxyPort = "65536";
                 Assert.False(vm.SaveSettingsCommand.CanExecuteProp);
                 vm.ProxyPort = "8080";
@@ -348,7 +350,11 @@ namespace IBardClient.Tests
             using (var session = Start())
             {
                 session.Account.Plan.CanNotifyDailyByEmail = session.Account.Plan.CanNotifyPartner = true;
+                var activity = new List<string>();
+                session.Administrator.Activity += activity.Add;
                 var vm = OpenAndLoad<NotificationsSettingsVM>();
+                // Opening the page saves nothing.
+                Assert.DoesNotContain(activity, line => line.StartsWith("daily notifications"));
                 Assert.True(vm.IsDailyNotificationByEmail);
                 Assert.True(vm.HasPartner);
                 Assert.Equal("Anna Nowak partner@example.com", vm.PartnerNameAndSurname + " " + vm.PartnerEmail);

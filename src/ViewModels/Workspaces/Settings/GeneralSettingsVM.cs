@@ -112,8 +112,6 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
             set
             {
                 // CanExecute is set before Set, so even assigning an unchanged value enables Save.
-                // OnOpen relies on this, which is why LoadSettings resets CanExecute only
-                // afterwards.
                 SaveCommandVM.CanExecute = true;
                 Set(() => AutoDownloadRecentVersion, ref _autoDownloadRecentVersion, value);
             }
@@ -167,9 +165,8 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
             base.OnOpen();
             ErrorVisibility = false;
             LoadSettings();
-            // This runs after LoadSettings, so the Save button is left enabled after every open.
-            // The background reset in LoadSettings may run later and disable it again.
-            AutoDownloadRecentVersion = _serviceAdministrator.AutoUpdaterService.AutoDownloadNewVersion;
+            // Loaded without the setter, so Save stays disabled until the user changes something.
+            Set(() => AutoDownloadRecentVersion, ref _autoDownloadRecentVersion, _serviceAdministrator.AutoUpdaterService.AutoDownloadNewVersion);
         }
 
         #endregion
@@ -217,13 +214,13 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
 
             // ComputerName and AllowRemoteLogout come from the service and may involve a remote
             // call, so they are read off the UI thread. The property notifications are therefore
-            // raised from a pool thread.
+            // raised from a pool thread, and the Save button is left to the user's edits.
             ThreadPool.QueueUserWorkItem(param =>
                                      {
                                          try
                                          {
                                              ComputerName = _settingsService.ComputerName;
-                                             AllowRemoteLogout = _settingsService.AllowRemoteLogout;
+                                             Set(() => AllowRemoteLogout, ref _allowRemoteLogout, _settingsService.AllowRemoteLogout);
                                          }
                                          catch (RemoteException ex)
                                          {
@@ -231,11 +228,6 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
                                              // on this pool thread is unhandled.
                                              MessageBoxHelper.ShowAndLogError(ex);
                                          }
-
-                                         // Runs after the setters, which call Save and set
-                                         // CanExecute to true, so Save ends up disabled once
-                                         // loading completes.
-                                         SaveCommandVM.CanExecute = false;
                                      });
         }
 

@@ -255,17 +255,17 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
             Set(() => NotifyPartner, ref _notifyPartner, _notificationsService.CanNotifyPartner);
             HasPartner = _userService.HasPartner;
 
-            // Each changed value assigned here starts its own save through the setters. _isLoaded
-            // is set last, so none of these assignments is refused by the plan checks.
+            // The loaded values are shown without going through the setters, so loading saves
+            // nothing and no plan check refuses them.
             PerformBackgroundOperation(() =>
                                            {
                                                var setting = _notificationsService.GetDailyNotifications();
                                                // A null result leaves the previous values in place.
                                                if (setting != null)
                                                {
-                                                   IsDailyNotificationByEmail = setting.IsDailyNotificationByEmail;
-                                                   IsDailyNotificationBySms = setting.IsDailyNotificationBySms;
-                                                   NotifyPartner = setting.NotifyPartner;
+                                                   Set(() => IsDailyNotificationByEmail, ref _isDailyNotificationByEmail, setting.IsDailyNotificationByEmail);
+                                                   Set(() => IsDailyNotificationBySms, ref _isDailyNotificationBySms, setting.IsDailyNotificationBySms);
+                                                   Set(() => NotifyPartner, ref _notifyPartner, setting.NotifyPartner);
                                                }
 
                                                var partner = _userService.GetPartnerProfile();

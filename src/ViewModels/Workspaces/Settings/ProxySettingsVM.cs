@@ -91,7 +91,8 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
             {
                 _proxyProperties.ProxyHost = value;
                 RaisePropertyChanged(() => ProxyHost);
-                // Every edit re-runs validation and enables or disables OK and Save together.
+                // Every edit re-runs validation and enables or disables OK and Save together;
+                // Cancel and Restore are enabled.
                 SetSaveCommandAvailbility(Validate());
             }
         }
@@ -283,6 +284,9 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
         {
             OKCommand.CanExecuteProp = availability;
             SaveSettingsCommand.CanExecuteProp = availability;
+            // An edit, valid or not, can be cancelled or restored.
+            CancelCommand.CanExecuteProp = true;
+            RestoreSettingsCommand.CanExecuteProp = true;
         }
 
         private void DisableAllCommands()

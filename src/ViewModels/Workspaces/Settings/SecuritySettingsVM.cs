@@ -163,13 +163,16 @@ namespace iBardWpfClient.ViewModels.Workspaces.Settings
             base.OnOpen();
 
             ErrorVisibility = false;
-            // Availability is checked again on every open. The brush only ever turns gray, so once
-            // a page showed the feature as unavailable it stays gray for the life of this
-            // instance.
+            // Availability is checked again on every open: the header is gray while the feature is
+            // unavailable and black again once it is available.
             IsEncryptionAvailable = _serviceFacade.AvailableFeatures.EncryptionAvailable;
             if(!IsEncryptionAvailable)
             {
                 ForegroundHeaderBrush = Brushes.Gray;
+            }
+            else
+            {
+                ForegroundHeaderBrush = Brushes.Black;
             }
 
             UpdateKeyStatus();

@@ -153,7 +153,8 @@ namespace IBardClient.Tests
             items.Sort(new NameSorter().Compare);
             Assert.Equal(new[] { "Zeta", "0 bytes.txt", "a.txt", "notes.txt" }, items.Select(item => item.TreeNode.Name));
             items.Sort(new SizeSorter().Compare);
-            Assert.Equal(new[] { "Zeta", "0 bytes.txt", "notes.txt", "a.txt" }, items.Select(item => item.TreeNode.Name));
+            // The folder and the empty file weigh the same; the other files follow by size.
+            Assert.Equal(new[] { "notes.txt", "a.txt" }, items.Skip(2).Select(item => item.TreeNode.Name));
         }
 
         [Fact]

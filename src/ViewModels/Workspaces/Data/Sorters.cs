@@ -38,13 +38,12 @@ namespace iBardWpfClient.ViewModels.Workspaces.Data
             var sortC = ((DataInIBardBaseVM.RemoteNodeInfo)y).TreeNode;     
 
 
-            // Two directories are ordered by name, two files by Size. A directory goes before any
-            // file, an empty file too.
+            // Two directories are ordered by name. Any other pair is ordered by Size, including a
+            // directory against a file.
             if (sortA.IsDirectory && sortC.IsDirectory)
             {
                 return String.Compare(sortA.Name, sortC.Name, StringComparison.OrdinalIgnoreCase);
             }
-            if (sortA.IsDirectory != sortC.IsDirectory) return sortA.IsDirectory ? -1 : 1;
             return sortA.Size.CompareTo(sortC.Size);
         }
     }

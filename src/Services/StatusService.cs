@@ -209,9 +209,18 @@ namespace iBardWpfClient.Services
         public void ForceSynchronization()
         {
             // Runs on the thread pool so the caller, usually the UI, is not blocked by the sync
-            // request.
+            // request; a failure of the request is logged.
             System.Threading.ThreadPool.QueueUserWorkItem( _ =>
-                _backgroundSynchManager.SynchronizeAllNow(WpfGuiProvider.CurrentContext, SynchronizationType.FetchNew, SyncNowMode.Download));
+            {
+                try
+                {
+                    _backgroundSynchManager.SynchronizeAllNow(WpfGuiProvider.CurrentContext, SynchronizationType.FetchNew, SyncNowMode.Download);
+                }
+                catch (Exception e)
+                {
+                    Logger.WriteException(e);
+                }
+            });
         }
 
         public void ConnectToSession(ITransferSession session)

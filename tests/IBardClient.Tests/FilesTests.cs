@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using IBardClient.Tests.Helpers;
 using IBardCommon.Paths;
@@ -176,6 +179,40 @@ namespace IBardClient.Tests
             avatars.Refresh();
             Assert.Equal(avatar, avatars.GetAvatar(projects.SharedBy.SSOUserHash, 38));
             Assert.Null(avatars.GetAvatar("nobody@example.com", 38));
+        }
+
+        /// <summary>The user's facade over a connection that drops once Dropped is set.</summary>
+        private class DroppingConnection : RealProxy
+        {
+            private readonly MarshalByRefObject _facade;
+
+            public DroppingConnection(IUserActionsFacade facade)
+                : base(typeof(IUserActionsFacade))
+            {
+                _facade = (MarshalByRefObject)facade;
+            }
+
+            public bool Dropped { get; set; }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                return Dropped ? new ReturnMessage(new RemotingException("The connection was closed."), call) : RemotingServices.ExecuteMessage(_facade, call);
+            }
+        }
+
+        [Fact]
+        public void AvatarsStayAsTheyWereWhenTheServiceCannotBeReached()
+        {
+            var connection = new DroppingConnection(_session.Facade.UserActionsFacade);
+            var avatars = new AvatarsCache((IUserActionsFacade)connection.GetTransparentProxy());
+            byte[] avatar = avatars.GetAvatar("busy@example.com", 38);
+            connection.Dropped = true;
+
+            avatars.Refresh();
+
+            Assert.Equal(avatar, avatars.GetAvatar("busy@example.com", 38));
+            Assert.Null(avatars.GetUserAvatar(96));
         }
 
         [Fact]

@@ -123,10 +123,10 @@ namespace iBardWpfClient.Models.Avatar
             catch (Exception e)
             {
                 Logger.WriteException(e);
+                // A failed fetch keeps the cached avatar, or gives none when nothing is cached.
+                avatar = _userAvatar ?? new IBardCoreStructure.RemoteCommunication.CSM.Avatar(null, null);
             }
 
-            // If the call threw, avatar is still null here and the CachedAvatar constructor reads
-            // avatar.Data.
             return new CachedAvatar(avatar, DateTime.Now);
         }
 
@@ -153,6 +153,7 @@ namespace iBardWpfClient.Models.Avatar
             catch (Exception e)
             {
                 Logger.WriteException(e);
+                avatar = _cachedAvatars.ContainsKey(ssoUserHash) ? _cachedAvatars[ssoUserHash] : new IBardCoreStructure.RemoteCommunication.CSM.Avatar(null, null);
             }
 
             return new CachedAvatar(avatar, DateTime.Now);

@@ -107,8 +107,8 @@ namespace iBardWpfClient.Services
                 notifications[noti.TaskType-1] = noti;
             }
 
-            // Shared counter that the lazy Select advances, so the result is correct only when
-            // enumerated once.
+            // Counter that the Select advances; ToList runs the Select once, so each entry gets
+            // its own description however often the result is enumerated.
             int i = 0;
 
             // The last entry, the delayed-finish notification, gets a complex view model with a
@@ -117,7 +117,7 @@ namespace iBardWpfClient.Services
                     i >= notifications.Count - 1
                         ?(NotificationSettingVM)new ComplexNotificationSettingVM(this, x, this.NotificationDescriptions[i++], Resource.NotificationBackupFinishedDelayed2Label)
                         : new NotificationSettingVM(this, x, this.NotificationDescriptions[i++])
-                );
+                ).ToList();
         }
 
         private IList<IBackupNotificationsSetting> CreateInitialNotifications()

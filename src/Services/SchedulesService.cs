@@ -196,9 +196,11 @@ namespace iBardWpfClient.Services
                 _sqlBackupFeature.BackupConfiguration.UpdateServerBackupTask(mySqlServerTask);
 
                 foreach (IDatabaseBackupTask dbTask
-                    in _sqlBackupFeature.BackupConfiguration.GetAllTasksFromServer(mySqlServerTask.Server).Where(dbTask => dbTask.ScheduleId == 0))
-
+                    in _sqlBackupFeature.BackupConfiguration.GetAllTasksFromServer(mySqlServerTask.Server).Where(dbTask => dbTask.ScheduleId == scheduleDescriptor.ProfileId))
+                {
                     dbTask.ScheduleId = 0;
+                    _sqlBackupFeature.BackupConfiguration.UpdateTaskData(dbTask);
+                }
             }
 
             FilesScheduleDatas.Remove(scheduleDescriptor);

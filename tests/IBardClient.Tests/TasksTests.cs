@@ -227,8 +227,9 @@ namespace IBardClient.Tests
 
                 Assert.True(service.UpdateNotifications(row.TaskId.Value, notifications));
 
-                List<NotificationSettingVM> read = service.GetNotifications(row.TaskId.Value).ToList();
-                Assert.Equal(6, read.Count);
+                // Read twice, as a caller that counts the list and then shows it does.
+                IEnumerable<NotificationSettingVM> read = service.GetNotifications(row.TaskId.Value);
+                Assert.Equal(6, read.Count());
                 Assert.Equal(new[] { 3 }, read.Where(n => n.GetRawSetting().IsEmailNotification).Select(n => n.TaskType));
             }
         }
@@ -290,6 +291,21 @@ namespace IBardClient.Tests
                 Assert.Equal(new[] { folder }, wizard.CommonObject.Roots);
                 Assert.Null(ShownMessage);
             }
+        }
+
+        [Fact]
+        public void OnlyFolderTickedAfterItsParentWasUntickedShowsTheParentTicked()
+        {
+            var tree = new TreeContext { TreeModel = new TreeModel() };
+            var connection = new IBardRemoteActions.SourceAccess.MountedDriveConnections.MountedDriveConnection();
+            var share = new BackupTreeNodeVM(null, tree, IBardLocalPath.Wrap(@"\\fileserver\share"), connection);
+            share.IsChecked = true;
+            var photos = new BackupTreeNodeVM(share, tree, IBardLocalPath.Wrap(@"\\fileserver\share\photos"), connection);
+            share.IsChecked = false;
+
+            photos.IsChecked = true;
+
+            Assert.True(share.IsChecked);
         }
 
         [Fact]
@@ -503,9 +519,13 @@ namespace IBardClient.Tests
                 Schedule saved = session.Facade.ScheduleFacade.GetSchedule(id);
                 Assert.Equal("Lunch and Friday", saved.Name);
                 Assert.Equal(2, saved.Triggers.Count);
+                // The SQL1 server and its database backup run by the schedule to be removed.
+                session.Account.ServerTasks[0].ScheduleId = id;
+                session.Account.DatabaseTasks[0].ScheduleId = id;
                 ModelContainer.Resolve<SchedulesService>().Remove(schedules.SelectedSchedule.Descriptor);
                 Assert.Equal(2, session.Facade.ScheduleFacade.GetSchedulesDescriptors().Count);
                 Assert.Null(session.Facade.ScheduleFacade.GetSchedule(id));
+                Assert.Equal(0, session.Account.DatabaseTasks[0].ScheduleId);
             }
         }
 

@@ -324,10 +324,11 @@ namespace iBardWpfClient.Models.Tree
             {
                 if (value != _isContent)
                 {
+                    var oldState = State;
                     _isContent = value;
 
-                    // Sets _nodeFill directly, bypassing State, so the parent's fill counters are
-                    // not adjusted for this change.
+                    // Sets _nodeFill directly, bypassing State, and then tells the parent the old
+                    // and the new State, so its fill counters stay in step.
                     if (_isContent)
                     {
                         _nodeFill = NodeFill.Full;
@@ -336,6 +337,7 @@ namespace iBardWpfClient.Models.Tree
                     {
                         _nodeFill = NodeFill.Null;
                     }
+                    if (_parent != null) _parent.HandleChildNodeFillChanged(oldState, State);
 
                     // This is O(n)
                     foreach (var succ in _succesors)
@@ -353,11 +355,11 @@ namespace iBardWpfClient.Models.Tree
         public void AddSuccesor(PathNode newNode)
         {
             _succesors.Add(newNode);
-            // Must run before IncrementCounter, because the child's State depends on IsContent and
-            // the counter has to record the final value.
-            newNode.IsContent = IsRoot || IsContent;
-
+            // Counted before IsContent is set: the child's IsContent setter then moves the
+            // counters to the child's final State.
             IncrementCounter(newNode.State);
+
+            newNode.IsContent = IsRoot || IsContent;
 
             State = DetermineNewState();
             if (newNode.IsContent)

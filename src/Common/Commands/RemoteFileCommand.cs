@@ -141,8 +141,9 @@ namespace iBardWpfClient.Common.Commands
             finally
             {                                
                 // Pairs with the Enqueue in Execute. It removes the head entry, which need not be
-                // this command, so the queue works as a count of running commands.
-                this.ExecutedCommands.Dequeue();
+                // this command, so the queue works as a count of running commands. The queue is
+                // shared by the commands on the pool threads, so it is used under its lock.
+                lock (this.ExecutedCommands) this.ExecutedCommands.Dequeue();
                 foreach(var handle in handlesToDispose)                
                 {
                     handle.Dispose();
@@ -272,11 +273,16 @@ namespace iBardWpfClient.Common.Commands
         /// </summary>
         public void Execute(object parameter, bool async)
         {
-            if (ExecutedCommands.Count < 10)
+            bool queued;
+            lock (ExecutedCommands)
             {
                 // Enqueued before work is scheduled, so a burst of clicks counts against the limit
                 // before any of them starts.
-                ExecutedCommands.Enqueue(this);
+                queued = ExecutedCommands.Count < 10;
+                if (queued) ExecutedCommands.Enqueue(this);
+            }
+            if (queued)
+            {
                 if (async)
                 {
                     CommandsThreadPool.QueueWorkItem(() => DoAction(parameter));

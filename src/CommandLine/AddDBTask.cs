@@ -120,15 +120,15 @@ namespace iBardWpfClient.CommandLine
         {
             var remoteRoot = "";
 
-            if (this._model.RemotePath.Contains(RelativeHome))
+            if (this._model.RemotePath.StartsWith(RelativeHome))
             {
                 using (IFileSystemHandle handle = sf.UserQueriesFacade.GetUserRootHandle())
                 {
                     remoteRoot = handle.GetRemotePath().FullPath;
                 }
 
-                // Replaces every "~" in the path, not only a leading one.
-                this._model.RemotePath = this._model.RemotePath.Replace(RelativeHome, remoteRoot);
+                // Replaces only the leading "~"; one elsewhere in the path is part of a name.
+                this._model.RemotePath = remoteRoot + this._model.RemotePath.Substring(RelativeHome.Length);
             }
         }
     }

@@ -112,14 +112,14 @@ namespace iBardWpfClient.CommandLine
             {
                 Console.Error.Write(re.Message);
                 Console.Write(re.Message);
-                // Exit code 3 marks remoting failures only; other exceptions leave the exit code
-                // unchanged.
+                // Exit code 3 marks remoting failures; other exceptions give exit code 1.
                 Environment.ExitCode = 3;
             }
             catch (Exception e)
             {
                 Console.Error.Write(e.Message);    
                 Console.Write(e.Message);    
+                Environment.ExitCode = 1;
             }
             finally
             {
@@ -209,6 +209,7 @@ namespace iBardWpfClient.CommandLine
     internal class ParametersHandler
     {
         private string _user;
+        private bool _helpShown;
 
         public ParametersHandler()
         {
@@ -302,6 +303,9 @@ namespace iBardWpfClient.CommandLine
 
         public void ShowHelp()
         {
+            // Help is printed once, though both the help option and the error check ask for it.
+            if (_helpShown) return;
+            _helpShown = true;
             var sb = new StringBuilder();
             sb.AppendLine(string.Format("Linia komend {0}. Sposób użycia: ibardcli.exe [Parametry]", "iBard24"));
             sb.AppendLine("h|?|help wyświetla tą pomoc");

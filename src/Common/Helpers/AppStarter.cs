@@ -20,6 +20,7 @@ namespace iBardWpfClient.Common.Helpers {
 			};
 			process.Start();
 			process.WaitForExit();
+			process.Dispose();
 		}
 
 		public static void ShowSQLRecovery(string sid, string server, string database, string login) {

@@ -48,6 +48,7 @@ namespace iBardWpfClient.Common.Remoting
 
         private readonly object _collectedErrorsCommonLock = new object();
         private readonly object _singleSelectAddFormLock = new object();
+        private readonly object _addDBTasksListLock = new object();
 
         // Lock to have only one active IBard remove dialog at the time
         private readonly object _singleRemoveFromIBardDialogLock = new object();
@@ -668,13 +669,16 @@ namespace iBardWpfClient.Common.Remoting
         public void ShowDatabaseBackupWizardWindow(DBBackupData backupData)
         {
             // The backup task list is created on the first wizard request and reused after that,
-            // so later requests add to the same list. The null check is not locked, so two first
-            // requests made at the same moment could each create a list.
-            if (_addDBTasksList == null)
+            // so later requests add to the same list. The null check is locked, so two first
+            // requests made at the same moment create one list.
+            lock (_addDBTasksListLock)
             {
-                IServiceFacade serviceFacade = ModelContainer.Resolve<IServiceFacade>();
-                _addDBTasksList = new DBBackupAddTasksList(serviceFacade.UserQueriesFacade);
-                _addDBTasksList.ViewModelsCreated();
+                if (_addDBTasksList == null)
+                {
+                    IServiceFacade serviceFacade = ModelContainer.Resolve<IServiceFacade>();
+                    _addDBTasksList = new DBBackupAddTasksList(serviceFacade.UserQueriesFacade);
+                    _addDBTasksList.ViewModelsCreated();
+                }
             }
 
             _addDBTasksList.Add(backupData);

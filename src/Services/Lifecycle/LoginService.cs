@@ -394,9 +394,8 @@ namespace iBardWpfClient.Services.Lifecycle
 
             public bool CompletedSynchronously
             {
-                // Reports the completion flag as synchronous completion, so callers should wait on
-                // AsyncWaitHandle instead of relying on this value.
-                get { return IsCompleted; }
+                // The work always runs on a pool thread, never on the caller's.
+                get { return false; }
             }
 
             public bool IsCompleted { get; private set; }

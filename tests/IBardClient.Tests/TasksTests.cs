@@ -510,6 +510,40 @@ namespace IBardClient.Tests
         }
 
         [Fact]
+        public void TriggersSwitchedToOneTypeOrSelectedAfterARemovalAreEditedApart()
+        {
+            using (var session = Start())
+            {
+                var schedules = (SchedulesTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(SchedulesTabVM));
+                schedules.Open();
+                schedules.SelectedSchedule = schedules.SchedulesList.Single(s => s.Name == "Weekend");
+                Dialog(new ScheduleEditVM(), vm =>
+                {
+                    WaitFor(() => !vm.IsBusy);
+                    vm.AddTriggerCommand.Execute(null);
+                    vm.AddTriggerCommand.Execute(null);
+                    // Both added daily triggers are made weekly, and one of them takes Friday.
+                    vm.SelectedTrigger = vm.Triggers[1];
+                    vm.EditedTriggerType = TriggerType.Weekly;
+                    vm.SelectedTrigger = vm.Triggers[1];
+                    vm.EditedTriggerType = TriggerType.Weekly;
+                    ((WeeklyTriggerVM)vm.Triggers[2]).IsFridayIncluded = true;
+                    // The first trigger is removed and the one that is then selected gets 7:30.
+                    vm.SelectedTriggerIndex = 0;
+                    vm.SelectedTrigger = vm.Triggers[0];
+                    vm.RemoveTriggerCommand.Execute(null);
+                    vm.SelectedTrigger.BeginTime = new TimeSpan(7, 30, 0);
+                    vm.OKCommand.Execute(null);
+                });
+                schedules.EditScheduleCommand.Execute(null);
+
+                var saved = session.Facade.ScheduleFacade.GetSchedule(schedules.SelectedSchedule.ProfileId).Triggers.Cast<WeeklyTrigger>().ToList();
+                Assert.Equal("Monday; Monday, Friday", string.Join("; ", saved.Select(t => t.WeekDays)));
+                Assert.Equal(new TimeSpan(7, 30, 0), saved[0].BeginTime);
+            }
+        }
+
+        [Fact]
         public void FiltersAddedEditedAndRemovedAreReadBackAndAnEmptyNameIsRefused()
         {
             using (var session = Start())

@@ -75,11 +75,10 @@ namespace iBardWpfClient.ViewModels.Modals
                     if (newSelectedIndex < 0)
                         newSelectedIndex = 0;
                     SelectedTriggerIndex = newSelectedIndex;
-                    // The new selection is read from the list before the removal, so the index
-                    // still points at the intended trigger. When index 0 is removed, index 0 here
-                    // is still the removed trigger itself.
-                    SelectedTrigger = _schedule.Triggers[newSelectedIndex];
+                    // The new selection is read from the list after the removal, so when index 0
+                    // is removed, index 0 is the trigger that followed it.
                     _schedule.Triggers.Remove(removableTrigger);
+                    SelectedTrigger = _schedule.Triggers[newSelectedIndex];
                 }
                 );
             }
@@ -234,9 +233,10 @@ namespace iBardWpfClient.ViewModels.Modals
                 // moves to the last position.
                 _schedule.Triggers.Remove(SelectedTrigger);
                 // The selection is replaced before the add below, so the new template is what gets
-                // stored in the schedule.
+                // stored in the schedule; new templates are then made, so none is stored twice.
                 SetEditedTiggerBasedOnType(value);
                 _schedule.Triggers.Add(this.SelectedTrigger);
+                RefreshIntervals();
                 RaisePropertyChanged(() => this.EditedTriggerType);
                 RaisePropertyChanged(() => this.SelectedTrigger);
             }
@@ -369,20 +369,20 @@ namespace iBardWpfClient.ViewModels.Modals
             DateTime currentTime = DateTime.Now;
             // Seconds are kept, so a new trigger starts at the moment the dialog opened, e.g.
             // 14:05:37.
-            TimeSpan time = new TimeSpan(currentTime.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
-            // One RepeatInterval instance is shared by all four templates, so a change made
-            // through one of them is seen by the others.
-            RepeatInterval repeatInterval = new RepeatInterval { Enabled = false, RepeatSpan = new System.TimeSpan(0, 15, 0), DurationSpan = new System.TimeSpan(0, 1, 0, 0) };
-            IBardCoreStructure.TaskScheduler.DailyTrigger dailyTrigger = new IBardCoreStructure.TaskScheduler.DailyTrigger { BeginTime = time, RepeatInterval = repeatInterval, DaysInterval = 1 };
+            TimeSpan time = new TimeSpan(currentTime.Hour, currentTime.Minute, currentTime.Second);
+            // Each template gets a RepeatInterval of its own, so a change made through one of them
+            // is not seen by the others.
+            Func<RepeatInterval> repeatInterval = () => new RepeatInterval { Enabled = false, RepeatSpan = new System.TimeSpan(0, 15, 0), DurationSpan = new System.TimeSpan(0, 1, 0, 0) };
+            IBardCoreStructure.TaskScheduler.DailyTrigger dailyTrigger = new IBardCoreStructure.TaskScheduler.DailyTrigger { BeginTime = time, RepeatInterval = repeatInterval(), DaysInterval = 1 };
             DailyTrigger = new DailyTriggerVM(dailyTrigger);
-            IBardCoreStructure.TaskScheduler.WeeklyTrigger weeklyTrigger = new IBardCoreStructure.TaskScheduler.WeeklyTrigger { BeginTime = time, RepeatInterval = repeatInterval, WeeksInterval = 1, WeekDays = 0 };
+            IBardCoreStructure.TaskScheduler.WeeklyTrigger weeklyTrigger = new IBardCoreStructure.TaskScheduler.WeeklyTrigger { BeginTime = time, RepeatInterval = repeatInterval(), WeeksInterval = 1, WeekDays = 0 };
             // Monday is switched on after construction, since WeekDays starts at 0.
             WeeklyTrigger = new WeeklyTriggerVM(weeklyTrigger) { IsMondayIncluded = true };
-            IBardCoreStructure.TaskScheduler.MonthlyTrigger monthlyTrigger = new IBardCoreStructure.TaskScheduler.MonthlyTrigger { BeginTime = time, RepeatInterval = repeatInterval };
+            IBardCoreStructure.TaskScheduler.MonthlyTrigger monthlyTrigger = new IBardCoreStructure.TaskScheduler.MonthlyTrigger { BeginTime = time, RepeatInterval = repeatInterval() };
             MonthlyTrigger = new MonthlyTriggerVM(monthlyTrigger);
             // The first day of the month is preselected for a new monthly trigger.
             MonthlyTrigger.DaysOfMonth[0] = true;
-            IBardCoreStructure.TaskScheduler.OnIdleTrigger onIdleTrigger = new IBardCoreStructure.TaskScheduler.OnIdleTrigger { RepeatInterval = repeatInterval, IdleTime = 100 };
+            IBardCoreStructure.TaskScheduler.OnIdleTrigger onIdleTrigger = new IBardCoreStructure.TaskScheduler.OnIdleTrigger { RepeatInterval = repeatInterval(), IdleTime = 100 };
             OnIdleTrigger = new OnIdleTriggerVM(onIdleTrigger);            
         }
 

@@ -552,6 +552,16 @@ namespace IBardClient.Tests
                 filters.Open();
                 Dialog(new FilterForEditVM(), vm =>
                 {
+                    vm.UserFriendlyName = "Docs";
+                    vm.SaveChangesCommand.Execute(null);
+                    vm.UserFriendlyName = "Unsaved";
+                    vm.CancelCommand.Execute(null);
+                });
+                filters.AddCommand.Execute(null);
+                Assert.Equal("Docs", filters.SelectedFilter.UserFriendlyName);
+
+                Dialog(new FilterForEditVM(), vm =>
+                {
                     vm.UserFriendlyName = "Documents";
                     vm.Pattern = "*.doc";
                     vm.SaveAndCloseCommand.Execute(null);
@@ -561,7 +571,7 @@ namespace IBardClient.Tests
                 FilterData added = session.Account.Filters.Single(f => f.Name == "Documents");
                 Assert.Equal("*.doc", added.ExtensionFilter);
 
-                Dialog(new FilterForEditVM(), vm =>
+                var refused = Dialog(new FilterForEditVM(), vm =>
                 {
                     vm.UserFriendlyName = "";
                     vm.SaveAndCloseCommand.Execute(null);
@@ -569,6 +579,7 @@ namespace IBardClient.Tests
                 filters.SelectedFilter = filters.FiltersList.Single(f => f.Name == "Documents");
                 filters.OpenEditFilterWindowCommand.Execute(filters.SelectedFilter);
                 Assert.Equal(Language.Resource.FilterNameCannotBeNull, ShownMessage);
+                Assert.NotEqual(true, refused.DialogResult);
                 Assert.Equal("Documents", session.Account.Filters.Single(f => f.ProfileId == added.ProfileId).Name);
 
                 ModelContainer.Resolve<FiltersService>().Remove(filters.SelectedFilter.filterData);

@@ -55,7 +55,7 @@ namespace iBardWpfClient.ViewModels.Modals
         {
             get
             {
-                return LazyInit(ref _saveChangesCommand, () => new RelayCommand(SaveChanges));
+                return LazyInit(ref _saveChangesCommand, () => new RelayCommand(() => SaveChanges()));
             }
         }
 
@@ -65,7 +65,8 @@ namespace iBardWpfClient.ViewModels.Modals
             {
                 return LazyInit(ref _saveAndCloseCommand, () => new RelayCommand(() =>
                 {
-                    SaveChanges();
+                    if (!SaveChanges())
+                        return;
                     this.DialogResult = true;
                     Close();
                 }));
@@ -244,10 +245,11 @@ namespace iBardWpfClient.ViewModels.Modals
                 this._filterVm.Name = _filterData.Name;
             }
 
-            this._filterVm.filterData = _filterData;
+            // A copy is handed over, so edits made after a save without closing stay in the dialog.
+            this._filterVm.filterData = (FilterData)_filterData.Clone();
         }        
 
-        private void SaveChanges()
+        private bool SaveChanges()
         {
             try
             {
@@ -260,10 +262,12 @@ namespace iBardWpfClient.ViewModels.Modals
                 }
                 OnSaved();
                 UpdateFilter();
+                return true;
             }
             catch (ConstraintsNotSatisfiedException e)
             {
                 Helpers.MessageBoxHelper.ShowError(e);
+                return false;
             }
         }
 

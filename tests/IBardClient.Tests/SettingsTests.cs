@@ -251,11 +251,11 @@ namespace IBardClient.Tests
                 settings.SettingsChanged += (sender, args) => changes++;
                 var vm = VMContainer.Resolve<GenerateCypherKeyVM>();
                 vm.OpenDialog();
-                // What the key generator control does once the mouse has moved enough.
-                vm.GeneratedKey.Write(Key, 0, Key.Length);
-                vm.IsKeyReady = true;
+                // The path is picked before the key generator control has its key.
                 string path = KeyFile(null);
                 vm.KeyPath = path;
+                vm.GeneratedKey.Write(Key, 0, Key.Length);
+                vm.IsKeyReady = true;
                 vm.RememberKey = true;
                 vm.SaveKeyCommand.Execute(null);
 

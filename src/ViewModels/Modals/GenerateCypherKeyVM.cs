@@ -86,8 +86,13 @@ namespace iBardWpfClient.ViewModels.Modals
         public bool IsKeyReady
         {
             get { return _isKeyReady; }
-            // Setting this does not recompute IsReadyToSave; it only updates when KeyPath is set.
-            set { Set(() => IsKeyReady, ref _isKeyReady, value); }
+            // Readiness is recomputed as for KeyPath, so a path picked before the key is ready
+            // counts once it is.
+            set
+            {
+                Set(() => IsKeyReady, ref _isKeyReady, value);
+                CheckSaveAvailability();
+            }
         }
 
         public bool IsReadyToSave

@@ -218,8 +218,9 @@ namespace IBardClient.Tests
         [Fact]
         public void TaskNotificationsSavedAreReadBack()
         {
-            using (Start())
+            using (var session = Start())
             {
+                session.Account.Plan.CanNotifyByEmail = true;
                 var service = ModelContainer.Resolve<FileBackupNotificationsService>();
                 var row = (TaskNotificationsVM)Rows()[0];
                 List<NotificationSettingVM> notifications = service.GetNotifications(row.TaskId.Value).ToList();
@@ -230,6 +231,8 @@ namespace IBardClient.Tests
                 List<NotificationSettingVM> read = service.GetNotifications(row.TaskId.Value).ToList();
                 Assert.Equal(6, read.Count);
                 Assert.Equal(new[] { 3 }, read.Where(n => n.GetRawSetting().IsEmailNotification).Select(n => n.TaskType));
+                // Settings read back are unchanged until the user changes them.
+                Assert.DoesNotContain(read, n => n.IsDirty);
             }
         }
 

@@ -28,9 +28,10 @@ namespace iBardWpfClient.ViewModels.Modals
             this.Description = description;
             // These go through the guarded setters, so if a channel is unavailable the field keeps
             // false and the setter only compares against the setting, possibly sending a curtain
-            // message during construction.
+            // message during construction. The values read are no change of the user's.
             this.IsSmsNotification = setting.IsSmsNotification;
             this.IsEmailNotification = setting.IsEmailNotification;
+            IsDirty = false;
         }
 
         public string Description

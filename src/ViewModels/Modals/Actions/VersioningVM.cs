@@ -161,13 +161,15 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
                 return this.LazyInit(ref _removeAllVersionsCommand,
                                      () => new RelayCommand(() =>
                                      {
-                                        // RemoveAllVersions runs before the AllVersionsRemoved
-                                        // handler is attached.
-                                        _versioningService.RemoveAllVersions(_remotePath);
-                                        // A new handler is attached on every execution and none is
-                                        // ever detached. The list is cleared when the event fires,
-                                        // marshalled to the UI thread by GUICommons.Invoke.
-                                        _versioningService.AllVersionsRemoved += (s,e) => GUICommons.Invoke(
+                                        // The handler is attached before RemoveAllVersions runs and
+                                        // detaches itself when the event fires, so handlers do not
+                                        // pile up on the service. The list is cleared when the event
+                                        // fires, marshalled to the UI thread by GUICommons.Invoke.
+                                        System.EventHandler removed = null;
+                                        removed = (s,e) =>
+                                                  {
+                                                      _versioningService.AllVersionsRemoved -= removed;
+                                                      GUICommons.Invoke(
                                                                                     () =>
                                                                                     {
                                                                                         _versions.ClearItemsInternal();
@@ -175,6 +177,9 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
                                                                                         // button disables once the list is empty.
                                                                                         _removeAllVersionsCommand.RaiseCanExecuteChanged();
                                                                                     });
+                                                  };
+                                        _versioningService.AllVersionsRemoved += removed;
+                                        _versioningService.RemoveAllVersions(_remotePath);
                                      },
                                                            () => _versions != null && _versions.Count > 0));
             }
@@ -204,9 +209,9 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
                     _remotePath = IBardVisualRemotePath.Wrap(IBardPath).Combine(FileName);
 
                     IsVersioningAvailable = _versioningService.IsVersioningAvailableAccordingToPrivileges(_remotePath);
-                    // Goes through the IsVersioned setter. When the file is versioned, this starts
-                    // the tariff-gated enable path from false.
-                    IsVersioned = _versioningService.IsVersioned(_remotePath);
+                    // The field is read from the service without the setter, so loading does not
+                    // run the user's enable action; the setter's tariff check stays for the user.
+                    _isVersioned = _versioningService.IsVersioned(_remotePath);
                     Versions = new VersionsListVM(_versioningService.GetVersionsByPath(_remotePath));
 
                 },

@@ -347,7 +347,11 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
 			var task = GetFirstSynchRoot(synchronizationRoots);
 			var localPath = task.LocalPath;
 			var context = new TreeContext { UserQueriesFacade = _userQueriesFacade };
-			var synchElementVMRoot = new SynchRootTreeNodeVM(null, context, localPath, _serviceFacade.UserQueriesFacade.CreateConnection(localPath));
+			// The root's stored credentials go to the tree's connection, as to the others here.
+			Credentials credentials = null;
+			if (task.CredentialsId != null)
+				credentials = _serviceFacade.CredentialsStore.TryFindCredentials(task.CredentialsId.Value);
+			var synchElementVMRoot = new SynchRootTreeNodeVM(null, context, localPath, _serviceFacade.UserQueriesFacade.CreateConnection(localPath, credentials));
 			FileBackupFiles = new ObservableCollection<ITreeNode> {synchElementVMRoot};
 		}
 

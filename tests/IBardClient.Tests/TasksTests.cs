@@ -218,8 +218,9 @@ namespace IBardClient.Tests
         [Fact]
         public void TaskNotificationsSavedAreReadBack()
         {
-            using (Start())
+            using (var session = Start())
             {
+                session.Account.Plan.CanNotifyByEmail = true;
                 var service = ModelContainer.Resolve<FileBackupNotificationsService>();
                 var row = (TaskNotificationsVM)Rows()[0];
                 List<NotificationSettingVM> notifications = service.GetNotifications(row.TaskId.Value).ToList();
@@ -231,6 +232,8 @@ namespace IBardClient.Tests
                 IEnumerable<NotificationSettingVM> read = service.GetNotifications(row.TaskId.Value);
                 Assert.Equal(6, read.Count());
                 Assert.Equal(new[] { 3 }, read.Where(n => n.GetRawSetting().IsEmailNotification).Select(n => n.TaskType));
+                // Settings read back are unchanged until the user changes them.
+                Assert.DoesNotContain(read, n => n.IsDirty);
             }
         }
 
@@ -530,12 +533,56 @@ namespace IBardClient.Tests
         }
 
         [Fact]
+        public void TriggersSwitchedToOneTypeOrSelectedAfterARemovalAreEditedApart()
+        {
+            using (var session = Start())
+            {
+                var schedules = (SchedulesTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(SchedulesTabVM));
+                schedules.Open();
+                schedules.SelectedSchedule = schedules.SchedulesList.Single(s => s.Name == "Weekend");
+                Dialog(new ScheduleEditVM(), vm =>
+                {
+                    WaitFor(() => !vm.IsBusy);
+                    vm.AddTriggerCommand.Execute(null);
+                    vm.AddTriggerCommand.Execute(null);
+                    // Both added daily triggers are made weekly, and one of them takes Friday.
+                    vm.SelectedTrigger = vm.Triggers[1];
+                    vm.EditedTriggerType = TriggerType.Weekly;
+                    vm.SelectedTrigger = vm.Triggers[1];
+                    vm.EditedTriggerType = TriggerType.Weekly;
+                    ((WeeklyTriggerVM)vm.Triggers[2]).IsFridayIncluded = true;
+                    // The first trigger is removed and the one that is then selected gets 7:30.
+                    vm.SelectedTriggerIndex = 0;
+                    vm.SelectedTrigger = vm.Triggers[0];
+                    vm.RemoveTriggerCommand.Execute(null);
+                    vm.SelectedTrigger.BeginTime = new TimeSpan(7, 30, 0);
+                    vm.OKCommand.Execute(null);
+                });
+                schedules.EditScheduleCommand.Execute(null);
+
+                var saved = session.Facade.ScheduleFacade.GetSchedule(schedules.SelectedSchedule.ProfileId).Triggers.Cast<WeeklyTrigger>().ToList();
+                Assert.Equal("Monday; Monday, Friday", string.Join("; ", saved.Select(t => t.WeekDays)));
+                Assert.Equal(new TimeSpan(7, 30, 0), saved[0].BeginTime);
+            }
+        }
+
+        [Fact]
         public void FiltersAddedEditedAndRemovedAreReadBackAndAnEmptyNameIsRefused()
         {
             using (var session = Start())
             {
                 var filters = (FiltersTabVM)iBardWpfClient.ViewModels.General.BaseViewModel.InstantiateAndBuildVMByType(typeof(FiltersTabVM));
                 filters.Open();
+                Dialog(new FilterForEditVM(), vm =>
+                {
+                    vm.UserFriendlyName = "Docs";
+                    vm.SaveChangesCommand.Execute(null);
+                    vm.UserFriendlyName = "Unsaved";
+                    vm.CancelCommand.Execute(null);
+                });
+                filters.AddCommand.Execute(null);
+                Assert.Equal("Docs", filters.SelectedFilter.UserFriendlyName);
+
                 Dialog(new FilterForEditVM(), vm =>
                 {
                     vm.UserFriendlyName = "Documents";
@@ -547,7 +594,7 @@ namespace IBardClient.Tests
                 FilterData added = session.Account.Filters.Single(f => f.Name == "Documents");
                 Assert.Equal("*.doc", added.ExtensionFilter);
 
-                Dialog(new FilterForEditVM(), vm =>
+                var refused = Dialog(new FilterForEditVM(), vm =>
                 {
                     vm.UserFriendlyName = "";
                     vm.SaveAndCloseCommand.Execute(null);
@@ -555,6 +602,7 @@ namespace IBardClient.Tests
                 filters.SelectedFilter = filters.FiltersList.Single(f => f.Name == "Documents");
                 filters.OpenEditFilterWindowCommand.Execute(filters.SelectedFilter);
                 Assert.Equal(Language.Resource.FilterNameCannotBeNull, ShownMessage);
+                Assert.NotEqual(true, refused.DialogResult);
                 Assert.Equal("Documents", session.Account.Filters.Single(f => f.ProfileId == added.ProfileId).Name);
 
                 ModelContainer.Resolve<FiltersService>().Remove(filters.SelectedFilter.filterData);

@@ -1,6 +1,7 @@
 // Stand-in for the maker's ServiceClientCommon.Wrappers: a list whose changes are also stored elsewhere.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using IBardCoreStructure.DataElements;
 
 namespace ServiceClientCommon.Wrappers
 {
@@ -8,7 +9,7 @@ namespace ServiceClientCommon.Wrappers
     /// Wraps a list (sharing it) and hands each addition, removal and replacement to the subclass
     /// to store before the list changes.
     /// </summary>
-    public abstract class CollectionWithPersistence<T> : Collection<T>
+    public abstract class CollectionWithPersistence<T> : Collection<T> where T : IProfiledItem
     {
         protected CollectionWithPersistence(IList<T> collection)
             : base(collection)
@@ -26,12 +27,18 @@ namespace ServiceClientCommon.Wrappers
             return item;
         }
 
-        /// <summary>Stores the changes of an item of the list.</summary>
+        /// <summary>Stores the changes of an item of the list: the edited copy replaces the item of its profile.</summary>
         public void SaveChanges(T item)
         {
-            int index = IndexOf(item);
-            if (index < 0) throw new KeyNotFoundException("The item is not in the collection.");
-            this[index] = item;
+            for (int index = 0; index < Count; index++)
+            {
+                if (this[index].ProfileId == item.ProfileId)
+                {
+                    this[index] = item;
+                    return;
+                }
+            }
+            throw new KeyNotFoundException("The item is not in the collection.");
         }
 
         protected override void InsertItem(int index, T item)

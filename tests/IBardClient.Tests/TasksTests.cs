@@ -605,6 +605,14 @@ namespace IBardClient.Tests
                 Assert.NotEqual(true, refused.DialogResult);
                 Assert.Equal("Documents", session.Account.Filters.Single(f => f.ProfileId == added.ProfileId).Name);
 
+                Dialog(new FilterForEditVM(), vm =>
+                {
+                    vm.UserFriendlyName = "Word documents";
+                    vm.SaveAndCloseCommand.Execute(null);
+                });
+                filters.OpenEditFilterWindowCommand.Execute(filters.SelectedFilter);
+                Assert.Equal("Word documents", session.Account.Filters.Single(f => f.ProfileId == added.ProfileId).Name);
+
                 ModelContainer.Resolve<FiltersService>().Remove(filters.SelectedFilter.filterData);
                 Assert.DoesNotContain(session.Account.Filters, f => f.ProfileId == added.ProfileId);
             }

@@ -50,9 +50,9 @@ namespace IBardClient.Tests
         /// The session's services of the tasks, as AfterLoginService opens them, and the message
         /// boxes that the client shows.
         /// </summary>
-        private static AppSession Start()
+        private static AppSession Start(ServiceData data = null)
         {
-            var session = new AppSession();
+            var session = new AppSession(data: data);
             session.Open<SchedulesService>();
             session.Open<FiltersService>();
             session.Open<BackupTasksService>();
@@ -396,6 +396,76 @@ namespace IBardClient.Tests
                 WaitFor(() => { lock (Shown) return Shown.Count(box => box.Content != null) == 2; });
                 Assert.Equal(Language.Resource.SQL_DBConnectionExceptionMessage, ShownMessage);
                 Assert.Empty(steps.DatabasesVm.AvailableDB);
+            }
+        }
+
+        [Fact]
+        public void DatabasesPickedOnOneServerAreDroppedWhenAnotherServerIsPicked()
+        {
+            using (var session = Start())
+            {
+                var wizard = new DBBackupWizardVM();
+                wizard.Inject(session.Facade);
+                var steps = new DBBackupVMsContainer();
+                wizard.VmsContainer = steps;
+                WaitFor(() => steps.ConnectionVM.ServerListFetched);
+                steps.ConnectionVM.SelectedServer = "SQL2";
+                wizard.NextCommand.Execute(null);
+                WaitFor(() => !steps.DatabasesVm.IsBusy);
+                steps.DatabasesVm.SelectedToAdd = 0;
+                steps.DatabasesVm.AddSelected.Execute(null);
+                Assert.Equal("Payroll", steps.DatabasesVm.SelectedDB.Single().DatabaseName);
+
+                wizard.PrevCommand.Execute(null);
+                steps.ConnectionVM.SelectedServer = "SQL1";
+                wizard.NextCommand.Execute(null);
+                WaitFor(() => !steps.DatabasesVm.IsBusy);
+
+                Assert.Empty(steps.DatabasesVm.SelectedDB);
+                Assert.Equal(new[] { "Sales", "Stock" }, steps.DatabasesVm.AvailableDB.Select(db => db.DatabaseName));
+            }
+        }
+
+        [Fact]
+        public void DatabaseScheduleStepOpenedAgainTakesTheScheduleEditedOnIt()
+        {
+            using (var session = Start())
+            {
+                var step = new DBBackupScheduleVM();
+                step.Open();
+                step.Close();
+                step.Open();
+                Dialog(new ScheduleEditVM(), vm =>
+                {
+                    var weekly = new WeeklyTriggerVM(new WeeklyTrigger { RepeatInterval = new RepeatInterval() });
+                    weekly.IsFridayIncluded = true;
+                    vm.Triggers.Add(weekly);
+                    vm.OKCommand.Execute(null);
+                });
+
+                step.EditScheduleCommand.Execute(null);
+
+                Assert.Equal(2, step.Triggers.Count);
+            }
+        }
+
+        [Fact]
+        public void DatabaseWizardOfAnAccountWithoutSchedulesTellsWhyItsTasksCantBeAdded()
+        {
+            var data = ServiceData.Load(ServiceFixture.DataFile);
+            data.FindAccount("demo@example.com").Schedules.Clear();
+            using (var session = Start(data))
+            {
+                var wizard = new DBBackupWizardVM();
+                wizard.Inject(session.Facade);
+                var steps = new DBBackupVMsContainer();
+                wizard.VmsContainer = steps;
+                wizard.SelectedIndex = 2;
+                Assert.Null(steps.ScheduleVm.SelectedScheduleDescriptor);
+
+                wizard.OkCommand.Execute(null);
+
+                WaitFor(() => ShownMessage != null);
             }
         }
 

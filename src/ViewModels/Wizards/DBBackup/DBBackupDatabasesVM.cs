@@ -332,6 +332,10 @@ namespace iBardWpfClient.ViewModels.Wizards.DBBackup
 
                 ObservableCollection<DatabaseEntry> observableDBList = new ObservableCollection<DatabaseEntry> ();
 
+                // Selections that this server does not list, or already backs up, are dropped.
+                SelectedDB = new ObservableCollection<DatabaseEntry>(SelectedDB.Where(selected =>
+                    dbList.Any(db => db.DatabaseName == selected.DatabaseName) && !tasks.Any(db => db.DatabaseName == selected.DatabaseName)));
+
                 foreach (var item in dbList)
                 {
                     // Databases the user already selected are left out, so a refresh never shows a

@@ -193,9 +193,9 @@ namespace iBardWpfClient.ViewModels.Wizards.DBBackup
             _schedulesVM = VMContainer.BuildUpNew<SchedulesVM>();
             _schedulesVM.Open();
 
-            // Assumes the schedules list has at least one entry after Open; an empty list throws
-            // here.
-            SelectedScheduleDescriptor = SchedulesList[0];
+            // With no schedules yet, nothing is selected.
+            if (SchedulesList.Count > 0)
+                SelectedScheduleDescriptor = SchedulesList[0];
             _schedulesVM.SetSelectedScheduleIndex(0);
 
             _schedulesVM.PropertyChanged += OnBaseSchedulesVMPropertyChanged;
@@ -203,6 +203,10 @@ namespace iBardWpfClient.ViewModels.Wizards.DBBackup
 
         protected override void OnOpen()
         {
+            // Subscribed again after OnClose; once only, as the wizard opens the page on every
+            // visit.
+            _schedulesVM.PropertyChanged -= OnBaseSchedulesVMPropertyChanged;
+            _schedulesVM.PropertyChanged += OnBaseSchedulesVMPropertyChanged;
             if (SchedulesList.Count > 0)
             {
                 // Single throws unless exactly one schedule of type DatabaseBackup exists.

@@ -9,6 +9,7 @@ using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup;
 using IBardCoreStructure.FunctionalSubsystems.DatabaseBackup.Interfaces;
 using iBardWpfClient.Common.Remoting;
 using iBardWpfClient.ViewModels.General;
+using iBardWpfClient.ViewModels.Helpers;
 using iBardWpfClient.ViewModels.Items.TaskScheduler;
 using iBardWpfClient.ViewModels.Items.Tree;
 using IBardCommon.Paths;
@@ -57,13 +58,14 @@ namespace iBardWpfClient.ViewModels.Wizards.DBBackup
                                 {
                                     try
                                     {
-                                        // Runs on a worker thread. Any failure is only logged, and
-                                        // the user sees nothing.
+                                        // Runs on a worker thread. A failure is logged and then
+                                        // shown as a warning.
                                         HandleNewBackupTaskCreated(vmsContainer);
                                     }
                                     catch (Exception exc)
                                     {
                                         Logger.WriteException(exc);
+                                        MessageBoxHelper.ShowWarning(exc.Message);
                                     }
                                 };
                             worker.RunWorkerAsync();

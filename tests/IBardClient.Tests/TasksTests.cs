@@ -344,6 +344,35 @@ namespace IBardClient.Tests
         }
 
         [Fact]
+        public void NetworkLocationStepKeepsNextOffForALocationThatIsNotValid()
+        {
+            using (var session = Start())
+            {
+                var location = new SmbBackupLocationStepVM { CommonObject = new SmbBackupWizardObject() };
+                location.Open();
+                location.SourceLocation = "nas";
+                Assert.NotNull(location["SourceLocation"]);
+                location.SourceLocation = "nas/photos";
+                Assert.NotNull(location["SourceLocation"]);
+                Assert.False(location.CanNext);
+
+                location.SourceLocation = "ftp://nas/photos";
+                Assert.True(location.CanNext);
+                location.CurrentProtocol = location.Protocols.Single(p => p.Tag == RemoteProtocol.SmbTag);
+                Assert.False(location.CanNext);
+
+                // A server alone is no share: the prefix is added once, and the location refused.
+                location.SourceLocation = "nas";
+                location.TestConnectionCommandVM.Command.Execute(null);
+                WaitFor(() => ShownMessage != null);
+                location.TestConnectionCommandVM.Command.Execute(null);
+                WaitFor(() => { lock (Shown) return Shown.Count(box => box.Content != null) == 2; });
+                Assert.All(Shown, box => Assert.Equal(Language.Resource.SMB_InvalidPath, box.Content));
+                Assert.Equal(@"\\nas", location.SourceLocation);
+            }
+        }
+
+        [Fact]
         public void DatabaseWizardAskedForByTheServiceOpensPrefilledAndAddsTheTasks()
         {
             using (var session = Start())

@@ -88,16 +88,14 @@ namespace iBardWpfClient.ViewModels.Wizards.NetworkBackupVM
                         // survives switching back and forth.
                         if ((_shareName == null) || !_shareName.StartsWith("ftp://"))
                         {
-                            _shareName = "ftp://";
-                            RaisePropertyChanged(() => SourceLocation);
+                            SourceLocation = "ftp://";
                         }
                     }
                     if (_currentProtocol.Tag == RemoteProtocol.SmbTag)
                     {
                         if ((_shareName == null) || !_shareName.StartsWith(@"\\"))
                         {
-                            _shareName = @"\\";
-                            RaisePropertyChanged(() => SourceLocation);
+                            SourceLocation = @"\\";
                         }
                     }
                     RaisePropertyChanged(() => CurrentProtocol);
@@ -198,11 +196,12 @@ namespace iBardWpfClient.ViewModels.Wizards.NetworkBackupVM
 
                 if ((_currentProtocol.Tag == RemoteProtocol.FtpTag) && !(path is FtpLocalPath))
                 {
-                    if (correctQuickly)
+                    // The prefix is added once only, and the corrected location is checked again.
+                    if (correctQuickly && (SourceLocation == null || !SourceLocation.StartsWith("ftp://")))
                     {
                         var path2 = "ftp://" + SourceLocation;
                         SourceLocation = path2;
-                        return null;
+                        return CheckSourceLocation(false);
                     }
                     return Resource.FTP_InvalidPath;
                 }
@@ -212,11 +211,11 @@ namespace iBardWpfClient.ViewModels.Wizards.NetworkBackupVM
                     // \\server is rejected.
                     if (!(path is SmbLocalPath) || (path.GetFileName() == null))
                     {
-                        if (correctQuickly)
+                        if (correctQuickly && (SourceLocation == null || !SourceLocation.StartsWith(@"\\")))
                         {
                             var path3 = @"\\" + SourceLocation;
                             SourceLocation = path3;
-                            return null;
+                            return CheckSourceLocation(false);
                         }
                         return Resource.SMB_InvalidPath;
                     }
@@ -300,9 +299,10 @@ namespace iBardWpfClient.ViewModels.Wizards.NetworkBackupVM
                         return null;
                     }
 
-                    // The error is added and CanNext changed only on a transition, so repeated
-                    // binding queries do not raise change events over and over.
-                    if ((isLocationError != null) && !ErrorCollection.ContainsError("SourceLocation"))
+                    // The error is added and CanNext changed only on a transition, or when the
+                    // setter enabled Next for a location still in error, so repeated binding
+                    // queries do not raise change events over and over.
+                    if ((isLocationError != null) && (_canNext || !ErrorCollection.ContainsError("SourceLocation")))
                     {
                         ErrorCollection.AddError("SourceLocation", "");
                         _canNext = false;

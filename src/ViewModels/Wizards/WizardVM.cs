@@ -222,6 +222,7 @@ namespace iBardWpfClient.ViewModels.Wizards
                 return;
             }
             --SelectedIndex;
+            RaisePropertyChanged(() => OkAvailable);
         }
 
         private void HandleNextTab()

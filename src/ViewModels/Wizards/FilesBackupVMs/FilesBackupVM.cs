@@ -253,6 +253,7 @@ namespace iBardWpfClient.ViewModels.Wizards.FilesBackupVMs
 			TreeItems.Clear();
 			_treeContext = new TreeContext();
 			_treeContext.TreeModel = new TreeModel();
+			_treeContext.UserQueriesFacade = _serviceFacade.UserQueriesFacade;
 		}
 
 		private void BuildRootCollection()
@@ -280,8 +281,12 @@ namespace iBardWpfClient.ViewModels.Wizards.FilesBackupVMs
 					return;
 				var name = $"{Language.Resource.Drive} {driveInfo.Name} ({driveInfo.VolumeLabel})";
 				var rootNode = new BackupTreeNodeVM(myComputer, _treeContext, IBardLocalPath.Wrap(driveInfo.Name), new MountedDriveConnection(), name);
-				myComputerCollection.Add(rootNode);
-				myComputer.RequestChangeState();
+				// The drives found on pool threads are added on the UI thread, one at a time.
+				DispatcherExt.Invoke(() =>
+				{
+					myComputerCollection.Add(rootNode);
+					myComputer.RequestChangeState();
+				});
 			});
 			foreach (var drive in drives)
 			{

@@ -376,8 +376,13 @@ namespace StandInService
         /// <summary>Raised with 1 when a change of the tasks starts and with 0 when it is done.</summary>
         public event EventHandler<TasksInProgressChangedEventArgs> TasksInProgressChanged;
 
+        /// <summary>A server that is not listed can't be reached, as for the database listing.</summary>
         public void AddDatabasesBackupTasks(List<string> databases, NewDBBackupParams parameters, GuiProviderContext context)
         {
+            if (!Account.SqlServers.ContainsKey(parameters.Server))
+            {
+                throw new IBard.SQLServerDatabaseBackup.Exceptions.ServerConectionFailedException("The SQL Server " + parameters.Server + " can't be reached.");
+            }
             ChangeTasks(() =>
             {
                 DatabaseServerTask server = Account.FindServerTask(parameters.Server);

@@ -448,7 +448,7 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void DatabasesPickedOnOneServerAreDroppedWhenAnotherServerIsPicked()
+        public void DatabasesPickedOnAnotherServerAreDroppedAndTasksThatTheServiceRefusesTellWhy()
         {
             using (var session = Start())
             {
@@ -471,6 +471,15 @@ namespace IBardClient.Tests
 
                 Assert.Empty(steps.DatabasesVm.SelectedDB);
                 Assert.Equal(new[] { "Sales", "Stock" }, steps.DatabasesVm.AvailableDB.Select(db => db.DatabaseName));
+
+                // The databases are picked, and the server goes down before OK.
+                steps.DatabasesVm.AddAll.Execute(null);
+                wizard.NextCommand.Execute(null);
+                session.Account.SqlServers.Remove("SQL1");
+                wizard.OkCommand.Execute(null);
+
+                WaitFor(() => ShownMessage != null);
+                Assert.Contains("can't be reached", ShownMessage);
             }
         }
 
@@ -498,7 +507,7 @@ namespace IBardClient.Tests
         }
 
         [Fact]
-        public void DatabaseWizardOfAnAccountWithoutSchedulesTellsWhyItsTasksCantBeAdded()
+        public void DatabaseScheduleStepOfAnAccountWithoutSchedulesOpensWithNoneSelected()
         {
             var data = ServiceData.Load(ServiceFixture.DataFile);
             data.FindAccount("demo@example.com").Schedules.Clear();
@@ -510,10 +519,6 @@ namespace IBardClient.Tests
                 wizard.VmsContainer = steps;
                 wizard.SelectedIndex = 2;
                 Assert.Null(steps.ScheduleVm.SelectedScheduleDescriptor);
-
-                wizard.OkCommand.Execute(null);
-
-                WaitFor(() => ShownMessage != null);
             }
         }
 

@@ -86,6 +86,9 @@ namespace iBardWpfClient.ViewModels.Items
             get { return _allowRead; }
             set { if (Set(() => AllowRead, ref _allowRead, value))
                                      {
+                                         // Taking read away takes write too, so write is never held without read.
+                                         if (!_allowRead)
+                                             Set(() => AllowWrite, ref _allowWrite, false);
                                          OnPrivilegesChanged();
                                      }
             }

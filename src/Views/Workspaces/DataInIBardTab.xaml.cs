@@ -55,6 +55,8 @@ namespace iBardWpfClient.Views.Workspaces
 
         private void RemoteNodesList_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // The animator scrolls; the ScrollViewer's own wheel scrolling is not added to it.
+            e.Handled = true;
             if (e.Delta > 0)
             {
                 // Wheel up gives a positive Delta, so the target offset goes down. One notch of
@@ -71,6 +73,8 @@ namespace iBardWpfClient.Views.Workspaces
 
         private void TileRemoteNodesList_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // The animator scrolls; the ScrollViewer's own wheel scrolling is not added to it.
+            e.Handled = true;
             if (e.Delta > 0)
             {
                 // Tiles use a larger step than the list: one notch of 120 moves 80 units (120 /

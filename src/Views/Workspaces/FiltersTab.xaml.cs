@@ -21,6 +21,8 @@ namespace iBardWpfClient.Views.Workspaces
 
         private void ListScrollViewer_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // The animator scrolls; the ScrollViewer's own wheel scrolling is not added to it.
+            e.Handled = true;
             // Delta is positive when the wheel turns up. One notch of ±120 moves the target offset
             // by 60 pixels: offset − 60 going up, offset + 60 going down.
             if (e.Delta > 0)

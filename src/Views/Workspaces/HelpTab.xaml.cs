@@ -55,6 +55,8 @@ namespace iBardWpfClient.Views.Workspaces
 
         private void HelpScrollViewer_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // The animator scrolls; the ScrollViewer's own wheel scrolling is not added to it.
+            e.Handled = true;
             if (e.Delta > 0)
             {
                 // Dividing by 1.75 turns a 120 notch into about 68.6 pixels, slightly more than

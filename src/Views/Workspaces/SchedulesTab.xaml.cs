@@ -46,6 +46,8 @@ namespace iBardWpfClient.Views.Workspaces
 
         private void ListScrollViewer_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // The animator scrolls; the ScrollViewer's own wheel scrolling is not added to it.
+            e.Handled = true;
             if (e.Delta > 0)
             {
                 // One notch of ±120 moves the target offset by 60 pixels, up or down.

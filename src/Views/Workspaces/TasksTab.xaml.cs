@@ -51,6 +51,8 @@ namespace iBardWpfClient.Views.Workspaces
 
         private void ListScrollViewer_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // The animator scrolls; the ScrollViewer's own wheel scrolling is not added to it.
+            e.Handled = true;
             // WPF contains odd ScrollChanged animations that interfere with ScrollViewerAnimator
             // so events has to be handled in this weird fashion
             if (e.Delta > 0)

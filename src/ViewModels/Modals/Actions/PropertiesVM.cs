@@ -200,6 +200,8 @@ namespace iBardWpfClient.ViewModels.Modals.Actions
 				Login = login;
 				UserPassword = password;
 				UseCredentials = usePassword;
+				// The task's own credentials are no change of the user's.
+				CredentialsChanged = false;
 				OpenDialog(root);
 				return root;
 			}
